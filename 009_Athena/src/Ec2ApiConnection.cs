@@ -1,0 +1,14 @@
+using Amazon.EC2;
+
+namespace Athena
+{
+    /// <summary>
+    /// Base for EC2 connections; AmazonEC2Client is set by Connect and is null until then.
+    /// </summary>
+    public abstract class Ec2ApiConnection : SolderaDescribeConnection
+    {
+        public AmazonEC2Client AmazonEC2Client { get; set; }
+
+        public abstract void Dispose();
+    }
+}
