@@ -4,7 +4,7 @@ namespace Vim25Api {
     using System.Xml.Serialization;
     
     
-    public partial class VimService : Microsoft.Web.Services3.WebServicesClientProtocol {
+    public partial class VimService : SoapHttpClientProtocol {
         
         /// <remarks/>
         public event AttachVmfsExtentCompletedEventHandler AttachVmfsExtentCompleted {

@@ -3,7 +3,6 @@ using Vim25Api;
 using System.Net;
 using System.Net.Security;
 using System.Xml.Serialization;
-using Microsoft.Web.Services3.Messaging;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -646,9 +645,8 @@ namespace vCenterTestConnect
         /// </summary>
         public static Dictionary<String, List<object>> extractAndCreateObject(string input,string phyID, string phyName)
         {
-            // Lines are split on CRLF, matching Environment.NewLine on Windows used when the text
-            // was built.
-            string[] splitstr = Regex.Split(input, "\r\n");
+            // Lines are split on Environment.NewLine, used when the text was built.
+            string[] splitstr = Regex.Split(input, Environment.NewLine);
             Dictionary<String, List<object>> objectDictionary = new Dictionary<string, List<object>>();
             Dictionary<String, object> dictResourceID = new Dictionary<String, object>();
             // Only lines starting with "<System" belong to the System record. Each category below
