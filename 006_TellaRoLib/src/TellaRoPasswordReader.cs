@@ -24,8 +24,8 @@ namespace TellaRoLib
             string cyberPasswd = string.Empty;
             try
             {
-                // Only Safe and UserName are required; AppID and Folder go to the request as
-                // given, even null.
+                // Only Safe and UserName are required; AppID, CredFile and Folder go to the
+                // request as given, even null.
                 if (string.IsNullOrEmpty(tellaRoSafe) || string.IsNullOrEmpty(userName))
                 {
                     throw new Exception("Error: Empty TellaRo settings [Safe][UserName]...");
@@ -35,6 +35,7 @@ namespace TellaRoLib
                 pwdRequest.Safe = tellaRoSafe;
                 pwdRequest.UserName = userName;
                 pwdRequest.AppID = appID;
+                pwdRequest.CredFilePath = tellaRoCredFile;
                 pwdRequest.Folder = folder;
 
                 PSDKPassword password = PasswordSDK.GetPassword(pwdRequest);

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Xml;
 using TellaRo.AIM.NetPasswordSDK.NetCodeServices.XMLUtils;
-using TellaRo.AIM.NetPasswordSDK.NetCodeServices.Utils;
 
 using TellaRo.AIM.NetPasswordSDK.APPProtocol.Exceptions;
 using TellaRo.AIM.NetPasswordSDK.APPProtocol.Utils;

@@ -1,10 +1,7 @@
 using System;
 using System.Text;
 using System.IO;
-using TellaRo.AIM.NetPasswordSDK.Logger;
 using TellaRo.AIM.NetPasswordSDK.HashingUtils;
-using TellaRo.AIM.NetPasswordSDK.EPVConversionUtils;
-using TellaRo.AIM.NetPasswordSDK.NetCodeServices.Utils;
 using TellaRo.AIM.NetPasswordSDK.APPProtocol.Utils;
 using TellaRo.AIM.NetPasswordSDK.APPProtocol.Exceptions;
 
