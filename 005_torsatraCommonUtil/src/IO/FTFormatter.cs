@@ -1,6 +1,6 @@
 using System;
 
-namespace soldera.Common.IO
+namespace torsatra.Common.IO
 {
     /// <summary>
     /// 该类负责将记录 (FTRow) 编码(Encode)成格式化行(line， 一个 string )，

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace soldera.Common.IO
+namespace torsatra.Common.IO
 {
     /// <summary>
     /// 一个简化 CSV File reader.

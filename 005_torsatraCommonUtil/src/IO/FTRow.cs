@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 
-namespace soldera.Common.IO
+namespace torsatra.Common.IO
 {
     /// <summary>
     /// A generic representation of a row in a text file separeted by some delimiter

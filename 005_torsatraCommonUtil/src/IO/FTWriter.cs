@@ -5,7 +5,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
-namespace soldera.Common.IO
+namespace torsatra.Common.IO
 {
     /// <summary>
     /// 相当于一个简化 CSVFileWriter

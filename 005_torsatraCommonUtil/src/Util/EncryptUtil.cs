@@ -3,12 +3,12 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace soldera.Extractor.Util
+namespace torsatra.Common.Util
 {
     /// <summary>
     /// DES 
     /// </summary>
-    static class EncryptUtil
+    public static class EncryptUtil
     {
         private const string KEY_64 = "CHANGEME";
         private const string IV_64 = "CHANGEME";
@@ -54,6 +54,65 @@ namespace soldera.Extractor.Util
             CryptoStream cst = new CryptoStream(ms, cryptoProvider.CreateDecryptor(key, IV), CryptoStreamMode.Read);
             StreamReader sr = new StreamReader(cst);
             return sr.ReadToEnd();
+        }
+
+        /// <summary>
+        /// Decode that never throws: null when the text is not a DES-encoded value, so callers
+        /// can fall back to the text as given.
+        /// </summary>
+        public static String SafeDecode(String data)
+        {
+            try
+            {
+                return Decode(data);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Encode that never throws: "" when the text cannot be encoded. Used to keep secrets out
+        /// of log lines.
+        /// </summary>
+        public static String SafeEncode(String data)
+        {
+            try
+            {
+                return Encode(data);
+            }
+            catch (Exception)
+            {
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// Reverses the RSA form written by the encryption filter (Base64 blocks of UTF-16 text,
+        /// each followed by a comma) with this user's "torsatra" key container. Text that is not
+        /// in that form, or not encrypted with that key, is returned unchanged.
+        /// </summary>
+        public static String SafeRSADecode(String data)
+        {
+            if (String.IsNullOrEmpty(data))
+                return data;
+            try
+            {
+                using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = "torsatra" }))
+                {
+                    StringBuilder sb = new StringBuilder();
+                    foreach (String block in data.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        sb.Append(Encoding.Unicode.GetString(rsa.Decrypt(Convert.FromBase64String(block), false)));
+                    }
+                    return sb.ToString();
+                }
+            }
+            catch (Exception)
+            {
+                return data;
+            }
         }
     }
 }

@@ -1,0 +1,11 @@
+namespace torsatra.Common.Configuration
+{
+    /// <summary>
+    /// Edition of the normalize database server.
+    /// </summary>
+    public enum NDBDatabasetype
+    {
+        SQLServer = 0,
+        SQLExpress
+    }
+}

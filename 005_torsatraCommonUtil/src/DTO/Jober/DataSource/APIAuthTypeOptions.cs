@@ -1,0 +1,17 @@
+namespace torsatra.Common.DTO.Jober.DataSource
+{
+    /// <summary>
+    /// How a source signs in; sources carry the name as text (ApiInAuthType).
+    /// </summary>
+    public enum APIAuthTypeOptions
+    {
+        UserNamePassword,
+        APIToken,
+        AuthCode,
+        UPP,
+        Token,
+        ILMT_SIMPLE,
+        AccessKey,
+        AD
+    }
+}

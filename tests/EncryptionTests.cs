@@ -1,0 +1,31 @@
+using System;
+using soldera.Normalize.Encryption;
+using Xunit;
+
+namespace Extractor.Tests
+{
+    public class EncryptionTests
+    {
+        [Fact]
+        public void ListedColumnIsEncryptedOthersPassThrough()
+        {
+            // torsatra.encryption.config beside the assembly lists users.password.
+            var manager = new EncryptionManager();
+            Assert.True(manager.CheckTable("users"));
+            Assert.True(manager.CheckField("Password", "users"));
+            Assert.False(manager.CheckField("name", "users"));
+            Assert.False(manager.CheckTable("orders"));
+
+            manager.InitFilterChain("users");
+            string value = new string('x', 60);
+            string encrypted = manager.Process(value);
+
+            // 60 characters make two blocks of 50 and 10, each a Base64 RSA-2048 block and a comma.
+            string[] blocks = encrypted.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.EndsWith(",", encrypted);
+            Assert.Equal(2, blocks.Length);
+            Assert.All(blocks, b => Assert.Equal(256, Convert.FromBase64String(b).Length));
+            Assert.DoesNotContain("xxxx", encrypted);
+        }
+    }
+}
