@@ -9,6 +9,12 @@ namespace Athena
     {
         public AmazonEC2Client AmazonEC2Client { get; set; }
 
+        static Ec2ApiConnection()
+        {
+            // SDK v4 leaves empty lists null unless told otherwise; the describe clients enumerate them.
+            Amazon.AWSConfigs.InitializeCollections = true;
+        }
+
         public abstract void Dispose();
     }
 }

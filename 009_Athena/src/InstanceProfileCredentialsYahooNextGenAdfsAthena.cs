@@ -2,8 +2,6 @@ using Amazon.Athena;
 using Amazon.EC2;
 using Amazon.Runtime;
 using SOLDERALog;
-using torsatra.Common.Http;
-using torsatra.Common.Http.Impl;
 using torsatra.Common.Util;
 using System;
 using System.Collections.Generic;

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using MonitoringConnections;
 using System.Linq;
-using SOLDERA.Mosaic.Connector;
-using SOLDERA.MonitoringConnections;
 using Amazon;
 using Amazon.Athena.Model;
-using SolderaAthenaAPI.v2010_12_01;
 using System.Web;
 using TellaRoLib;
 

@@ -4,11 +4,8 @@ using System.Linq;
 using Amazon;
 using Amazon.Athena;
 using Amazon.Athena.Model;
-using SOLDERA.MonitoringConnections;
 using System.ComponentModel;
 using System.Collections;
-using SOLDERA.Mosaic.Connector;
-using SolderaAthenaAPI.v2010_12_01;
 
 namespace Athena
 {

@@ -1,15 +1,12 @@
 using System;
-using SolderaCommon.ADO.AmazonAthenaADO;
 using Newtonsoft.Json;
 using SOLDERALog;
 using Athena;
 using Amazon.Runtime;
 using Amazon.Athena;
 using Amazon.Athena.Model;
-using ADO;
 using System.Data.SqlClient;
 using System.Data.Common;
-using SolderaCommon.ADO;
 
 namespace SOLDERA.Common.ADO.AthenaADO
 {

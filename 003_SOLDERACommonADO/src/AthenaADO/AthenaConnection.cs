@@ -1,4 +1,3 @@
-using torsatra.Common.DB.Types;
 using torsatra.Common.Util;
 using Newtonsoft.Json;
 using System;
@@ -155,7 +154,7 @@ namespace SOLDERA.Common.ADO.AthenaADO
             {
                 // Throws KeyNotFoundException if no Database key was present in the connection
                 // string.
-                return this.settings["Database"];
+                return this.settings["Database".ToLower()];
             }
         }
 

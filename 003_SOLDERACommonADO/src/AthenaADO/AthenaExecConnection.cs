@@ -18,7 +18,7 @@ namespace SOLDERA.Common.ADO.AthenaADO
     {
         private string connectionString = null;
         private AthenaExecConnectionConfig connectionConfig = new AthenaExecConnectionConfig();
-        private AthenaConnection athenaConnection = null;
+        private Athena.AthenaConnection athenaConnection = null;
         private ISolderaAWSClient amazonClient = null;
         private Dictionary<string, string> settings;
         private ConnectionState state = ConnectionState.Closed;
@@ -448,7 +448,7 @@ namespace SOLDERA.Common.ADO.AthenaADO
                         {
                             // Each request is a dry run, so only permissions to describe
                             // instances, volumes and images are checked without reading data.
-                            var requires = new Amazon.EC2.AmazonEC2Request[] { new Amazon.EC2.Model.DescribeInstancesRequest(), new Amazon.EC2.Model.DescribeVolumesRequest(), new Amazon.EC2.Model.DescribeImagesRequest() };
+                            var requires = new Amazon.EC2.AmazonEC2Request[] { new Amazon.EC2.Model.DescribeInstancesRequest { DryRun = true }, new Amazon.EC2.Model.DescribeVolumesRequest { DryRun = true }, new Amazon.EC2.Model.DescribeImagesRequest { DryRun = true } };
                             // All stops at the first failure by throwing, so later requests are
                             // not checked once one is denied.
                             requires.All(i =>

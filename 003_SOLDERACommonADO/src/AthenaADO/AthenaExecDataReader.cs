@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Data.Common;
-using SolderaCommon.ADO;
 using Amazon.Athena.Model;
 using Athena;
 using System.Threading.Tasks;
