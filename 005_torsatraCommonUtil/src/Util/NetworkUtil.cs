@@ -26,9 +26,9 @@ namespace torsatra.Common.Util
                 SOLDERALogger.DEFAULT.InfoFormat("No net use on this platform, [{0}] is not connected.", host);
                 return true;
             }
-            string output = "";
-            string commandLine = string.Format("net use \\\\{0}\\IPC$ \"{1}\" /user:\"{2}\"", host, password, userName);
-            return CommandUtil.ExecuteCmdCommand(commandLine, ref error, ref output);
+            string output = "", input = "";
+            string arguments = string.Format("use \\\\{0}\\IPC$ \"{1}\" /user:\"{2}\"", host, password, userName);
+            return CommandUtil.ExecuteCmd("net", arguments, ref output, ref input, ref error, true, false, true, userName, password) == 0;
         }
     }
 }

@@ -36,18 +36,35 @@ namespace torsatra.Common.Util
         public void Upload(String filePath, String filename)
         {
             using (FileStream local = File.OpenRead(Path.Combine(filePath, filename)))
+            using (Stream remote = client.Create(filename))
             {
-                long size = local.Length;
-                client.UploadFile(local, filename, sent => Report((long)sent, size));
+                Copy(local, remote, local.Length);
             }
         }
 
         public void Download(String filePath, String fileName)
         {
-            long size = client.GetAttributes(fileName).Size;
+            using (Stream remote = client.OpenRead(fileName))
             using (FileStream local = File.Create(Path.Combine(filePath, fileName)))
             {
-                client.DownloadFile(fileName, local, received => Report((long)received, size));
+                Copy(remote, local, remote.Length);
+            }
+        }
+
+        /// <summary>
+        /// Copies through streams rather than SSH.NET's UploadFile/DownloadFile, whose progress
+        /// callbacks run on pool threads and may arrive out of order.
+        /// </summary>
+        private void Copy(Stream from, Stream to, long size)
+        {
+            byte[] buffer = new byte[81920];
+            long done = 0;
+            int read;
+            while ((read = from.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                to.Write(buffer, 0, read);
+                done += read;
+                Report(done, size);
             }
         }
 
