@@ -8,7 +8,7 @@ using SOLDERA.Common.API.StreamAdapter.StreamTransform.ConfigDTO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using SOLDERA.Common.API.StreamAdapter.XmlModification.XmlAdapter;
+using static SOLDERA.Common.API.StreamAdapter.XmlModification.XmlAdapter;
 using SOLDERA.Common.API.StreamAdapter.ColliderTransform;
 
 namespace SOLDERA.API.TORLENO

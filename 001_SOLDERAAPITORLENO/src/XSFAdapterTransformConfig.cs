@@ -101,18 +101,22 @@ namespace SOLDERA.API.TORLENO
                 TransParallelOptions_EXPRESS = "1",
                 Mapping = new DocAdapterConfig
                 {
-                    Routes = "NormAdapterMapByRoute",
-                    Types = "NormAdapterMapByType",
+                    Routes = "XSF_STREAMAdapterMapByRoute",
+                    Types = "XSF_STREAMAdapterMapByType",
                     Names = new System.Collections.Generic.List<NameAdapterConfig> {
                         new NameAdapterConfig{
                             // The Source keys are element names; each is matched to the adapter
                             // named beside it, which must exist in the adapter pointer map.
                             Source = "xml",
-                            Adapter =  "NormDocumentAdapter"
+                            Adapter =  "XSF_STREAMDocumentAdapter"
+                        },
+                        new NameAdapterConfig{
+                            Source = "hwAssetTag",
+                            Adapter = "OverwriteRecordElement2SourceStatusAdapter"
                         },
                         new NameAdapterConfig{
                             Source = "applicationdata",
-                            Adapter = "NormAppdataAdapter"
+                            Adapter = "XSF_STREAMAppdataAdapter"
                         },
                         new NameAdapterConfig{
                             Source = "filedata",
@@ -132,11 +136,11 @@ namespace SOLDERA.API.TORLENO
                         },
                         new NameAdapterConfig{
                             Source = "application",
-                            Adapter =  "NormApplicationAdapter"
+                            Adapter =  "XSF_STREAMApplicationAdapter"
                         },
                         new NameAdapterConfig{
                             Source = "used",
-                            Adapter = "NormUsedAdapter"
+                            Adapter = "XSF_STREAMUsedAdapter"
                         }
                     }}
             }

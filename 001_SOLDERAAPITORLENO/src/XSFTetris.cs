@@ -186,15 +186,15 @@ namespace SOLDERA.API.TORLENO
                 // Uses the installed app name, falling back to its description. It is written only
                 // when the row's shape range includes @DisplayName.
                 row.WriteValue("@DisplayName", new[] { v("hwOSInstalledAppName"), v("hwOSInstalledAppDescription") }
-                                   .Where(name => !string.IsNullOrEmpty(name)).FirstOrDefault() ?? "", isOverWrite: true);
+                                   .Where(name => !string.IsNullOrEmpty(name)).FirstOrDefault() ?? "", isOverwrite: true);
             }
             // The first non-empty candidate wins, in the order listed. If none is found, an empty
             // string is written.
             row.WriteValue("@GS_lastUsed", new[] { v("application@usagelastused"), v("application@lastUsed"), v("partialapp@usagelastused"), v("partialapp@lastUsed") }
-                                .Where(name => !string.IsNullOrEmpty(name)).FirstOrDefault() ?? "", isOverWrite: true);
+                                .Where(name => !string.IsNullOrEmpty(name)).FirstOrDefault() ?? "", isOverwrite: true);
             row.WriteValue("@GS_licencedbyrelease", new[] { v("application@licencedbyrelease"), v("application@releaseid"), v("partialapp@licencedbyrelease"), v("partialapp@releaseid") }
-                                .Where(name => !string.IsNullOrEmpty(name)).FirstOrDefault() ?? "", isOverWrite: true);
-            row.WriteValue("@ADDREMOVE_KEY", EncodingHelper.To32CharStringByMD5(uniqueString), isOverWrite: true);
+                                .Where(name => !string.IsNullOrEmpty(name)).FirstOrDefault() ?? "", isOverwrite: true);
+            row.WriteValue("@ADDREMOVE_KEY", EncodingHelper.To32CharStringByMD5(uniqueString), isOverwrite: true);
             return new[] { row };
         };
         static PuzzleBox.RowDirector XSF_STREAMRowDirector_GS_COMPUTER_SYSTEM = (row, box, clusterStatus, sourceStatus, falloutRow) =>
@@ -214,7 +214,7 @@ namespace SOLDERA.API.TORLENO
                 row.WriteValue("@key", string.Join("$^&", new[] {
                                     new[] { v("@Model0"), v("hwBiosMachineModel") }
                                     .Where(item => !string.IsNullOrEmpty(item)).FirstOrDefault() ?? "",
-                                    v("@SrcUriIndex1Based") }), isOverWrite: true);
+                                    v("@SrcUriIndex1Based") }), isOverwrite: true);
             }
             lock (supports)
             {
@@ -223,7 +223,7 @@ namespace SOLDERA.API.TORLENO
                     // The comparison ignores case, so "AMD64" is cleared but "X64" is kept.
                     if (!supports.Any(s => string.Equals(s, systemType, StringComparison.OrdinalIgnoreCase)))
                     {
-                        row.WriteValue("hwOSEnvi@value[@name=\"PROCESSOR_ARCHITECTURE\"]", null, isOverWrite: true);
+                        row.WriteValue("hwOSEnvi@value[@name=\"PROCESSOR_ARCHITECTURE\"]", null, isOverwrite: true);
                     }
                 }
             }
@@ -269,7 +269,7 @@ namespace SOLDERA.API.TORLENO
                     // @Name0.
                     core = int.Parse(valueMap["hwCPUCount"]) / int.Parse(valueMap["hwPhysicalCPUCount"]);
                     row.WriteValue("@Name0", new[] { valueMap["hwCPUDescription"], valueMap["hwCPU"] }
-                            .Where(name => !string.IsNullOrEmpty(name)).FirstOrDefault() ?? "", isOverWrite: true);
+                            .Where(name => !string.IsNullOrEmpty(name)).FirstOrDefault() ?? "", isOverwrite: true);
                 }
                 catch
                 {
@@ -299,7 +299,7 @@ namespace SOLDERA.API.TORLENO
                 row.WriteValue("@Model0", new[] { string.Join(" ", new[] { v("hwsmbiosProductName"), v("hwsmbiosSystemSKUNumber") }
                                                           .Where(item => !string.IsNullOrEmpty(item))),
                                                   v("hwBiosMachineModel"),
-                                             }.Where(name => !string.IsNullOrEmpty(name)).FirstOrDefault() ?? "", isOverWrite: true);
+                                             }.Where(name => !string.IsNullOrEmpty(name)).FirstOrDefault() ?? "", isOverwrite: true);
             }
 
             System.Collections.Generic.IDictionary<string, ScriptConfig> scriptMap;
@@ -406,7 +406,7 @@ namespace SOLDERA.API.TORLENO
             {
                 // The flag starts false per source, so shapes seen before the first file@name are
                 // dropped.
-                if (!((bool)sourceStatus["@.exe"])) return PuzzleBox.ShapeRouting.Drop;
+                if (!((bool)sourceStatus["@.exe"])) return PuzzleBox.ShapeRouting.SkipShape;
             }
             if (shape == "verinfo@value")
             {
@@ -418,7 +418,7 @@ namespace SOLDERA.API.TORLENO
                     commitShape(string.Format("verinfo@value[@name=\"{0}\"]", valueMap["verinfo@name"]), value);
                 }
             }
-            return PuzzleBox.ShapeRouting.Commit;
+            return PuzzleBox.ShapeRouting.CommitShape;
         };
         static PuzzleBox.RowDirector XSF_STREAMRowDirector_EXE_MASTER = (row, box, clusterStatus, sourceStatus, falloutRow) =>
         {

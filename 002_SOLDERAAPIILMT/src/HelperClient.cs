@@ -14,7 +14,6 @@ using System.Dynamic;
 using System.Reflection;
 using torsatra.Common.IO;
 using SOLDERA.API.ILMT.Model;
-using SOLDERA.API.ILMT.Model.DataProcessor;
 using System.Collections;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -677,10 +676,6 @@ namespace SOLDERA.API.ILMT
                             // passThroughDictList instead.
                             if (!(key.Contains("Pass"))) csvToWrite.Add(key, objectList);
 
-                            // Page 0 is written nowhere, so its rows are dropped. Because
-                            // loopCount is never reset per table, this skip applies only to the
-                            // first page of the whole run.
-                            if (loopCount > 0) // skip the header
                             {
                                 // countForTable is still the previous page's fetch count here, so
                                 // the header goes out only while nothing had been fetched before

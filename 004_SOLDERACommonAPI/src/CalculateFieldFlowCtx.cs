@@ -101,7 +101,7 @@ namespace SOLDERA.Common.API
 
                     // An error stops the row unless the drop-on-error level is Item or higher; in
                     // that case the item is skipped and later items still run.
-                    if (retryHandling.DropDataOnErrorScopeLevel < ConfigItem.RetryHandling.DropDataScopeLevel.Item)
+                    if (retryHandling.DropDataOnErrorScopeLevel < ConfigItem.DataScopeLevel.Value)
                         throw;
                 }
             }

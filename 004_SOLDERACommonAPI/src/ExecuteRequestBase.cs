@@ -1,4 +1,3 @@
-using SOLDERA.Common.API.API.ConfigItem;
 using System;
 
 namespace SOLDERA.Common.API

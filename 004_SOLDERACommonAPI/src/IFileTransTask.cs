@@ -1,5 +1,4 @@
 using SOLDERA.Common.API.APIStack;
-using SOLDERA.Common.API.AdditionalComponents.ConfigTask;
 
 namespace SOLDERA.Common.API
 {

@@ -9,14 +9,8 @@ using HtmlAgilityPack;
 using Newtonsoft.Json;
 using SOLDERA.Common.API.ConfigItem;
 using System.Diagnostics;
-using SOLDERALogger;
 using System.Text.RegularExpressions;
-using SOLDERA.DAC;
-using SOLDERA.Common.Data;
-using SOLDERA.Common.Asset;
 using Newtonsoft.Json.Serialization;
-using SOLDERA.Common.BusinessService.v5_5;
-using SOLDERA.Common.API.ConfigItem.v5_5;
 
 namespace SOLDERA.Common.API
 {

@@ -1,4 +1,3 @@
-using SOLDERA.CommonUtilities;
 using System;
 
 namespace SOLDERA.Common.API

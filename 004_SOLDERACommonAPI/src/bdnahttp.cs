@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Text;
 using System.Data.SqlClient;
 using log4net;
-using SOLDERALogger;
 using torsatra.Common.DTO.Jober.DataSource;
 
 namespace SOLDERA.Common.API

@@ -5,17 +5,9 @@ using SOLDERALog;
 using soldera.Normalize.Encryption.Common;
 
 using ICSharpCode.SharpZipLib.Zip;
-using soldera.Normalize.VM_Lib;
-using soldera.Extractor.VM;
 
-using soldera.Extractor.Common;
 
 using soldera.Extractor.VMUtil;
-using torsatra.Common.Message;
-using soldera.Extractor.Common.CSV;
-using soldera.Extractor.Common.CSV.Object;
-using soldera.Common;
-using SOLDERA.Common.Parser;
 using soldera.Extractor.Util;
 namespace soldera.Extractor
 {

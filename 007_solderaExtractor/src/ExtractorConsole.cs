@@ -4,7 +4,6 @@ using soldera.Extractor.Ftp;
 using soldera.Extractor.I18N;
 using soldera.Extractor.Util;
 using soldera.Extractor.VMUtil;
-using torsatra.Common.Misc;
 using torsatra.Common.Model;
 using torsatra.Common.Util;
 using ICSharpCode.SharpZipLib.Zip;
@@ -521,7 +520,8 @@ namespace soldera.Extractor
         #region CmdInter
         public static void AttachConsole()
         {
-            AttachConsole(ATTACH_PARENT_PROCESS);
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                AttachConsole(ATTACH_PARENT_PROCESS);
         }
 
         public static int DetachConsole(int returnCode)
@@ -827,7 +827,9 @@ namespace soldera.Extractor
 
         private static void ReleaseCMD()
         {
-            FreeConsole();
+            // kernel32 exists on Windows only.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                FreeConsole();
         }
 
         private static void ex_ExtractorEventHandle(ExtractorActionEventArgs e)

@@ -1,4 +1,3 @@
-using torsatra.Common.DAC;
 using torsatra.Common.DTO.Jober.DataSource;
 using torsatra.Common.Util;
 using System;

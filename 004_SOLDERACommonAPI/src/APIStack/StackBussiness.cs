@@ -44,6 +44,14 @@ namespace SOLDERA.Common.API.APIStack
         }
 
         /// <summary>
+        /// A stack node names no source of its own: only its connection values are taken.
+        /// </summary>
+        public DataSourceAPI CreateDataSourceAPI(DataSourceConfig dataSourceConfig)
+        {
+            return DataSourceConfig.CreateDataSourceAPI<DataSourceAPI>(dataSourceConfig);
+        }
+
+        /// <summary>
         /// Gives every child this instance's service. The cast throws if Source is not the task
         /// dictionary.
         /// </summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Net.Http;
-using SOLDERALogger;
-using SOLDERA.DAC;
 using SOLDERA.Common.API.StreamAdapter.StreamTransform.ConfigDTO;
 
 namespace SOLDERA.Common.API.ConfigItem

@@ -1,4 +1,3 @@
-using SOLDERA.Common.API.Interface;
 using SOLDERALog;
 using torsatra.Common.Configuration;
 using Newtonsoft.Json;

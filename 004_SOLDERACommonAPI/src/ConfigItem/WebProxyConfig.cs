@@ -63,6 +63,19 @@ namespace SOLDERA.Common.API.ConfigItem
             set { this.SetValue((WebProxyConfig obj) => obj.isEverLogForFactorHttpClient = value); }
         }
 
+        /// <summary>
+        /// Layered read and write of this config's own fields.
+        /// </summary>
+        T GetValue<T>(Func<WebProxyConfig, T> read)
+        {
+            return base.GetValue(obj => read((WebProxyConfig)obj));
+        }
+
+        void SetValue(Action<WebProxyConfig> write)
+        {
+            base.SetValue(obj => write((WebProxyConfig)obj));
+        }
+
         protected override SessionManager CreateOpenSession(Object value)
         {
             // A fresh instance gets an empty config file name, so its log messages name no file.

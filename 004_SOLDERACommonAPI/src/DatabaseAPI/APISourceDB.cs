@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SOLDERA.Common.API.APIStack;
-using SOLDERA.Common.API.API;
 using torsatra.Common;
 using torsatra.Common.DTO.Jober.DataSource;
 using torsatra.Common.Model;

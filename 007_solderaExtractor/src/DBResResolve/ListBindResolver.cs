@@ -4,15 +4,8 @@ using soldera.Extractor.Util;
 using System.IO;
 using System.Windows.Forms;
 using soldera.Normalize.Encryption.Common;
-using soldera.Link.Schema;
-using LinqToExcel;
 using soldera.Normalize;
 using System.Xml.Serialization;
-using soldera.Extractor.Normalization;
-using UCMDBPackage.Core.CustomizedDataObjects;
-using UCMDBPackage.Core;
-using UCMDBPackage.Core.Util;
-using soldera.Link.PluginFramework.RobotFramework;
 
 namespace soldera.Extractor.DBResResolve
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
-using soldera.Extractor.Utility;
 
 namespace soldera.Extractor.DTO
 {

@@ -1,5 +1,4 @@
 using System;
-using SOLDERA.Common.API.TORLENO;
 using torsatra.Common.Util;
 
 namespace soldera.Extractor.Ftp

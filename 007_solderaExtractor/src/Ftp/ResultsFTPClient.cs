@@ -1,5 +1,4 @@
 using torsatra.Common.Util;
-using torsatra.Common.Exceptions;
 using soldera.Normalize.Encryption;
 using System;
 

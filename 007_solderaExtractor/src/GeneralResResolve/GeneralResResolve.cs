@@ -4,17 +4,11 @@ using soldera.Extractor.DAO;
 using Newtonsoft.Json;
 using SOLDERALog;
 using torsatra.Common.Util;
-using soldera.Extractor.Normalization;
 using System.Xml.Serialization;
-using soldera.Link.Schema;
 using System.Windows.Forms;
 using soldera.Normalize.Encryption.Common;
-using soldera.Link.Core.Client.BaseDataFormat.RRESTful;
 using torsatra.Common;
-using HpOO.Minimal;
 using ICSharpCode.SharpZipLib.Zip;
-using soldera.Link.PluginFramework.RobotFramework;
-using UCMDBPackage.Core;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 

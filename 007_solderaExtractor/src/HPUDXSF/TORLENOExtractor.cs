@@ -3,34 +3,20 @@ using System.Collections.Generic;
 using System.IO;
 using SOLDERA.Common.API;
 using SOLDERA.Common.API.StreamAdapter.ColliderTransform;
-using SOLDERA.Common.API.StreamAdapter.XMLUtil;
-using Common.Parser;
-using soldera.Extractor.DBUtil;
 
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using torsatra.Common.DTO.Jober;
-using torsatra.Common.DTO.Jober.FilterCombination;
 using torsatra.Common.DTO.Jober.DataSource;
 using torsatra.Common.Util;
-using Extractor;
-using Soldera.FilterCommon.DAO.Task;
-using SOLDERA.DAC.DTO;
-using SOLDERA.DAC.Common.DTO.Task;
-using Extractor.UI.Classic;
-using torsatra.Common.DTO.Jober.CsvReading;
 
 using System.Xml.Linq;
 
 
 using SOLDERALog;
-using soldera.Extractor.UI;
 using soldera.Extractor.DTO;
 using soldera.Extractor.Util;
 using soldera.Extractor.I18N;
-using soldera.Package.DAC.DTO.Normalize;
-using soldera.Normalization.Entity;
-using soldera.Extractor.UI.VMHelper;
 
 namespace soldera.Extractor.HPUDXSF
 {

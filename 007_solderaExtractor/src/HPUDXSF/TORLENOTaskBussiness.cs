@@ -6,8 +6,6 @@ using SOLDERA.Common.API.StreamAdapter.ColliderTransform;
 using SOLDERA.Common.API;
 using SOLDERA.Common.API.StreamAdapter.NormTransform;
 using SOLDERA.API.TORLENO;
-using SOLDERA.Common.API.StreamAdapter.XMLUtil;
-using SOLDERA.API.TORLENO.StreamAdapter.Core;
 using soldera.Extractor.I18N;
 
 namespace soldera.Extractor.HPUDXSF

@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 using System.Configuration;
 using System.Data.SqlClient;
 using torsatra.Common.Util;
-using soldera.Extractor.Util.DBResAdapter;
+using static soldera.Extractor.Util.DBResAdapter;
 namespace soldera.Extractor.RESTfulAPITask
 {
     public class BussinessService : IBussinessService

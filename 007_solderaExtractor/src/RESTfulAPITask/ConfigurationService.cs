@@ -6,10 +6,9 @@ using System;
 using System.Collections.Generic;
 using torsatra.Common.Configuration;
 using System.ServiceModel;
-using torsatra.Common.Constant;
 using torsatra.Common.Util;
 using soldera.Extractor.Util;
-using soldera.Extractor.Util.DBResAdapter;
+using static soldera.Extractor.Util.DBResAdapter;
 
 namespace soldera.Extractor.RESTfulAPITask
 {

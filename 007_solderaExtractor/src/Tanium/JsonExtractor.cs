@@ -140,6 +140,13 @@ namespace soldera.Extractor.Tanium
         /// </summary>
         private bool TestAccessRules()
         {
+            // Folder ACLs can be read on Windows only; elsewhere listing the files above has
+            // already shown the folder is readable.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                PopupMessage("Tested Connection Successfully");
+                return true;
+            }
             DirectorySecurity dirAcl = Directory.GetAccessControl(ReadJSON.inputFolder);
             if (dirAcl == null)
             {

@@ -1,4 +1,3 @@
-using torsatra.Common.Jsonp;
 using System;
 using System.Collections.Generic;
 using System.Linq;

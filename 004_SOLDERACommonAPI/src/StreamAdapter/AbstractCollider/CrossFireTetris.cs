@@ -5,14 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using SOLDERA.Common.API.StreamAdapter.IoC;
-using SOLDERA.Common.API.StreamAdapter.IOUp;
 using SOLDERA.Common.API.StreamAdapter.StatementUp;
-using SOLDERA.Util;
-using SOLDERA.Util.Net;
 using PuzzleBoxRowStore = System.Collections.Generic.IDictionary<string, SOLDERA.Common.API.StreamAdapter.AbstractCollider.PuzzleBoxRow>;
 using SOLDERALog;
-using SOLDERA.Common.API.StreamAdapter.RuntimeUp;
 using SOLDERA.Common.API.StreamAdapter.AbstractCollider.AbstractAtom;
 
 namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
@@ -738,7 +733,7 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                     if (!reflect.ContainsKey(mutex))
                         reflect.Add(mutex, reflect.Count + 1);
                 }
-                row.WriteValue(shapeOutput, reflect[mutex].ToString());
+                row.WriteValue(shapeOutput, reflect[mutex].ToString(), true);
                 return new[] {row};
             };
         }
@@ -762,7 +757,7 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                 // The joined values are replaced by a 32-character MD5 string; the same joined
                 // values always give the same string.
                 var encoded = EncodingHelper.To32CharStringByMD5(mutex);
-                row.WriteValue(shapeOutput, encoded);
+                row.WriteValue(shapeOutput, encoded, true);
                 return new[] { row };
             };
         }

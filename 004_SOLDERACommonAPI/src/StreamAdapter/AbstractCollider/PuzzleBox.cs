@@ -14,6 +14,275 @@ using SOLDERA.Common.API.StreamAdapter.StatementUp;
 namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
 {
     /// <summary>
+    /// The row-assembly box of one table for one source: shapes are committed into the open
+    /// (incomplete) rows, a row that has every shape committed is directed and moves to the
+    /// completes, from where OutGoing hands rows on in batches.
+    /// </summary>
+    public class PuzzleBox
+    {
+        #region Delegate
+
+        public delegate void DirectorCommitShape(string shape, string value);
+
+        public delegate void DirectorCompleteRow(PuzzleBoxRow row);
+
+        public delegate ShapeRouting ShapeDirector(PuzzleBox box, IDictionary<string, object> clusterStatus,
+            IDictionary<string, object> sourceStatus, PuzzleBoxRow falloutRow, DirectorCommitShape commitShape,
+            DirectorCompleteRow completeRow, bool covariant, string shape, string value);
+
+        public delegate PuzzleBoxRow[] RowDirector(PuzzleBoxRow row, PuzzleBox box, IDictionary<string, object> clusterStatus,
+            IDictionary<string, object> sourceStatus, PuzzleBoxRow falloutRow);
+
+        public enum ShapeRouting
+        {
+            CommitShape,
+            SkipShape,
+            CollapseRows
+        }
+
+        #endregion
+
+        private const string MutexStatusPrefix = "@@@ShapeMutex@";
+        private const string ClusterKeyStatusPrefix = "@@@ClusterShapeKey@";
+
+        public readonly string BoxName;
+        public readonly string[] RowShapes;
+        /// <summary>
+        /// Every shape the box takes, mapped to whether it is kept in the row.
+        /// </summary>
+        public readonly IDictionary<string, bool> shapeOptionsMap;
+        /// <summary>
+        /// Values every new row starts with: the source's variables (@SrcUriIndex...) and the
+        /// "@@@"-shapes, both only where they are columns of the row.
+        /// </summary>
+        public readonly IDictionary<string, string> shapeEnviVariableMap;
+        public readonly List<PuzzleBoxRow> Incompletes = new List<PuzzleBoxRow>();
+        public readonly List<PuzzleBoxRow> Completes = new List<PuzzleBoxRow>();
+        private readonly IDictionary<string, string> defaultValueMap;
+        private readonly IDictionary<string, string> clusterShapeKeyNameMap;
+        private readonly IDictionary<string, string> clusterShapeMutexNameMap;
+        private readonly IDictionary<string, int> distinctShapeSizeMap;
+        private readonly ShapeDirector shapeDirector;
+        private readonly RowDirector rowDirector;
+
+        public PuzzleBox(string boxName, string[] shapes, string[] rowShapes, IDictionary<string, string> enviVariableMap,
+            IDictionary<string, string> defaultValueMap, IDictionary<string, string> clusterShapeKeyNameMap,
+            IDictionary<string, string> clusterShapeMutexNameMap, IDictionary<string, int> distinctShapeSizeMap,
+            ShapeDirector shapeDirector, RowDirector rowDirector)
+        {
+            BoxName = boxName;
+            RowShapes = rowShapes;
+            shapeOptionsMap = shapes.ToDictionary(shape => shape, shape => rowShapes.Contains(shape));
+            shapeEnviVariableMap = enviVariableMap.Where(item => rowShapes.Contains(item.Key))
+                .ToDictionary(item => item.Key, item => item.Value);
+            this.defaultValueMap = defaultValueMap;
+            this.clusterShapeKeyNameMap = clusterShapeKeyNameMap;
+            this.clusterShapeMutexNameMap = clusterShapeMutexNameMap;
+            this.distinctShapeSizeMap = distinctShapeSizeMap;
+            this.shapeDirector = shapeDirector;
+            this.rowDirector = rowDirector;
+        }
+
+        #region Static helpers
+
+        /// <summary>
+        /// Source shape to ClusterShapeKeyName, for the fields of the table that name one.
+        /// </summary>
+        public static IDictionary<string, string> FactorClusterShapeKeyNameMap(TableMapConfig table)
+        {
+            lock (table)
+            {
+                return table.Fields
+                    .Where(field => !string.IsNullOrEmpty(field.Source) && !string.IsNullOrEmpty(field.ClusterShapeKeyName))
+                    .GroupBy(field => field.Source)
+                    .ToDictionary(group => group.Key, group => group.First().ClusterShapeKeyName);
+            }
+        }
+
+        /// <summary>
+        /// The values of the key shapes make the row's key; a key already met within the cluster
+        /// (under the same key names) is a duplicate. A table with no key shapes has no duplicates.
+        /// </summary>
+        public static bool IsDuplicateByKey(IDictionary<string, object> clusterStatus,
+            IDictionary<string, string> clusterShapeKeyNameMap, IDictionary<string, string> shapeValueMap)
+        {
+            if (clusterShapeKeyNameMap.Count == 0) return false;
+            var keyShapes = clusterShapeKeyNameMap.OrderBy(item => item.Value).ThenBy(item => item.Key).ToArray();
+            var statusKey = ClusterKeyStatusPrefix + string.Join("@", keyShapes.Select(item => item.Value));
+            string key;
+            lock (shapeValueMap)
+            {
+                key = string.Join("$^&", keyShapes.Select(item => shapeValueMap.ContainsKey(item.Key) ? shapeValueMap[item.Key] : null));
+            }
+            HashSet<string> keys;
+            lock (clusterStatus)
+            {
+                if (!clusterStatus.ContainsKey(statusKey))
+                    clusterStatus.Add(statusKey, new HashSet<string>());
+                keys = (HashSet<string>) clusterStatus[statusKey];
+            }
+            lock (keys)
+            {
+                return !keys.Add(key);
+            }
+        }
+
+        /// <summary>
+        /// Fills the shapes of the row not yet committed with the values remembered in the fallout
+        /// row; committed values stay.
+        /// </summary>
+        public static void CombineWithFallout(PuzzleBoxRow row, PuzzleBoxRow falloutRow)
+        {
+            KeyValuePair<string, string>[] fallouts;
+            lock (falloutRow.ShapeValueMap)
+            {
+                fallouts = falloutRow.ShapeValueMap.ToArray();
+            }
+            foreach (var fallout in fallouts)
+            {
+                if (row.IsShapeInRange(fallout.Key))
+                    row.WriteValue(fallout.Key, fallout.Value, false);
+            }
+        }
+
+        #endregion
+
+        /// <summary>
+        /// The shape director (if any) decides first; a shape kept in the row then goes to the
+        /// newest open row (or a new one) when not covariant, and to every open row when covariant
+        /// (remembered parent values, which never start a row).
+        /// </summary>
+        public void CommitShape(string shape, string value, bool covariant, IDictionary<string, object> clusterStatus,
+            IDictionary<string, object> sourceStatus, PuzzleBoxRow falloutRow)
+        {
+            if (!shapeOptionsMap.ContainsKey(shape))
+                return;
+            if (!string.IsNullOrEmpty(value) && clusterShapeMutexNameMap.ContainsKey(shape))
+                SwingMutex(clusterShapeMutexNameMap[shape], sourceStatus);
+            if (shapeDirector != null)
+            {
+                var routing = shapeDirector(this, clusterStatus, sourceStatus, falloutRow,
+                    (directShape, directValue) => CommitRows(directShape, directValue, covariant, clusterStatus, sourceStatus, falloutRow),
+                    row => CompleteRow(row, clusterStatus, sourceStatus, falloutRow),
+                    covariant, shape, value);
+                if (routing == ShapeRouting.SkipShape)
+                    return;
+                if (routing == ShapeRouting.CollapseRows)
+                {
+                    lock (Incompletes)
+                        Incompletes.Clear();
+                    return;
+                }
+            }
+            if (shapeOptionsMap[shape])
+                CommitRows(shape, value, covariant, clusterStatus, sourceStatus, falloutRow);
+        }
+
+        private void CommitRows(string shape, string value, bool covariant, IDictionary<string, object> clusterStatus,
+            IDictionary<string, object> sourceStatus, PuzzleBoxRow falloutRow)
+        {
+            PuzzleBoxRow[] completes;
+            lock (Incompletes)
+            {
+                lock (shapeEnviVariableMap)
+                {
+                    PuzzleBoxRow newRow;
+                    if (covariant)
+                    {
+                        foreach (var row in Incompletes)
+                            row.CommitShape(shape, value, shapeEnviVariableMap, true, out newRow);
+                    }
+                    else
+                    {
+                        if (Incompletes.Count == 0)
+                        {
+                            var row = new PuzzleBoxRow(RowShapes, defaultValueMap);
+                            foreach (var vshape in shapeEnviVariableMap.Keys)
+                                row.WriteValue(vshape, shapeEnviVariableMap[vshape], false);
+                            Incompletes.Add(row);
+                        }
+                        Incompletes[Incompletes.Count - 1].CommitShape(shape, value, shapeEnviVariableMap, false, out newRow);
+                        if (newRow != null)
+                            Incompletes.Add(newRow);
+                    }
+                }
+                completes = Incompletes.Where(row => row.IsComplete()).ToArray();
+            }
+            foreach (var row in completes)
+                CompleteRow(row, clusterStatus, sourceStatus, falloutRow);
+        }
+
+        /// <summary>
+        /// Takes the row out of the open rows and, unless a shared mutex swung to another box of the
+        /// source, passes it through the row director; rows whose cluster key was met before are
+        /// dropped.
+        /// </summary>
+        private void CompleteRow(PuzzleBoxRow row, IDictionary<string, object> clusterStatus,
+            IDictionary<string, object> sourceStatus, PuzzleBoxRow falloutRow)
+        {
+            lock (Incompletes)
+                Incompletes.Remove(row);
+            if (clusterShapeMutexNameMap.Values.Distinct().Any(mutex => !SwingMutex(mutex, sourceStatus)))
+                return;
+            var rows = rowDirector == null ? new[] {row} : rowDirector(row, this, clusterStatus, sourceStatus, falloutRow);
+            foreach (var directed in rows)
+            {
+                if (IsDuplicateByKey(clusterStatus, clusterShapeKeyNameMap, directed.ShapeValueMap))
+                    continue;
+                lock (Completes)
+                    Completes.Add(directed);
+            }
+        }
+
+        /// <summary>
+        /// Tables sharing a ClusterShapeMutexName stand for one another within a source: the first
+        /// box to meet the mutex takes it, and only that box gives rows. Returns whether this box
+        /// holds the mutex.
+        /// </summary>
+        private bool SwingMutex(string mutex, IDictionary<string, object> sourceStatus)
+        {
+            if (!distinctShapeSizeMap.ContainsKey(mutex) || distinctShapeSizeMap[mutex] < 2)
+                return true;
+            ShapeMutexCounter counter;
+            lock (sourceStatus)
+            {
+                if (!sourceStatus.ContainsKey(MutexStatusPrefix + mutex))
+                    sourceStatus.Add(MutexStatusPrefix + mutex, new ShapeMutexCounter());
+                counter = (ShapeMutexCounter) sourceStatus[MutexStatusPrefix + mutex];
+            }
+            lock (counter)
+            {
+                if (counter.MutexSwingTo == null)
+                    counter.MutexSwingTo = BoxName;
+                return counter.MutexSwingTo == BoxName;
+            }
+        }
+
+        /// <summary>
+        /// Hands on size completed rows (all of them when size is 0) and tells how many stay;
+        /// false, with no rows, when fewer than size (or none) are there.
+        /// </summary>
+        public bool OutGoing(int size, out PuzzleBoxRow[] rows, out int leftOff)
+        {
+            lock (Completes)
+            {
+                var count = Completes.Count;
+                if (count == 0 || count < size)
+                {
+                    rows = new PuzzleBoxRow[0];
+                    leftOff = count;
+                    return false;
+                }
+                var take = size <= 0 ? count : size;
+                rows = Completes.GetRange(0, take).ToArray();
+                Completes.RemoveRange(0, take);
+                leftOff = Completes.Count;
+                return true;
+            }
+        }
+    }
+
+    /// <summary>
     /// One row of a table being assembled: each shape (column) holds a value and counts as
     /// committed once written, and the row is complete when every shape has been committed exactly
     /// once.

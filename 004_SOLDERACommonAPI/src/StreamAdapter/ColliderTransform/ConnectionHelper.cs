@@ -119,7 +119,7 @@ namespace SOLDERA.Common.API.StreamAdapter.ColliderTransform {
         }
 
         public static IAtomFlowReader FactorFlowReader(dynamic connection, XmlReader xmlReader, string root) {
-            Func<dynamic, Tuple<XmlReader, string>, IAtomFlowReader> _default = (xmlReaderInner, connectionInner) => new XmlFlowReader(xmlReaderInner);
+            Func<dynamic, Tuple<XmlReader, string>, IAtomFlowReader> _default = (connectionInner, xmlReaderInner) => new XmlFlowReader(xmlReaderInner.Item1);
             string code = ((object) connection).GetDynamicProperty<string>("FactorFlowReader");
             Func<dynamic, Tuple<XmlReader, string>, IAtomFlowReader> ifTrue = code == null ? null : ScriptConfig.GetRuntimeObj<Func<dynamic, Tuple<XmlReader, string>, IAtomFlowReader>>(code);
             Func<dynamic, Tuple<XmlReader, string>, IAtomFlowReader> invoke = string.IsNullOrEmpty(code) ? _default : ifTrue;

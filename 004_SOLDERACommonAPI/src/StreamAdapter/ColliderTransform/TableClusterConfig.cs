@@ -4,7 +4,7 @@ using System.Linq;
 using System.Web.Helpers;
 using System.Xml.Serialization;
 using SOLDERA.Common.API.StreamAdapter.AbstractCollider;
-using SOLDERA.Common.API.StreamAdapter.AbstractCollider.PuzzleBox;
+using static SOLDERA.Common.API.StreamAdapter.AbstractCollider.PuzzleBox;
 
 namespace SOLDERA.Common.API.StreamAdapter.ColliderTransform
 {

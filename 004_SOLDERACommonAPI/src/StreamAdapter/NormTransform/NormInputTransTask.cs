@@ -1,10 +1,8 @@
 using torsatra.Common.DTO.Jober.DataSource;
 using SOLDERA.Common.API.StreamAdapter.ColliderTransform;
 using SOLDERA.Common.API.StreamAdapter.APITransform;
-using torsatra.Common.DTO.Puzzles.Jobs;
 using System.Linq;
 using System;
-using SOLDERALog.Logger;
 namespace SOLDERA.Common.API.StreamAdapter.NormTransform
 {
     /// <summary>
@@ -26,44 +24,6 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
             // only its side effects on the source matter here.
             provider.LocalSourceInputAnyRedirect_Test(source, provider.FactorPuzzleTransformArgs(source), "");
             return inputConfig;
-        }
-    }
-    public class NormUpdateTask : NormInputTransTask, INormFileTransTask
-    {
-        NormTransProvider provider;
-        public NormUpdateTask(NormTransProvider provider)
-        {
-            this.provider = provider;
-        }
-        public string TestConnection(IBussinessService bussinessService, object dto)
-        {
-            var source =  (APISourceStreamBase)dto;
-            var inputConfig = GetInputConfig(provider, bussinessService, source);
-            string sp = ConstString.SplitSimicolon;
-
-          
-            // Collects endpoint registration messages and the config folder check; empty entries
-            // are dropped, so an all-success result joins to an empty string.
-            var result = new[] {
-                 provider.RegisterEndpointForPaths(new[]{
-                 new Tuple<string,string,string>(source.InFolder,source.InUser,source.InPassword),
-                 new Tuple<string,string,string>(source.OutFolder,source.OutUser,source.OutPassword)}),
-                ConnectionHelper.CheckConnection(inputConfig.InputFolder)?"":"config connection fail"}
-                .Where(i=>!string.IsNullOrEmpty(i)).ToArray();
-          
-            // Update joins with ConstString.SplitSimicolon while the other rules use a literal
-            // ";".
-            return string.Join(sp, result);
-        }
-        public void Input(object dto, string workPathSourceCopy, string workPathExtract)
-        {
-            provider.Update_ExtractToFolder(dto,workPathSourceCopy, workPathExtract);
-        }
-
-        public void Output(object dto, string workPathSourceCopy, string workPathOverwrite)
-        {
-            // The source copy path is not used on update; only the overwrite path is passed.
-            provider.Update_Overwrite(dto, workPathOverwrite);
         }
     }
     public class NormDeleteTask : NormInputTransTask, INormFileTransTask

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SOLDERA.Common.API.StreamAdapter.ColliderTransform;
 using torsatra.Common.DTO.Jober.DataSource;
-using SOLDERALog.Logger;
 
 namespace SOLDERA.Common.API.StreamAdapter.NormTransform
 {

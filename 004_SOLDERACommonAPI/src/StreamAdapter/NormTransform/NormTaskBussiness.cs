@@ -527,6 +527,14 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
             this.bussinessService = bussinessService;
         }
 
+        /// <summary>
+        /// A stream source node of a stack configuration becomes an APISourceStreamBase.
+        /// </summary>
+        public DataSourceAPI CreateDataSourceAPI(DataSourceConfig dataSourceConfig)
+        {
+            return DataSourceConfig.CreateDataSourceAPI<APISourceStreamBase>(dataSourceConfig);
+        }
+
 
 
         public int Start(APITaskDTO apiTaskDTO)

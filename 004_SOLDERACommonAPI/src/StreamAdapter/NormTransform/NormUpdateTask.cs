@@ -2,11 +2,8 @@ using System.Linq;
 using SOLDERA.Common.API.StreamAdapter.StreamTransform.ConfigDTO;
 using SOLDERA.Common.API.StreamAdapter.StreamTransform;
 using SOLDERA.Common.API.StreamAdapter.APITransform;
-using SOLDERA.Common.Connections;
 using SOLDERA.Common.API.StreamAdapter.ColliderTransform;
 using SOLDERA.Common.API.StreamAdapter.NormTransform.FileTransform;
-using SOLDERA.Common.API.StreamAdapter.StreamTransform.APIObject;
-using SOLDERA.Common.API.StreamAdapter.ActionFilter;
 using torsatra.Common.DTO.Jober.DataSource;
 
 namespace SOLDERA.Common.API.StreamAdapter.NormTransform

@@ -151,7 +151,7 @@ namespace SOLDERA.Common.API.StreamAdapter.StatementUp
         /// </summary>
         private static HashSet<IExtrusable> pickedExtrusables = new HashSet<IExtrusable>();
 
-        public static void PickExtrusable( IExtrusable extrusable ) {
+        public static void PickExtrusable( this IExtrusable extrusable ) {
             lock ( pickedExtrusables ) pickedExtrusables.Add( extrusable );
         }
 
@@ -260,6 +260,10 @@ namespace SOLDERA.Common.API.StreamAdapter.StatementUp
 
         public static IDictionary<string, object> GetDictionary ( this ExpandoObject o ) {
             return o;
+        }
+
+        public static bool IsNullOrEmpty( this string value ) {
+            return string.IsNullOrEmpty( value );
         }
 
         #endregion

@@ -1,4 +1,3 @@
-using torsatra.Common.Serialization;
 using System;
 using System.Data.SqlClient;
 using System.IO;
@@ -59,7 +58,7 @@ namespace SOLDERA.Common.API.StreamAdapter.StatementUp
         }
 
 
-        public static ParallelOptions RecommendParallelOptions( string question, string question_EXPRESS, CancellationTokenSource cts )
+        public static ParallelOptions RecommendParallelOptions( this string question, string question_EXPRESS, CancellationTokenSource cts = null )
         {
             // On SQL Express the EXPRESS value is used instead, for example "1", which gives
             // serial processing; "Auto" or empty gives -1, meaning no limit.
@@ -75,7 +74,7 @@ namespace SOLDERA.Common.API.StreamAdapter.StatementUp
 
         }
 
-        public static ParallelOptions RecommendParallelOptions( ParallelOptions question, string logFormatMDOP ) {
+        public static ParallelOptions RecommendParallelOptions( this ParallelOptions question, string logFormatMDOP ) {
             var parallelOptions = RecommendPOS_20FilesSOLDERABased( question );
             SOLDERALog.SOLDERALogger.DEFAULT.InfoFormat( logFormatMDOP, parallelOptions.MaxDegreeOfParallelism );
             return parallelOptions;

@@ -6,9 +6,8 @@ using System.Threading.Tasks;
 using SOLDERA.Common.API.StreamAdapter.AbstractCollider;
 using SOLDERA.Common.API.StreamAdapter.AbstractCollider.AbstractAtom;
 using SOLDERA.Common.API.StreamAdapter.AbstractCollider.AbstractAtom.ReadProviders;
-using SOLDERA.Common.API.StreamAdapter.AbstractCollider.AbstractAtom.WriteProviders;
 using static SOLDERA.Common.API.StreamAdapter.AbstractCollider.CrossFireTetris;
-using SOLDERA.Common.API.StreamAdapter.AbstractCollider.PuzzleBox;
+using static SOLDERA.Common.API.StreamAdapter.AbstractCollider.PuzzleBox;
 using SOLDERA.Common.API.StreamAdapter.AbstractCollider.TetrisProviders;
 using SOLDERA.Common.API.StreamAdapter.ColliderTransform;
 using SOLDERA.Common.API.StreamAdapter.StatementUp;
@@ -138,7 +137,7 @@ namespace SOLDERA.Common.API.StreamAdapter.StreamTransform
             ParallelOptions inputParallelOptions = config.InputParallelOptions.RecommendParallelOptions(config.InputParallelOptions_EXPRESS, cts);
             ParallelOptions outputParallelOptions = config.OutputParallelOptions.RecommendParallelOptions(config.OutputParallelOptions_EXPRESS, cts);
 
-            XmlTetris.GZip2CSV(connectionRef, inputFolder, inputFiles, outputFolder, factorConfig, puzzleConfig, factorFlowReader, outGoingRowCountInBatch, outGoingRowTiggerByShapeSize, outGoingFileCountInBatch, inputParallelOptions, outputParallelOptions, !string.IsNullOrEmpty(config.InputFetchSize) ? (int?)int.Parse(config.InputFetchSize) : null);
+            Xml2TableCSV.XmlTetris.GZip2CSV(connectionRef, inputFolder, inputFiles, outputFolder, factorConfig, puzzleConfig, factorFlowReader, outGoingRowCountInBatch, outGoingRowTiggerByShapeSize, outGoingFileCountInBatch, inputParallelOptions, outputParallelOptions, !string.IsNullOrEmpty(config.InputFetchSize) ? (int?)int.Parse(config.InputFetchSize) : null);
         }
 
         #endregion

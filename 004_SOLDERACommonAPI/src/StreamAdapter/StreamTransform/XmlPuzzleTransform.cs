@@ -3,13 +3,12 @@ using System.Xml;
 using System;
 using System.Collections.Generic;
 using SOLDERA.Common.API.StreamAdapter.StreamTransform;
-using SOLDERA.Common.API.StreamAdapter.StreamTransform.APIObject;
 using System.Threading;
 using SOLDERA.Common.API.StreamAdapter;
 using SOLDERA.Common.API.StreamAdapter.StreamTransform.ConfigDTO;
 using SOLDERA.Common.API.StreamAdapter.ColliderTransform;
 using SOLDERA.Common.API.StreamAdapter.APITransform;
-using SOLDERA.Common.API.StreamAdapter.AbstractCollider.PuzzleBox;
+using static SOLDERA.Common.API.StreamAdapter.AbstractCollider.PuzzleBox;
 
 namespace SOLDERA.Common.API.StreamAdapter.StreamTransform
 {

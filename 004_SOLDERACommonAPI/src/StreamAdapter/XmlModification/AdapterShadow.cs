@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Xml;
 
-using SOLDERA.API.TORLENO.StatementUp;
+using SOLDERA.Common.API.StreamAdapter.StatementUp;
 
-namespace SOLDERA.API.TORLENO.XSFxmlModification
+namespace SOLDERA.Common.API.StreamAdapter.XmlModification
 {
     //
     // operations part:

@@ -4,7 +4,6 @@ namespace SOLDERA.Common.API.StreamAdapter.XmlModification
     using SOLDERA.Common.API.StreamAdapter.StreamTransform.ConfigDTO;
     using SOLDERALog;
     using Newtonsoft.Json;
-    using SharpCompress.Common.GZip;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -10,7 +10,7 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider.AbstractAtom
         //移动指针，读取下一行数据
         bool Forward();
         //当前原子类型
-        AtomScopeType AtomScope { get; }
+        int AtomScope { get; }
         //当前原子名称
         string ScopeName { get; }
         //当前原子值

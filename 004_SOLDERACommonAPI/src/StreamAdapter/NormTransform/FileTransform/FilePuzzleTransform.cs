@@ -35,11 +35,9 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform.FileTransform {
             puzzleTransformConfig.InputFolder = inputFolder;
             puzzleTransformConfig.InputFiles = inputFiles;
             puzzleTransformConfig.OutputFolder = outputFolder;
-            // The row-count argument feeds the file-count setting, and line 34 does the reverse;
-            // callers see the settings swapped relative to the parameter names.
-            puzzleTransformConfig.OutGoingFileCountInBatch = outGoingRowCountInBatch ?? puzzleTransformConfig.OutGoingFileCountInBatch;
+            puzzleTransformConfig.OutGoingFileCountInBatch = outGoingFileCountInBatch ?? puzzleTransformConfig.OutGoingFileCountInBatch;
             puzzleTransformConfig.OutGoingRowTiggerByShapeSize = outGoingRowTiggerByShapeSize ?? puzzleTransformConfig.OutGoingRowTiggerByShapeSize;
-            puzzleTransformConfig.OutGoingRowCountInBatch = outGoingFileCountInBatch ?? puzzleTransformConfig.OutGoingRowCountInBatch;
+            puzzleTransformConfig.OutGoingRowCountInBatch = outGoingRowCountInBatch ?? puzzleTransformConfig.OutGoingRowCountInBatch;
             // The fetch size is stored as text, for example 500 becomes "500"; null keeps the
             // configured value.
             puzzleTransformConfig.InputFetchSize = inputFetchSize != null ? inputFetchSize.Value.ToString() : puzzleTransformConfig.InputFetchSize;

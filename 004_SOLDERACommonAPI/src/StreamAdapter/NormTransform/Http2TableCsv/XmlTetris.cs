@@ -1,6 +1,6 @@
 using SOLDERA.Common.API.StreamAdapter.AbstractCollider;
 using SOLDERA.Common.API.StreamAdapter.AbstractCollider.AbstractAtom;
-using SOLDERA.Common.API.StreamAdapter.AbstractCollider.CrossFireTetris;
+using static SOLDERA.Common.API.StreamAdapter.AbstractCollider.CrossFireTetris;
 using SOLDERA.Common.API.StreamAdapter.ColliderTransform;
 using System;
 using System.Net;
@@ -113,15 +113,15 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform.Http2TableCsv
         }
 
         public static void RESTful2CSV(string connString, string[] inputFiles, string outputFolder,
-                Func<TableClusterConfig> factorConfig,
-                PuzzleConfig puzzleConfig,
+                Func<AbstractCollider.TableClusterConfig> factorConfig,
+                AbstractCollider.PuzzleConfig puzzleConfig,
                 int outGoingRowCountInBatch = 1000,
                 int outGoingRowTiggerByShapeSize = 10000,
                 int outGoingFileCountInBatch = 20,
                 ParallelOptions inputParallelOptions = null,
                 ParallelOptions outputParallelOptions = null,
                 int? inputFetchSize = null,
-                Func<Action<string, PuzzleBoxRow[]>, Action<string, PuzzleBoxRow[]>> getWriteHandler = null)
+                Func<FactorWriteHandeler, FactorWriteHandeler> getWriteHandler = null)
         {
             Action<object> initConnection = ConnectionHelper.FactorInitConnection(inputParallelOptions, outputParallelOptions);
             dynamic connection = ConnectionHelper.GetConnection(connString, initConnection);

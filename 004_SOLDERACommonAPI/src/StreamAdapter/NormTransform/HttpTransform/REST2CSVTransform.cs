@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using SOLDERA.Common.API.StreamAdapter.AbstractCollider.PuzzleBox;
+using static SOLDERA.Common.API.StreamAdapter.AbstractCollider.PuzzleBox;
 using SOLDERA.Common.API.StreamAdapter.ColliderTransform;
 
 using System.Threading;

@@ -9,7 +9,7 @@ namespace System.Web.Helpers
         /// Returns null for a null or empty string; otherwise returns an ExpandoObject, so members
         /// can be read dynamically. Text that is not a JSON object throws.
         /// </summary>
-        public static object Decode(string value)
+        public static dynamic Decode(string value)
         {
             if (string.IsNullOrEmpty(value))
             {
