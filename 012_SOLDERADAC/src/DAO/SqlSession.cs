@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Data.OracleClient;
 using System.Data.SqlClient;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -107,6 +106,8 @@ namespace SOLDERA.DAC.DAO
             return connection;
         }
 
+        public const string OracleProviderInvariantName = "Oracle.ManagedDataAccess.Client";
+
         static DbConnection CreateConnection(torsatra.Common.Model.Connection connection)
         {
             switch (connection.Type)
@@ -116,7 +117,11 @@ namespace SOLDERA.DAC.DAO
                 case ConnectionType.Sql_Server:
                     return new SqlConnection(Build(new SOLDERAConnectionStringBuilder(), "Data Source=${HOST};Initial Catalog=${CATALOG}", connection.Settings));
                 case ConnectionType.Oracle:
-                    return new OracleConnection(Build(new OracleDirectConnectionStringBuilder(), "Data Source=(DESCRIPTION=(ADDRESS=(PROTOCOL=TCP)(HOST=${HOST})(PORT=${PORT}))(CONNECT_DATA=(${SID_SERVICENAME}=${SID_SERVICENAME_VALUE})));User Id=${USER};Password=${PASSWORD}", connection.Settings));
+                    // Oracle's managed provider, registered by its client install; where it is not
+                    // installed, GetFactory throws.
+                    var oracle = DbProviderFactories.GetFactory(OracleProviderInvariantName).CreateConnection();
+                    oracle.ConnectionString = Build(new OracleDirectConnectionStringBuilder(), "Data Source=(DESCRIPTION=(ADDRESS=(PROTOCOL=TCP)(HOST=${HOST})(PORT=${PORT}))(CONNECT_DATA=(${SID_SERVICENAME}=${SID_SERVICENAME_VALUE})));User Id=${USER};Password=${PASSWORD}", connection.Settings);
+                    return oracle;
                 case ConnectionType.Mysql:
                     return new MySqlConnection(Build(new SOLDERAConnectionStringBuilder(), "Database=${CATALOG}", connection.Settings));
                 case ConnectionType.POSTGRES:
