@@ -70,7 +70,7 @@ namespace SOLDERA.API.ILMT
                 int.TryParse(Conf.auth.clientTimeOut, out clientTimeOut);
                 s.Timeout = clientTimeOut;
 
-                if ((source as DataSourceAPI).ApiInAuthType == APIAuthTypeOptions.Token.ToString())
+                if ((source as DataSourceAPI).ApiInAuthType == APIAuthTypeOptions.UPP.ToString())
                 {
                     cmd.Resource = Authc.authSource;
                     dynamic json = new Newtonsoft.Json.Linq.JObject();
@@ -101,7 +101,7 @@ namespace SOLDERA.API.ILMT
                         }
                     }
                 }
-                else if ((source as DataSourceAPI).ApiInAuthType == APIAuthTypeOptions.ILMT_SIMPLE.ToString())
+                else if ((source as DataSourceAPI).ApiInAuthType == APIAuthTypeOptions.AuthCode.ToString())
                 {
                     // Simple authentication makes no server call, so a non-empty key always
                     // "passes".

@@ -487,13 +487,10 @@ namespace SOLDERA.API.ILMT
 
             List<flattenJSONModel.GS_COMPUTER_SYSTEM> newData = new List<flattenJSONModel.GS_COMPUTER_SYSTEM>();
             JSONinput = JSONinput.Replace("\r\n", "").Replace("\n", "").Replace("\r", "");
-            // Here nulls become 0, not empty strings as in the other flatteners, so a field that
-            // was null arrives as 0.
-            JSONinput = JSONinput.Replace("null", "0");
 
             try
             {
-                JSONmodel.GS_COMPUTER_SYSTEM.RootObject JSON = JsonConvert.DeserializeObject<JSONmodel.GS_COMPUTER_SYSTEM.RootObject>(JSONinput);
+                JSONmodel.GS_COMPUTER_SYSTEM.RootObject JSON = JsonConvert.DeserializeObject<JSONmodel.GS_COMPUTER_SYSTEM.RootObject>(JSONinput, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 foreach (JSONmodel.GS_COMPUTER_SYSTEM.Row obj in JSON.rows)
                 {
                     flattenJSONModel.GS_COMPUTER_SYSTEM gs_Computer = new flattenJSONModel.GS_COMPUTER_SYSTEM();

@@ -35,36 +35,20 @@ namespace torsatra.Common.Util
 
         public void Upload(String filePath, String filename)
         {
-            using (FileStream local = File.OpenRead(Path.Combine(filePath, filename)))
-            using (Stream remote = client.Create(filename))
+            string localPath = Path.Combine(filePath, filename);
+            long size = new FileInfo(localPath).Length;
+            using (Stream local = new ProgressStream(localPath, FileMode.Open, FileAccess.Read, p => Report(p, size)))
             {
-                Copy(local, remote, local.Length);
+                client.UploadFile(local, filename);
             }
         }
 
         public void Download(String filePath, String fileName)
         {
-            using (Stream remote = client.OpenRead(fileName))
-            using (FileStream local = File.Create(Path.Combine(filePath, fileName)))
+            long size = client.GetAttributes(fileName).Size;
+            using (Stream local = new ProgressStream(Path.Combine(filePath, fileName), FileMode.Create, FileAccess.Write, p => Report(p, size)))
             {
-                Copy(remote, local, remote.Length);
-            }
-        }
-
-        /// <summary>
-        /// Copies through streams rather than SSH.NET's UploadFile/DownloadFile, whose progress
-        /// callbacks run on pool threads and may arrive out of order.
-        /// </summary>
-        private void Copy(Stream from, Stream to, long size)
-        {
-            byte[] buffer = new byte[81920];
-            long done = 0;
-            int read;
-            while ((read = from.Read(buffer, 0, buffer.Length)) > 0)
-            {
-                to.Write(buffer, 0, read);
-                done += read;
-                Report(done, size);
+                client.DownloadFile(fileName, local);
             }
         }
 
@@ -102,6 +86,35 @@ namespace torsatra.Common.Util
         public bool RemoteRunning()
         {
             return client != null && client.IsConnected;
+        }
+    
+        /// <summary>
+        /// Local file that reports its position as SSH.NET reads or writes it, in order and on the
+        /// transferring thread; SSH.NET's own progress callbacks run on pool threads and may arrive
+        /// out of order.
+        /// </summary>
+        private class ProgressStream : FileStream
+        {
+            private readonly Action<long> report;
+
+            public ProgressStream(string path, FileMode mode, FileAccess access, Action<long> report)
+                : base(path, mode, access)
+            {
+                this.report = report;
+            }
+
+            public override int Read(byte[] array, int offset, int count)
+            {
+                int read = base.Read(array, offset, count);
+                report(Position);
+                return read;
+            }
+
+            public override void Write(byte[] array, int offset, int count)
+            {
+                base.Write(array, offset, count);
+                report(Position);
+            }
         }
     }
 }

@@ -5,12 +5,8 @@ namespace torsatra.Common.DTO.Jober.DataSource
     /// </summary>
     public enum APIAuthTypeOptions
     {
-        UserNamePassword,
-        APIToken,
         AuthCode,
         UPP,
-        Token,
-        ILMT_SIMPLE,
         AccessKey,
         AD
     }

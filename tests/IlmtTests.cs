@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ICSharpCode.SharpZipLib.Zip;
+using Newtonsoft.Json.Linq;
+using SOLDERA.API.ILMT;
+using soldera.Extractor.DTO;
+using soldera.Extractor.RESTfulAPITask;
+using Xunit;
+
+namespace Extractor.Tests
+{
+    /// <summary>
+    /// J6d against the ILMT stand-in that .ci/api-servers.sh starts on 127.0.0.1:18081 with
+    /// stubs/ilmt/sample (computers: 5 rows, computer_systems: 8 rows).
+    /// </summary>
+    public class IlmtTests
+    {
+        const string Url = "http://127.0.0.1:18081/";
+
+        static string Folder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "extractor-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        static string Table(string name, string resource, string fields)
+        {
+            return $"<Table><Name>{name}</Name><FetchSize>2</FetchSize>" + string.Concat(fields.Split(',').Select(f => f.Split('='))
+                .Select(f => $"<Field Source=\"api/sam/v2/{resource}?token={{$}}\" Key=\"{f[1]}\" Destination=\"{f[0]}\" />")) + "</Table>";
+        }
+
+        static string Config(string folder)
+        {
+            var path = Path.Combine(folder, "ilmt.xml");
+            File.WriteAllText(path, "<configuration version=\"1.0\" source=\"test\"><Authentication><Field Source=\"/api/get_token\" Key=\"token\" TimeOut=\"60000\" /></Authentication><Tables>"
+                + Table("GS_OPERATING_SYSTEM", "computers", "ResourceID=id,Caption0=os")
+                + Table("GS_COMPUTER_SYSTEM", "computer_systems", "ResourceID=computer_id,Manufacturer0=computer_hardware.server_vendor,SystemType0=type")
+                + "</Tables></configuration>");
+            return path;
+        }
+
+        static string[] ReadCsv(string zip, string entryName)
+        {
+            using (var file = new ZipFile(zip))
+            using (var reader = new StreamReader(file.GetInputStream(file.GetEntry(entryName))))
+            {
+                return reader.ReadToEnd().Trim('\uFEFF').Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+            }
+        }
+
+        [Fact]
+        public void IlmtTaskWritesEveryPageOfEachTable()
+        {
+            var folder = Folder();
+            var config = Config(folder);
+            var zip = Path.Combine(folder, "ilmt.zip");
+            var dto = new ILMTRESTfulAPIAction { Uri = Url, UserName = "ilmt_admin", Password = "Stand-in-1", AuthType = "UPP" }.FactorAPITaskDTO();
+            var extractor = new RESTfulAPIExtractor();
+            extractor.ExtractorEventHandle += e => { };
+
+            extractor.InvokeILMTTask(config, dto, HelperClient.TestILMTConnection(config, dto), zip, new System.Threading.CancellationTokenSource());
+
+            var os = ReadCsv(zip, "GS_OPERATING_SYSTEM.csv");
+            Assert.Equal(6, os.Length);
+            Assert.StartsWith("\"ResourceID\",", os[0]);
+            Assert.StartsWith("\"1\",", os[1]);
+            Assert.StartsWith("\"5\",", os[5]);
+            var cs = ReadCsv(zip, "GS_COMPUTER_SYSTEM.csv");
+            Assert.Equal(9, cs.Length);
+            Assert.StartsWith("\"7\",\"Microsoft Corporation\",", cs[7]);
+        }
+
+        [Fact]
+        public void NestedComputerSystemIsFlattenedIntoItsColumns()
+        {
+            var json = "{\"total\": 2, \"rows\": [{\"id\": 101, \"computer_id\": 1, \"type\": \"host\", \"computer_hardware\": {\"server_vendor\": \"Lenovo\", \"node_total_processors\": 2, \"system_model\": \"7X06\"}},"
+                + " {\"id\": 108, \"computer_id\": 8, \"hardware_model\": null, \"type\": \"physical\", \"computer_hardware\": null}]}";
+
+            var flat = JObject.Parse(new processJSON().processFlattenedJSON(json, "GS_COMPUTER_SYSTEM", new Dictionary<string, SOLDERA.API.ILMT.flattenJSONModel.GS_VIRTUAL_MACHINE>()));
+
+            Assert.Equal(2, (int)flat["total"]);
+            Assert.Equal("Lenovo", (string)flat["rows"][0]["server_vendor"]);
+            Assert.Equal(2, (int)flat["rows"][0]["node_total_processors"]);
+            Assert.Equal("7X06", (string)flat["rows"][0]["system_model"]);
+            Assert.Equal(8, (int)flat["rows"][1]["computer_id"]);
+            Assert.Null((string)flat["rows"][1]["server_vendor"]);
+        }
+
+        [Fact]
+        public void WrongPasswordGetsNoTokenAndWritesNoZip()
+        {
+            var folder = Folder();
+            var config = Config(folder);
+            var task = Path.Combine(folder, "task.xml");
+            File.WriteAllText(task, $@"<ExtractorTask Enabled=""1"">
+  <ZipOutputRule Enabled=""1"" ZipOutputDirectory=""{folder}"" ZipOutputName=""ilmt.zip"" />
+  <SchemaRule Enabled=""1"" SchemaFilePath=""{config}"" />
+  <ILMTRESTfulAPIAction Enabled=""1"" Uri=""{Url}"" UserName=""ilmt_admin"" Password=""wrong"" AuthType=""UPP"" />
+</ExtractorTask>");
+
+            Assert.Null(HelperClient.TestILMTConnection(config, new ILMTRESTfulAPIAction { Uri = Url, UserName = "ilmt_admin", Password = "wrong", AuthType = "UPP" }.FactorAPITaskDTO()));
+            soldera.Extractor.Util.GeneralResAdapter.ConsoleActivator(new[] { task });
+            Assert.Empty(Directory.GetFiles(folder, "*.zip"));
+        }
+    }
+}
