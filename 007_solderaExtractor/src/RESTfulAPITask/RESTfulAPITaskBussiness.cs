@@ -30,9 +30,9 @@ namespace soldera.Extractor.RESTfulAPITask
                 // throws.
                 return NormTaskBussiness.ReadConfigWithConnection(bussinessService, reader, apiTaskDTO, (apiTaskDTO.Source is XSFFileSource) ? (dynamic)apiTaskDTO.Source : new
                 {
-                    Uri = ((dynamic)apiTaskDTO.Source).Uri,
-                    UserName = ((dynamic)apiTaskDTO.Source).UserName,
-                    Password = ((dynamic)apiTaskDTO.Source).Password
+                    ApiInUri = ((dynamic)apiTaskDTO.Source).Uri,
+                    ApiInUserName = ((dynamic)apiTaskDTO.Source).UserName,
+                    ApiInPassword = ((dynamic)apiTaskDTO.Source).Password
                 });
             }
             finally

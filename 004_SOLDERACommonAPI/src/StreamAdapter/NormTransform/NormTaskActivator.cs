@@ -14,13 +14,15 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
         IDictionary<string, INormFileTransTask> taskMap = new Dictionary<string, INormFileTransTask>();
         public NormTaskActivator(NormTransProvider provider)
         {
-            // Keys are the RulesOptions names upper-cased; a Rules value outside these four throws
+            // Keys are the RulesOptions names upper-cased; a Rules value outside these throws
             // KeyNotFoundException on lookup, and a null Rules throws before lookup.
             taskMap.Add(RulesOptions.update.ToString().ToUpper(), new NormUpdateTask(provider));
-            // The "remove" rule maps to the move task, not the delete task.
-            taskMap.Add(RulesOptions.remove.ToString().ToUpper(), new NormMoveTask(provider));
+            taskMap.Add(RulesOptions.Move.ToString().ToUpper(), new NormMoveTask(provider));
             taskMap.Add(RulesOptions.delete.ToString().ToUpper(), new NormDeleteTask(provider));
-            taskMap.Add(RulesOptions.nothing.ToString().ToUpper(), new NormNoneTask(provider));
+            taskMap.Add(RulesOptions.None.ToString().ToUpper(), new NormNoneTask(provider));
+            // The RESTful source (Normalize from the task, Simple from its panel's test) is only read.
+            taskMap.Add(RulesOptions.Normalize.ToString().ToUpper(), new NormNoneTask(provider));
+            taskMap.Add(RulesOptions.Simple.ToString().ToUpper(), new NormNoneTask(provider));
 
         }
         public string TestConnection(IBussinessService bussinessService, object dto)

@@ -454,7 +454,7 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
             {
                 if (clean)
                 {
-                    SOLDERALogger.DEFAULT.Debug(string.Format(Resource.StreamWorkFolderBeingCleaned, path));
+                    SOLDERALogger.DEFAULT.Debug(string.Format(Resource.StreamWorkFolderBeingCleaned, "cleaned", path));
                     // Extrusables are dropped before deletion, apparently so that open handles do
                     // not keep the files locked.
                     ObjectAccessor.DropExtrusable(null, extrusable => true);
@@ -475,7 +475,7 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
             }
             else
             {
-                SOLDERALogger.DEFAULT.Debug(string.Format(Resource.StreamWorkFolderBeingCreated, path));
+                SOLDERALogger.DEFAULT.Debug(string.Format(Resource.StreamWorkFolderBeingCreated, "created", path));
                 Directory.CreateDirectory(path);
             }
             return path;
@@ -666,7 +666,7 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
             new[] { GetDirNameRoot() + "_workPathSourceCopy", GetDirNameRoot() + "_workPathExtract", GetDirNameRoot() + "_workPathOverwrite" }.All(name =>
             {
                 var path = GetOrCreateWorkFolder(apiSessionId, rootWorkFolder, name, false);
-                SOLDERALogger.DEFAULT.Info(string.Format(Resource.StreamWorkFoldeBeingRemoved, path));
+                SOLDERALogger.DEFAULT.Info(string.Format(Resource.StreamWorkFoldeBeingRemoved, "removed", path));
 
                 ObjectAccessor.DropExtrusable(null, extrusable => true);
                 try

@@ -21,7 +21,9 @@ namespace SOLDERA.Common.API.StreamAdapter.StatementUp
             // Only checks that the path syntax is valid; it does not check that the path exists.
             try {
                 new DirectoryInfo( origin );
-                return true;
+                // Windows rejects these characters in a path, so a JSON connection is no folder;
+                // Mono on Linux accepts them.
+                return origin.IndexOfAny( new[] { '"', '<', '>', '|' } ) < 0;
             }
             catch {
                 return false;

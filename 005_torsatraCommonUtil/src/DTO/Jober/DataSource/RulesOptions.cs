@@ -11,8 +11,6 @@ namespace torsatra.Common.DTO.Jober.DataSource
         Simple,
         Normalize,
         update,
-        remove,
-        delete,
-        nothing
+        delete
     }
 }

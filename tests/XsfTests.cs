@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GZipStream = System.IO.Compression.GZipStream;
+using CompressionMode = System.IO.Compression.CompressionMode;
+using System.Linq;
+using ICSharpCode.SharpZipLib.Zip;
+using SOLDERA.Common.API.StreamAdapter.AbstractCollider;
+using soldera.Extractor.DTO;
+using soldera.Extractor.HPUDXSF;
+using Xunit;
+
+namespace Extractor.Tests
+{
+    /// <summary>
+    /// J6b: XSF scan files (gzip XML) through HPUDXSF.TORLENOExtractor.InvokeTask, and 004's PuzzleBox.
+    /// </summary>
+    public class XsfTests
+    {
+        static string Folder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "extractor-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "in"));
+            Directory.CreateDirectory(Path.Combine(folder, "out"));
+            return folder;
+        }
+
+        static void Xsf(string path, string host, string guid, string apps, int minutes)
+        {
+            using (var gzip = new GZipStream(File.Create(path), CompressionMode.Compress))
+            using (var writer = new StreamWriter(gzip))
+            {
+                writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<xsf><hardwaredata><hwAssetTag>" + guid + "</hwAssetTag><hwIPHostName>" + host
+                    + "</hwIPHostName></hardwaredata><software>" + apps + "</software><filedata><file name=\"a.exe\" size=\"10\"/></filedata></xsf>");
+            }
+            // The sources are taken oldest first, which fixes ResourceID.
+            File.SetLastWriteTime(path, DateTime.Now.AddMinutes(minutes));
+        }
+
+        /// <summary>Two XSF files, the puzzle config mapping their nodes to two tables, and the task's XSFAction.</summary>
+        static XSFAction Setup(string folder, string rules)
+        {
+            Xsf(Path.Combine(folder, "in", "host1.xsf"), "host1", "GUID-1", "<application name=\"Editor\" publisher=\"Acme\" versionid=\"7\"/><application name=\"Viewer\" publisher=\"Acme\" versionid=\"8\"/>", -2);
+            Xsf(Path.Combine(folder, "in", "host2.xsf"), "host2", "GUID-2", "<application name=\"Tool\" publisher=\"Beta\" versionid=\"9\"/>", -1);
+            File.WriteAllText(Path.Combine(folder, "queries.config"), "<Queries />");
+            File.WriteAllText(Path.Combine(folder, "xsf.config"), @"<PuzzleTransformConfig OutGoingRowCountInBatch=""1000"" OutGoingRowTiggerByShapeSize=""10000"" OutGoingFileCountInBatch=""20"" InputParallelOptions=""1"" OutputParallelOptions=""1"">
+  <Connection><![CDATA[{""Context"":null,""HUB01"":""" + Path.Combine(folder, "queries.config") + @""",""CheckConnection"":""XSF_STREAMCOMPACT_CheckConnection"",""GetWriteHandler"":""XSF_STREAMCOMPACT_GetWriteHandler"",""GetSourceAction"":""XSF_STREAMCOMPACT_GetSourceAction""}]]></Connection>
+  <Mapping><Tables>
+    <TableMapConfig Name=""System""><Fields>
+      <FieldMapConfig Source=""@SrcUriIndex1Based"" Desire=""ResourceID"" /><FieldMapConfig Source=""hwAssetTag"" Desire=""GUID"" /><FieldMapConfig Source=""hwIPHostName"" Desire=""Name"" />
+    </Fields></TableMapConfig>
+    <TableMapConfig Name=""Software""><Fields>
+      <FieldMapConfig Source=""@SrcUriIndex1Based"" Desire=""ResourceID"" /><FieldMapConfig Source=""application@name"" Desire=""DisplayName"" AdditionChildOf=""application"" /><FieldMapConfig Source=""application@publisher"" Desire=""Publisher"" AdditionChildOf=""application"" />
+    </Fields></TableMapConfig>
+  </Tables></Mapping>
+  <Schema CloseChild=""1"" CloseSingleElement=""1"" TrimNameAtPostRead=""1"" TrimValueAtPostRead=""1"" />
+</PuzzleTransformConfig>");
+            return new XSFAction { Rules = rules, BatchSize = "10", XSFIn = Path.Combine(folder, "in"), XSFOut = Path.Combine(folder, "out") };
+        }
+
+        static void Run(string folder, XSFAction action)
+        {
+            var extractor = new TORLENOExtractor();
+            extractor.ExtractorEventHandle += e => { };
+            extractor.InvokeTask(Path.Combine(folder, "xsf.config"), action.FactorAPITaskDTO(), Path.Combine(folder, "xsf.zip"), extractor);
+        }
+
+        static string[] ReadCsv(string zip, string entryName)
+        {
+            using (var file = new ZipFile(zip))
+            using (var reader = new StreamReader(file.GetInputStream(file.GetEntry(entryName))))
+            {
+                return reader.ReadToEnd().Trim('\uFEFF').Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+            }
+        }
+
+        [Fact]
+        public void UpdateRuleWritesTheTablesIntoTheZipAndTheRewrittenFilesToXsfOut()
+        {
+            var folder = Folder();
+
+            Run(folder, Setup(folder, "Update"));
+
+            var zip = Path.Combine(folder, "xsf.zip");
+            Assert.Equal(new[] { "\"ResourceID\",\"GUID\",\"Name\"", "\"1\",\"GUID-1\",\"host1\"", "\"2\",\"GUID-2\",\"host2\"" }, ReadCsv(zip, "System.csv"));
+            Assert.Equal(new[] { "\"ResourceID\",\"DisplayName\",\"Publisher\"", "\"1\",\"Editor\",\"Acme\"", "\"1\",\"Viewer\",\"Acme\"", "\"2\",\"Tool\",\"Beta\"" }, ReadCsv(zip, "Software.csv"));
+            // Rewritten: the old application records and the file data are left out, the rest stays.
+            string rewritten;
+            using (var reader = new StreamReader(new GZipStream(File.OpenRead(Path.Combine(folder, "out", "host1.xsf")), CompressionMode.Decompress)))
+                rewritten = reader.ReadToEnd();
+            Assert.Contains("<hwAssetTag>GUID-1</hwAssetTag><hwIPHostName>host1</hwIPHostName>", rewritten);
+            Assert.DoesNotContain("application", rewritten);
+            Assert.DoesNotContain("filedata", rewritten);
+            Assert.Empty(Directory.GetFiles(Path.Combine(folder, "in")));
+        }
+
+        [Theory]
+        [InlineData("Move", new[] { "host1.xsf", "host2.xsf" }, new string[0])]
+        [InlineData("Delete", new string[0], new string[0])]
+        [InlineData("None", new string[0], new[] { "host1.xsf", "host2.xsf" })]
+        public void RuleIsAppliedToTheSources(string rules, string[] outFiles, string[] inFiles)
+        {
+            var folder = Folder();
+            var action = Setup(folder, rules);
+            var original = File.ReadAllBytes(Path.Combine(folder, "in", "host1.xsf"));
+
+            Run(folder, action);
+
+            Assert.Equal(3, ReadCsv(Path.Combine(folder, "xsf.zip"), "System.csv").Length);
+            Assert.Equal(outFiles, Directory.GetFiles(action.XSFOut).Select(Path.GetFileName).OrderBy(f => f));
+            Assert.Equal(inFiles, Directory.GetFiles(action.XSFIn).Select(Path.GetFileName).OrderBy(f => f));
+            // Move hands the sources on unchanged.
+            if (rules == "Move")
+                Assert.Equal(original, File.ReadAllBytes(Path.Combine(folder, "out", "host1.xsf")));
+        }
+
+        [Fact]
+        public void MissingInputFolderEndsWithTheNotAccessibleMessage()
+        {
+            var folder = Folder();
+            var action = Setup(folder, "None");
+            action.XSFIn = Path.Combine(folder, "missing");
+
+            var error = Assert.Throws<ArgumentException>(() => Run(folder, action));
+
+            Assert.StartsWith("[API] Checking " + action.XSFIn + " is not accessible", error.Message);
+        }
+
+        static PuzzleBox Box(IDictionary<string, string> keyNames)
+        {
+            var shapes = new[] { "name", "version" };
+            return new PuzzleBox("Apps", shapes, shapes, new Dictionary<string, string>(), new Dictionary<string, string>(),
+                keyNames, new Dictionary<string, string>(), new Dictionary<string, int>(), null, null);
+        }
+
+        [Fact]
+        public void PuzzleBoxCompletesARowOnceEveryShapeIsCommittedAndDropsARepeatedClusterKey()
+        {
+            var clusterStatus = new Dictionary<string, object>();
+            var box = Box(new Dictionary<string, string> { { "name", "AppName" } });
+            var fallout = new PuzzleBoxRow(new string[0], new Dictionary<string, string>());
+            Action<string, string> commit = (shape, value) => box.CommitShape(shape, value, false, clusterStatus, new Dictionary<string, object>(), fallout);
+
+            commit("name", "Editor");
+            Assert.Empty(box.Completes);
+            commit("version", "1");
+            // A repeated shape opens the next row; "Editor" again is a key met before in the cluster.
+            commit("name", "Editor");
+            commit("version", "2");
+            commit("name", "Viewer");
+            commit("version", "3");
+
+            PuzzleBoxRow[] rows;
+            int left;
+            Assert.True(box.OutGoing(0, out rows, out left));
+            Assert.Equal(new[] { "Editor|1", "Viewer|3" }, rows.Select(r => r.ShapeValueMap["name"] + "|" + r.ShapeValueMap["version"]));
+            Assert.Equal(0, left);
+            Assert.Empty(box.Incompletes);
+        }
+    }
+}
