@@ -149,7 +149,7 @@ namespace soldera.Extractor.DBType
 
             // Unchecking and rechecking makes rbAuthenticate_CheckedChanged run while Access Key
             // is selected. That hides the directory panel, shifts the lower panels up and sets
-            // ApiInAuthType to "API_KEY".
+            // ApiInAuthType to "AccessKey".
             rbAccessKey.Checked = false;
             rbAccessKey.Checked = true;
 
@@ -231,13 +231,13 @@ namespace soldera.Extractor.DBType
         {
             if (rbAccessKey.Checked)
             {
-                ApiInAuthType = "API_KEY";
+                ApiInAuthType = "AccessKey";
                 plAWSAthenaConnection.Location = new Point(plAWSAthenaConnectionLoc.X, plAWSAthenaConnectionLoc.Y - deltaHeightArea1);
                 plEC2Connection.Location = new Point(plEC2ConnectionLoc.X, plEC2ConnectionLoc.Y - deltaHeightArea1);
             }
             if (rbActiveDirectory.Checked)
             {
-                ApiInAuthType = "AD_INTEGRATION";
+                ApiInAuthType = "AD";
                 plAWSAthenaConnection.Location = plAWSAthenaConnectionLoc;
                 plEC2Connection.Location = plEC2ConnectionLoc;
             }
