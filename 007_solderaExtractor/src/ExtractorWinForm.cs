@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -8,6 +9,7 @@ using SOLDERALog;
 using soldera.Extractor.DBResResolve;
 using soldera.Extractor.DBType;
 using soldera.Extractor.DTO;
+using soldera.Extractor.Ftp;
 using soldera.Extractor.GeneralResResolve;
 using soldera.Extractor.HPUDXSF;
 using soldera.Extractor.I18N;
@@ -15,6 +17,7 @@ using soldera.Extractor.RESTfulAPISource;
 using soldera.Extractor.RESTfulAPITask;
 using soldera.Extractor.Tanium;
 using soldera.Extractor.Util;
+using torsatra.Common.Util;
 
 namespace soldera.Extractor
 {
@@ -24,13 +27,18 @@ namespace soldera.Extractor
     /// </summary>
     public class ExtractorWinForm : Form
     {
-        private ComboBox sourceBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-        private TextBox tbSchema = new TextBox();
-        private TextBox tbOutput = new TextBox();
-        private TextBox tbCompany = new TextBox();
-        private TextBox logBox = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
+        private ComboBox sourceBox = new ComboBox { Name = "sourceBox", DropDownStyle = ComboBoxStyle.DropDownList };
+        private TextBox tbSchema = new TextBox { Name = "tbSchema" };
+        private TextBox tbOutput = new TextBox { Name = "tbOutput" };
+        private TextBox tbCompany = new TextBox { Name = "tbCompany" };
+        private TextBox logBox = new TextBox { Name = "logBox", Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
 
-        private ComboBox dbTypeBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        private ComboBox dbTypeBox = new ComboBox { Name = "dbTypeBox", DropDownStyle = ComboBoxStyle.DropDownList };
+        private ComboBox schemaListBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        private CheckBox cbFTP = new CheckBox { Text = "FTP", AutoSize = true };
+        private CheckBox cbSFTP = new CheckBox { Text = "SFTP", AutoSize = true };
+        private TextBox tbFtpUser = new TextBox();
+        private TextBox tbFtpPassword = new TextBox { PasswordChar = '*' };
         private Label dbTitle = new Label { AutoSize = true };
         private Panel dbCtrlHost = new Panel { AutoScroll = true };
         private IDictionary<string, BDTypeCtrl> dbCtrls = new Dictionary<string, BDTypeCtrl>();
@@ -67,20 +75,42 @@ namespace soldera.Extractor
             var dbContent = new Panel { Size = new Size(720, 290) };
             dbTitle.Location = new Point(0, 3);
             dbTypeBox.SetBounds(200, 0, 150, 20);
-            dbCtrlHost.SetBounds(0, 28, 720, 262);
-            dbContent.Controls.AddRange(new Control[] { dbTitle, dbTypeBox, dbCtrlHost });
+            schemaListBox.SetBounds(360, 0, 350, 20);
+            var ftpTest = new Button { Text = "Test FTP", Bounds = new Rectangle(630, 27, 90, 23) };
+            cbFTP.Location = new Point(0, 30);
+            cbSFTP.Location = new Point(60, 30);
+            tbFtpUser.SetBounds(200, 28, 150, 20);
+            tbFtpPassword.SetBounds(450, 28, 150, 20);
+            dbCtrlHost.SetBounds(0, 56, 720, 234);
+            dbContent.Controls.AddRange(new Control[] { dbTitle, dbTypeBox, schemaListBox, cbFTP, cbSFTP, tbFtpUser, tbFtpPassword, ftpTest, dbCtrlHost,
+                new Label { Text = "User:", Location = new Point(130, 31), AutoSize = true }, new Label { Text = "Password:", Location = new Point(370, 31), AutoSize = true } });
             Button dbTest, dbStart, xsfTest, xsfStart, apiTest, apiStart, jsonTest, jsonStart, soapTest, soapStart;
-            var dbPanel = AddPanel(dbContent, out dbTest, out dbStart);
-            var xsfPanel = AddPanel(xsfCtrl, out xsfTest, out xsfStart);
-            var apiPanel = AddPanel(apiCtrl, out apiTest, out apiStart);
+            var dbPanel = AddPanel("db", dbContent, out dbTest, out dbStart);
+            var xsfPanel = AddPanel("xsf", xsfCtrl, out xsfTest, out xsfStart);
+            var apiPanel = AddPanel("api", apiCtrl, out apiTest, out apiStart);
             var jsonContent = new Panel { Size = new Size(720, 30) };
             jsonContent.Controls.Add(new Label { Text = "Input folder:", Location = new Point(0, 3) });
             tbJsonInput.SetBounds(110, 0, 500, 20);
             jsonContent.Controls.Add(tbJsonInput);
-            var jsonPanel = AddPanel(jsonContent, out jsonTest, out jsonStart);
-            var soapPanel = AddPanel(soapCtrl, out soapTest, out soapStart);
+            var jsonPanel = AddPanel("json", jsonContent, out jsonTest, out jsonStart);
+            var soapPanel = AddPanel("soap", soapCtrl, out soapTest, out soapStart);
 
-            dbResAdapter = new DBResAdapter(null, new DirectTypedResolver(
+            // The list-bound schemas stay hidden while DBResAdapter.IsDirectTypedConfig() holds.
+            var schemaListBind = new DBResAdapter.InternalSchemaListBind();
+            DBResAdapter.InternalSchemaListBind.OriginNameAsKey.BindComboBox(schemaListBox, schemaListBind);
+            schemaListBox.DataSource = schemaListBind.GetSortedKeyList().ToList();
+            schemaListBox.SelectedIndexChanged += (s, e) => schemaListBind.SetSelectedKey((string)schemaListBox.SelectedValue);
+            dbResAdapter = new DBResAdapter(new ListBindResolver(
+                key => new Extractor(() => dbResAdapter).FactorIDatabase(null, key),
+                schemaListBox,
+                schemaListBind,
+                visible => schemaListBox.Visible = visible,
+                title => dbTitle.Text = title,
+                output => tbOutput.Text = output,
+                () => tbOutput.Text,
+                () => logBox,
+                () => dbStart,
+                () => ZipOutputRule.ResolveLabelFormat(tbCompany.Text)), new DirectTypedResolver(
                 () => (string)dbTypeBox.SelectedItem,
                 () => dbCtrls[(string)dbTypeBox.SelectedItem],
                 () => tbSchema.Text,
@@ -114,19 +144,40 @@ namespace soldera.Extractor
 
             dbTest.Click += (s, e) => RunTest(() =>
             {
+                if (!ValidateChildren())
+                    return;
                 using (var session = dbResAdapter.FactorIDatabase().GetSqlSession())
                 {
                     session.Open();
                 }
                 Log(Resource.DBConnectionTestSuccess);
             });
-            dbStart.Click += (s, e) => Run((ButtonBase)s, new ZipOutputRule { IsEnabled = true }, () =>
+            ftpTest.Click += (s, e) => RunTest(() =>
             {
-                var extractor = new Extractor(() => dbResAdapter);
-                extractor.ExtractorEventHandle += ev => Log(ExtractorMessage.Process(ev).Status);
-                extractor.ZipOutputRule = zipOutputRule;
-                extractor.StartExtractor(dbResAdapter.FactorIDatabase());
+                if (!FtpLoginGiven())
+                    return;
+                Log(cbSFTP.Checked ? Resource.CheckingSFTPServer : Resource.CheckingFTPServer);
+                FTP ftp = new ExtractorFTPClient(cbSFTP.Checked ? (FTP)new SFTPClient() : new FTPClient());
+                ftp.Login(tbFtpUser.Text, tbFtpPassword.Text);
+                string message;
+                Log(ftp.TestWithMessage(out message) ? Resource.FtpTestSuccess : Resource.FtpTestFail + " " + message);
             });
+            dbStart.Click += (s, e) =>
+            {
+                if ((cbFTP.Checked || cbSFTP.Checked) && !FtpLoginGiven())
+                    return;
+                Run((ButtonBase)s, new ZipOutputRule { IsEnabled = true }, () =>
+                {
+                    var extractor = new Extractor(() => dbResAdapter);
+                    extractor.ExtractorEventHandle += ev => Log(ExtractorMessage.Process(ev).Status);
+                    extractor.ZipOutputRule = zipOutputRule;
+                    extractor.FTP = cbFTP.Checked;
+                    extractor.SFTP = cbSFTP.Checked;
+                    extractor.FTPUsername = tbFtpUser.Text;
+                    extractor.FTPPassword = tbFtpPassword.Text;
+                    extractor.StartExtractor(dbResAdapter.FactorIDatabase());
+                });
+            };
             xsfTest.Click += (s, e) => RunTest(() => Log("Test connection: " + xsfCtrl.TestUIConnection(tbSchema.Text, new TORLENOExtractor().ReplaceConfigMacro)));
             xsfStart.Click += (s, e) => Run((ButtonBase)s, new ZipOutputRule { IsEnabled = true }, () =>
             {
@@ -134,12 +185,22 @@ namespace soldera.Extractor
                 extractor.ExtractorEventHandle += ev => Log(ev.ObjectName);
                 extractor.InvokeTask(tbSchema.Text, xsfCtrl.FactorAPITaskDTO(), zipOutputRule.InvokeOutputPath, extractor);
             });
-            apiTest.Click += (s, e) => RunTest(() => Log("Test connection: " + apiCtrl.TestUIConnection(tbSchema.Text, new RESTfulAPIExtractor().ReplaceConfigMacro)));
+            // An ILMT table config carries the Authentication section that HelperClient reads.
+            Func<bool> isILMTSchema = () => System.Xml.Linq.XDocument.Load(tbSchema.Text).Descendants("Authentication").Any();
+            apiTest.Click += (s, e) => RunTest(() => Log("Test connection: " + (isILMTSchema()
+                ? !string.IsNullOrEmpty(apiCtrl.TestILMTConnection(tbSchema.Text))
+                : apiCtrl.TestUIConnection(tbSchema.Text, new RESTfulAPIExtractor().ReplaceConfigMacro))));
             apiStart.Click += (s, e) => Run((ButtonBase)s, new ZipOutputRule { IsEnabled = true }, () =>
             {
                 var extractor = new RESTfulAPIExtractor();
                 extractor.ExtractorEventHandle += ev => Log(ev.ObjectName);
-                extractor.InvokeStreamTask(tbSchema.Text, apiCtrl.FactorAPITaskDTO(), zipOutputRule.InvokeOutputPath, new CancellationTokenSource());
+                if (isILMTSchema())
+                {
+                    var dto = apiCtrl.FactorILMTAPITaskDTO_Bussiness();
+                    extractor.InvokeILMTTask(tbSchema.Text, dto, SOLDERA.API.ILMT.HelperClient.TestILMTConnection(tbSchema.Text, dto), zipOutputRule.InvokeOutputPath, new CancellationTokenSource());
+                }
+                else
+                    extractor.InvokeStreamTask(tbSchema.Text, apiCtrl.FactorAPITaskDTO(), zipOutputRule.InvokeOutputPath, new CancellationTokenSource());
             });
             jsonTest.Click += (s, e) => RunTest(() => new JsonExtractor { PopupMessage = Log }.TestConnection(tbJsonInput.Text));
             jsonStart.Click += (s, e) => Run((ButtonBase)s, new ZipOutputRule { IsEnabled = true }, () =>
@@ -151,11 +212,14 @@ namespace soldera.Extractor
             soapTest.Click += (s, e) => RunTest(() => Log("Test connection: " + ConnectSOAP()));
             soapStart.Click += (s, e) => Run((ButtonBase)s, null, () =>
             {
-                if (ConnectSOAP())
+                if (!ConnectSOAP())
                 {
-                    vCenterTestConnect.vCenterESXHostInfo.bw_DoWork(this, null);
-                    vCenterTestConnect.vCenterESXHostInfo.bw_RunWorkerCompleted(null);
+                    Log("Test connection: False");
+                    return;
                 }
+                vCenterTestConnect.vCenterESXHostInfo.bw_DoWork(this, null);
+                vCenterTestConnect.vCenterESXHostInfo.bw_RunWorkerCompleted(null);
+                Log(vCenterTestConnect.vCenterESXHostInfo.GetOutputRootUri());
             });
             FormClosing += (s, e) => e.Cancel = MessageBox.Show(Resource.SureCloseApplication, Text, MessageBoxButtons.YesNo) != DialogResult.Yes;
         }
@@ -175,13 +239,21 @@ namespace soldera.Extractor
             Controls.Add(input);
         }
 
-        private Panel AddPanel(Control content, out Button test, out Button start)
+        private bool FtpLoginGiven()
         {
-            var panel = new Panel { AutoScroll = true };
+            var missing = string.IsNullOrEmpty(tbFtpUser.Text) ? Resource.UserNameRequired : string.IsNullOrEmpty(tbFtpPassword.Text) ? Resource.UserPasswordRequired : null;
+            if (missing != null)
+                MessageBox.Show(missing);
+            return missing == null;
+        }
+
+        private Panel AddPanel(string name, Control content, out Button test, out Button start)
+        {
+            var panel = new Panel { Name = name + "Panel", AutoScroll = true };
             panel.SetBounds(10, 130, 740, 330);
             content.Location = new Point(0, 0);
-            test = new Button { Text = "Test", Size = new Size(90, 25) };
-            start = new Button { Text = "Start", Size = new Size(90, 25) };
+            test = new Button { Name = name + "Test", Text = "Test", Size = new Size(90, 25) };
+            start = new Button { Name = name + "Start", Text = "Start", Size = new Size(90, 25) };
             test.Location = new Point(540, 300);
             start.Location = new Point(640, 300);
             panel.Controls.AddRange(new Control[] { content, test, start });
@@ -218,6 +290,8 @@ namespace soldera.Extractor
         /// </summary>
         private void Run(ButtonBase button, ZipOutputRule zipOutput, Action work)
         {
+            if (!ValidateChildren())
+                return;
             if (zipOutput != null)
             {
                 if (string.IsNullOrEmpty(tbCompany.Text))

@@ -10,11 +10,11 @@ namespace soldera.Extractor.DBType
     public class SqlserverDatabaseCtrl : BDTypeCtrl
     {
         private readonly int defaultPort;
-        private TextBox textBoxHost = new TextBox();
-        private TextBox textBoxCatalog = new TextBox();
-        private TextBox txtSQLUID = new TextBox();
-        private TextBox txtSQLPassword = new TextBox { PasswordChar = '*' };
-        private NumericUpDown numericPORT = new NumericUpDown { Maximum = 65535 };
+        private TextBox textBoxHost = new TextBox { Name = "textBoxHost" };
+        private TextBox textBoxCatalog = new TextBox { Name = "textBoxCatalog" };
+        private TextBox txtSQLUID = new TextBox { Name = "txtSQLUID" };
+        private TextBox txtSQLPassword = new TextBox { Name = "txtSQLPassword", PasswordChar = '*' };
+        private NumericUpDown numericPORT = new NumericUpDown { Name = "numericPORT", Maximum = 65535 };
         public CheckBox wacheckBox = new CheckBox { Text = "Windows Authentication", AutoSize = true };
 
         public SqlserverDatabaseCtrl() : this(1433)

@@ -118,9 +118,6 @@ namespace vCenterTestConnect
 
                 /*Exporting Common Files to CSV Format */
                 writeCSV(allCommonData);
-
-                // This blocks until a line is read from the console before the worker finishes.
-                Console.ReadLine();
             }
             catch (Exception ex)
             {
