@@ -16,9 +16,9 @@ namespace Extractor.Tests
     /// </summary>
     public class DatabaseExtractTests
     {
-        const string User = "extractor", Password = "extractor_pw", Catalog = "extractor_test";
+        internal const string User = "extractor", Password = "extractor_pw", Catalog = "extractor_test";
 
-        static void Run(DbConnection connection, string sql)
+        internal static void Run(DbConnection connection, string sql)
         {
             using (connection)
             {
@@ -29,14 +29,14 @@ namespace Extractor.Tests
             }
         }
 
-        static string Folder()
+        internal static string Folder()
         {
             var folder = Path.Combine(Path.GetTempPath(), "extractor-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
         }
 
-        static string Config(string folder, string type, string table, string sql)
+        internal static string Config(string folder, string type, string table, string sql)
         {
             var path = Path.Combine(folder, type + ".config");
             File.WriteAllText(path, $"<configuration><Connection Type=\"{type}\" /><Tables><Table TableType=\"{table}\"><SQL>{sql}</SQL></Table></Tables></configuration>");
