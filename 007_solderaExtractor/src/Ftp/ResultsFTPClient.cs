@@ -5,9 +5,9 @@ using System;
 namespace soldera.Extractor.Ftp
 {
     /// <summary>
-    /// Derives from FTP but forwards each call to the wrapped instance. Members are hidden with
-    /// new, not overridden, so a call made through an FTP-typed reference reaches the base class,
-    /// not the wrapped client.
+    /// Implements FTP by forwarding each call to the wrapped instance. FTP is an interface, so the
+    /// new modifiers hide nothing and a call made through an FTP-typed reference reaches these
+    /// methods and so the wrapped client.
     /// </summary>
     class ResultsFTPClient : FTP
     {
@@ -16,7 +16,7 @@ namespace soldera.Extractor.Ftp
         public ResultsFTPClient(FTP ftp)
         {
             this.ftp = ftp;
-            // This call resolves to the hiding method, so "Result" is set on the wrapped client. A
+            // This call resolves to this class's method, so "Result" is set on the wrapped client. A
             // null ftp throws here.
             this.ConfigureRemotePath("Result");
         }
