@@ -14,10 +14,7 @@ namespace torsatra.Common.Helper
         /// </summary>
         public enum BaseKey : uint
         {
-            HKEY_CLASSES_ROOT = 0x80000000,
-            HKEY_CURRENT_USER = 0x80000001,
-            HKEY_LOCAL_MACHINE = 0x80000002,
-            HKEY_USERS = 0x80000003
+            HKEY_LOCAL_MACHINE = 0x80000002
         }
 
         public enum ValueType

@@ -19,8 +19,6 @@ namespace Amazon.Athena
     {
         public static readonly QueryExecutionState CANCELLED = new QueryExecutionState("CANCELLED");
         public static readonly QueryExecutionState FAILED = new QueryExecutionState("FAILED");
-        public static readonly QueryExecutionState QUEUED = new QueryExecutionState("QUEUED");
-        public static readonly QueryExecutionState RUNNING = new QueryExecutionState("RUNNING");
         public static readonly QueryExecutionState SUCCEEDED = new QueryExecutionState("SUCCEEDED");
 
         public QueryExecutionState(string value) : base(value)
