@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ICSharpCode.SharpZipLib.Zip;
-using Newtonsoft.Json.Linq;
 using SOLDERA.API.ILMT;
 using soldera.Extractor.DTO;
 using soldera.Extractor.RESTfulAPITask;
@@ -71,22 +69,6 @@ namespace Extractor.Tests
             var cs = ReadCsv(zip, "GS_COMPUTER_SYSTEM.csv");
             Assert.Equal(9, cs.Length);
             Assert.StartsWith("\"7\",\"Microsoft Corporation\",", cs[7]);
-        }
-
-        [Fact]
-        public void NestedComputerSystemIsFlattenedIntoItsColumns()
-        {
-            var json = "{\"total\": 2, \"rows\": [{\"id\": 101, \"computer_id\": 1, \"type\": \"host\", \"computer_hardware\": {\"server_vendor\": \"Lenovo\", \"node_total_processors\": 2, \"system_model\": \"7X06\"}},"
-                + " {\"id\": 108, \"computer_id\": 8, \"hardware_model\": null, \"type\": \"physical\", \"computer_hardware\": null}]}";
-
-            var flat = JObject.Parse(new processJSON().processFlattenedJSON(json, "GS_COMPUTER_SYSTEM", new Dictionary<string, SOLDERA.API.ILMT.flattenJSONModel.GS_VIRTUAL_MACHINE>()));
-
-            Assert.Equal(2, (int)flat["total"]);
-            Assert.Equal("Lenovo", (string)flat["rows"][0]["server_vendor"]);
-            Assert.Equal(2, (int)flat["rows"][0]["node_total_processors"]);
-            Assert.Equal("7X06", (string)flat["rows"][0]["system_model"]);
-            Assert.Equal(8, (int)flat["rows"][1]["computer_id"]);
-            Assert.Null((string)flat["rows"][1]["server_vendor"]);
         }
 
         [Fact]

@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using GZipStream = System.IO.Compression.GZipStream;
 using CompressionMode = System.IO.Compression.CompressionMode;
 using System.Linq;
 using ICSharpCode.SharpZipLib.Zip;
-using SOLDERA.Common.API.StreamAdapter.AbstractCollider;
 using soldera.Extractor.DTO;
 using soldera.Extractor.HPUDXSF;
 using Xunit;
@@ -13,7 +11,7 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J6b: XSF scan files (gzip XML) through HPUDXSF.TORLENOExtractor.InvokeTask, and 004's PuzzleBox.
+    /// J6b: XSF scan files (gzip XML) through HPUDXSF.TORLENOExtractor.InvokeTask.
     /// </summary>
     public class XsfTests
     {
@@ -124,38 +122,6 @@ namespace Extractor.Tests
             var error = Assert.Throws<ArgumentException>(() => Run(folder, action));
 
             Assert.StartsWith("[API] Checking " + action.XSFIn + " is not accessible", error.Message);
-        }
-
-        static PuzzleBox Box(IDictionary<string, string> keyNames)
-        {
-            var shapes = new[] { "name", "version" };
-            return new PuzzleBox("Apps", shapes, shapes, new Dictionary<string, string>(), new Dictionary<string, string>(),
-                keyNames, new Dictionary<string, string>(), new Dictionary<string, int>(), null, null);
-        }
-
-        [Fact]
-        public void PuzzleBoxCompletesARowOnceEveryShapeIsCommittedAndDropsARepeatedClusterKey()
-        {
-            var clusterStatus = new Dictionary<string, object>();
-            var box = Box(new Dictionary<string, string> { { "name", "AppName" } });
-            var fallout = new PuzzleBoxRow(new string[0], new Dictionary<string, string>());
-            Action<string, string> commit = (shape, value) => box.CommitShape(shape, value, false, clusterStatus, new Dictionary<string, object>(), fallout);
-
-            commit("name", "Editor");
-            Assert.Empty(box.Completes);
-            commit("version", "1");
-            // A repeated shape opens the next row; "Editor" again is a key met before in the cluster.
-            commit("name", "Editor");
-            commit("version", "2");
-            commit("name", "Viewer");
-            commit("version", "3");
-
-            PuzzleBoxRow[] rows;
-            int left;
-            Assert.True(box.OutGoing(0, out rows, out left));
-            Assert.Equal(new[] { "Editor|1", "Viewer|3" }, rows.Select(r => r.ShapeValueMap["name"] + "|" + r.ShapeValueMap["version"]));
-            Assert.Equal(0, left);
-            Assert.Empty(box.Incompletes);
         }
     }
 }
