@@ -18,9 +18,7 @@ namespace Extractor.Tests
             byte[] decrypted = new BDNADES(encrypted, secret, iv).DecryptToBytes();
 
             Assert.NotEqual(plain, encrypted.Take(plain.Length).ToArray());
-            // Decrypt returns a buffer as long as the cipher text: the plain text, then zeros.
-            Assert.Equal(plain, decrypted.Take(plain.Length).ToArray());
-            Assert.All(decrypted.Skip(plain.Length), b => Assert.Equal(0, b));
+            Assert.Equal(plain, decrypted);
         }
     }
 }

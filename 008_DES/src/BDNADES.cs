@@ -77,9 +77,10 @@ namespace DES
             using (MemoryStream stream = new MemoryStream(bytes)) 
             {   
                 using (CryptoStream decStream = new CryptoStream(stream, DESalg.CreateDecryptor(), CryptoStreamMode.Read))
+                using (MemoryStream plain = new MemoryStream())
                 {
-                    decBytes = new byte[bytes.Length];
-                    decStream.Read(decBytes, 0, decBytes.Length);
+                    decStream.CopyTo(plain);
+                    decBytes = plain.ToArray();
                 }
             }
             return decBytes;
