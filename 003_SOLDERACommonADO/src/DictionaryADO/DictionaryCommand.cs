@@ -152,9 +152,7 @@ namespace SOLDERA.Common.ADO.DictionaryADO
 
             // Parse sql to dictionary mapping & generating size
             sql = sql.Trim();
-            // Matching is case-sensitive, so "TOP" is not found. IndexOf then returns -1 and the
-            // cut starts at index 2 instead of failing.
-            sql = sql.Substring(sql.IndexOf("top") + "top".Length);
+            sql = sql.Substring(sql.IndexOf("top", StringComparison.OrdinalIgnoreCase) + "top".Length);
             sql = sql.Trim();
             // N must be followed by a space. Without one, IndexOf returns -1 and Substring throws.
             var rowGeneratingString = sql.Substring(0, sql.IndexOf(" "));
@@ -162,9 +160,8 @@ namespace SOLDERA.Common.ADO.DictionaryADO
             var rowGeneratingSize = int.Parse(rowGeneratingString);
             sql = sql.Substring(rowGeneratingString.Length);
             sql = sql.Trim();
-            // Needs a lower-case "from" after the column list. Without one, Substring throws on
-            // the -1 index.
-            sql = sql.Substring(0, sql.IndexOf("from"));
+            // Needs a "from" after the column list. Without one, Substring throws on the -1 index.
+            sql = sql.Substring(0, sql.IndexOf("from", StringComparison.OrdinalIgnoreCase));
             sql = sql.Trim();
             // Column names are split on commas and trimmed, and nothing else is done to them.
             // Aliases and expressions stay as written, and a duplicate name makes the reader's

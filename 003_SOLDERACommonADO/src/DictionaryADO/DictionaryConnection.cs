@@ -55,9 +55,8 @@ namespace SOLDERA.Common.ADO.DictionaryADO
             get
             {
                 // DbConnectionStringBuilder lower-cases its keys, so a "Database" entry from the
-                // connection string is stored as "database". This lookup then throws
-                // KeyNotFoundException.
-                return this.settings["Database"];
+                // connection string is stored as "database".
+                return this.settings["Database".ToLower()];
             }
         }
 

@@ -54,9 +54,8 @@ namespace SOLDERA.Common.ADO.DictionaryADO
                     // the ordinal map and GetName use.
                     return kv.Value + this.row.ToString();
                 }
-                // Row data is indexed by the current row counter, which Read has already
-                // incremented before the first access.
-                return this.readerCxt[this.row].ElementAt(i).Value;
+                // Read has already incremented the row counter, so row N is readerCxt[N - 1].
+                return this.readerCxt[this.row - 1].ElementAt(i).Value;
             }
         }
 
@@ -66,11 +65,9 @@ namespace SOLDERA.Common.ADO.DictionaryADO
             {
                 if (this.readerCxt.Length == 1)
                 {
-                    // Generated mode always reads readerCxt[row], so it works only while row is 0.
-                    // After Read moves row to 1 or more, this throws.
-                    return this.readerCxt[this.row][name] + this.row.ToString();
+                    return this.readerCxt[0][name] + this.row.ToString();
                 }
-                return this.readerCxt[this.row][name];
+                return this.readerCxt[this.row - 1][name];
             }
         }
 
