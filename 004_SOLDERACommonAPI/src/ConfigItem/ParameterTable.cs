@@ -278,9 +278,7 @@ namespace SOLDERA.Common.API.ConfigItem
             {
                 if (IsVersionGreaterOrEqual(versionInfo, version))
                 {
-                    // The replacement is ordinal and case-sensitive, although the match above
-                    // ignores case, so a marker written as "--v=" is matched but not removed.
-                    query = query.Replace("--V=" + version, "");
+                    query = Replace(query, "--V=" + version, "", StringComparison.OrdinalIgnoreCase);
                     log().Debug("\"--V=" + version + "\" in query is escaped. version=[" + versionInfo + "]");
                 }
             }
@@ -388,9 +386,7 @@ namespace SOLDERA.Common.API.ConfigItem
         {
             var keys = Keys.ToArray();
             int j = 0;
-            // Fills from arrayIndex to the end of the array. An array longer than the key count
-            // from that point makes keys[j] run out of range.
-            for (int i = arrayIndex; i < array.Length; i++)
+            for (int i = arrayIndex; j < keys.Length; i++)
             {
                 array[i] = new KeyValuePair<string, string>(keys[j], this[keys[j]]);
                 j++;

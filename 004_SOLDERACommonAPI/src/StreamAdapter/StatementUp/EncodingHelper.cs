@@ -140,10 +140,9 @@ namespace SOLDERA.Common.API.StreamAdapter.StatementUp
         }
         public static void ConcatFiles(string[] inputFiles, string outputFile, int bufferSize)
         {
-            using (var output = File.OpenWrite(outputFile))
+            using (var output = File.Create(outputFile))
             {
-                // Inputs open lazily one at a time and are closed after copying. OpenWrite does
-                // not truncate, so a longer existing file keeps its old tail.
+                // Inputs open lazily one at a time and are closed after copying.
                 foreach (var input in inputFiles.Select(ii => File.OpenRead(ii)))
                 {
                     using (input)

@@ -705,12 +705,12 @@ namespace SOLDERA.Common.API.StreamAdapter.XmlModification
         });
 
         /// <summary>
-        /// XmlReader.Skip moves past the element; the read loop's next Read then steps over one
-        /// more node.
+        /// Closing the subtree reader leaves the reader on the element's end tag (or on an empty
+        /// element); the read loop's next Read moves past it.
         /// </summary>
         public static readonly NodeAdapter SkipElementAndInnerWithoutFormatsAdapter = new NodeAdapter((@operator, operand) =>
         {
-            @operator.Reader.Accessor.Skip();
+            @operator.Reader.Accessor.ReadSubtree().Close();
         });
 
         /// <summary>
