@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using soldera.Normalize.Encryption;
 using Xunit;
 
@@ -26,6 +27,22 @@ namespace Extractor.Tests
             Assert.Equal(2, blocks.Length);
             Assert.All(blocks, b => Assert.Equal(256, Convert.FromBase64String(b).Length));
             Assert.DoesNotContain("xxxx", encrypted);
+        }
+
+        [Fact]
+        public void GeneratedPrivateKeyDecryptsWhatThePublicKeyEncrypted()
+        {
+            // The generator the config names for auto-generated keys; the class is internal.
+            Type type = Type.GetType("soldera.Normalize.Encryption.Common.RSAKeyGenerator, solderaNormalizeEncryptionCommon", true);
+            object generator = Activator.CreateInstance(type, true);
+            type.GetMethod("Init").Invoke(generator, null);
+            var publicKey = new RSACryptoServiceProvider();
+            publicKey.FromXmlString((string)type.GetMethod("GeneratePublicKey").Invoke(generator, null));
+            var privateKey = new RSACryptoServiceProvider();
+            privateKey.FromXmlString((string)type.GetMethod("GeneratePrivateKey").Invoke(generator, null));
+
+            Assert.True(publicKey.PublicOnly);
+            Assert.Equal(new byte[] { 1, 2, 3 }, privateKey.Decrypt(publicKey.Encrypt(new byte[] { 1, 2, 3 }, false), false));
         }
     }
 }

@@ -14,9 +14,9 @@ namespace soldera.Normalize.Encryption.Common
 
         public void Init() 
         {
-            this.publicKey = this.rsa.ToXmlString(true);
+            this.publicKey = this.rsa.ToXmlString(false);
 
-            this.privateKey = this.rsa.ToXmlString(false);
+            this.privateKey = this.rsa.ToXmlString(true);
           
 
         }
