@@ -459,6 +459,7 @@ namespace SOLDERA.API.ILMT
                         SOLDERALogger.DEFAULT.Info(string.Format("------> Resource used for extraction {0}", url));
 
                         fetchCount = 0; // Track the number of data actually fetched
+                        fullyFetched = false;
 
                         lastFetchCount = fetchCount;
                         lastFetchCountTime = DateTime.Now;
@@ -466,8 +467,6 @@ namespace SOLDERA.API.ILMT
                         long recordsExpected = 0L;
                         loopCount = 0;
 
-                        // The loop flag is never reset per resource, so once one resource
-                        // finishes, later resources in the same table skip this loop entirely.
                         while (!fullyFetched)
                         {
                             queryCount++;
@@ -476,7 +475,7 @@ namespace SOLDERA.API.ILMT
                             if (url != null && !String.IsNullOrEmpty(url))
                             {
                                 uription = url.Replace("{$}", token);
-                                uription += "&offset=" + countForTable.ToString();
+                                uription += "&offset=" + fetchCount.ToString();
                                 uription += "&limit=" + fetchSize.ToString();
                                 // countSwitch=2 is sent only on the first page of a resource, and
                                 // that page is the only one whose "total" entry sets
@@ -609,9 +608,7 @@ namespace SOLDERA.API.ILMT
 
                             if (rList.Keys.Count != 1)
                             {
-                                // Each page is keyed by the running query number. Only entry [0],
-                                // the first page stored for the table, is merged later, so the
-                                // dictionary grows for as long as the table is extracted.
+                                // Each page is keyed by the running query number.
                                 tempSourceDataDict.Add(queryCount.ToString(), tempSourceData.ToList());
                             }
 
@@ -661,7 +658,7 @@ namespace SOLDERA.API.ILMT
 
 
                             // For a single-resource table, sourceData was filled directly while
-                            // reading. Otherwise it is rebuilt here from the first stored page.
+                            // reading. Otherwise it is rebuilt here from the stored page.
                             AddRowsToSourceData(ref rList, ref sourceData, ref tempSourceDataDict);
 
                             List<Object> objectList = new List<Object>(); //create an empty object list to write.
@@ -690,6 +687,7 @@ namespace SOLDERA.API.ILMT
                             objectList.Clear();
                             sourceData.Clear();
                             tempSourceData.Clear();
+                            tempSourceDataDict.Clear();
 
                             if ((loopCount % 10) == 0) // Every ten pages, log the memory usage.
                             {
@@ -770,8 +768,7 @@ namespace SOLDERA.API.ILMT
                     multitempSourceData.Add(dict.Value);
                 }
 
-                // Only the first list is merged, and it is also the list searched for matches.
-                // Throws if tempSourceDataDict is empty.
+                // The list is the current page; it is also the list searched for matches.
                 workData = multitempSourceData[0];
 
                 // For each, loop through all the work items and see if it has 
