@@ -892,16 +892,13 @@ namespace SOLDERA.API.ILMT
                                 {
                                     if (value != null)
                                     {
-                                        if (!String.IsNullOrEmpty(value.ToString()))
-                                        {
-                                            object clstrNameVal;
+                                        object clstrNameVal;
 
-                                            clstrIDNameMap.TryGetValue(value.ToString(), out clstrNameVal);
+                                        clstrIDNameMap.TryGetValue(value.ToString(), out clstrNameVal);
 
-                                            // An ID that is not in the cluster map still adds the
-                                            // column, with a null value.
-                                            expando.Add("ClusterName", clstrNameVal);
-                                        }
+                                        // An ID that is not in the cluster map still adds the
+                                        // column, with a null value.
+                                        expando.Add("ClusterName", clstrNameVal);
 
                                     }
                                     else
