@@ -26,10 +26,15 @@ namespace Extractor.Tests
             return folder;
         }
 
-        static string Table(string name, string resource, string fields)
+        static string Table(string name, string resource, string fields, string more = "")
         {
-            return $"<Table><Name>{name}</Name><FetchSize>2</FetchSize>" + string.Concat(fields.Split(',').Select(f => f.Split('='))
-                .Select(f => $"<Field Source=\"api/sam/v2/{resource}?token={{$}}\" Key=\"{f[1]}\" Destination=\"{f[0]}\" />")) + "</Table>";
+            return $"<Table><Name>{name}</Name><FetchSize>2</FetchSize>" + Fields(resource, fields) + more + "</Table>";
+        }
+
+        static string Fields(string resource, string fields)
+        {
+            return string.Concat(fields.Split(',').Select(f => f.Split('='))
+                .Select(f => $"<Field Source=\"api/sam/v2/{resource}?token={{$}}\" Key=\"{f[1]}\" Destination=\"{f[0]}\" />"));
         }
 
         static string Config(string folder)
@@ -38,6 +43,8 @@ namespace Extractor.Tests
             File.WriteAllText(path, "<configuration version=\"1.0\" source=\"test\"><Authentication><Field Source=\"/api/get_token\" Key=\"token\" TimeOut=\"60000\" /></Authentication><Tables>"
                 + Table("GS_OPERATING_SYSTEM", "computers", "ResourceID=id,Caption0=os")
                 + Table("GS_COMPUTER_SYSTEM", "computer_systems", "ResourceID=computer_id,Manufacturer0=computer_hardware.server_vendor,SystemType0=type")
+                + Table("AddRemove", "software_instances", "ResourceID=computer_id,DisplayName=product_name", Fields("computer_systems", "ResourceID=computer_id,Publisher=hardware_manufacturer"))
+                + Table("AddRemove_Pass-Through", "computer_systems", "ResourceID=computer_id,ClusterID=cluster_id")
                 + "</Tables></configuration>");
             return path;
         }
@@ -71,6 +78,15 @@ namespace Extractor.Tests
             var cs = ReadCsv(zip, "GS_COMPUTER_SYSTEM.csv");
             Assert.Equal(9, cs.Length);
             Assert.StartsWith("\"7\",\"Microsoft Corporation\",", cs[7]);
+            // Two resources, each over several pages, follow one another in one file.
+            var ar = ReadCsv(zip, "AddRemove.csv");
+            Assert.Equal(14, ar.Length);
+            Assert.StartsWith("\"6\",\"IBM Java SDK\",", ar[5]);
+            Assert.StartsWith("\"8\",\"\",\"\",", ar[13]);
+            // Row 8's cluster_id is empty: its ClusterName stays in its column.
+            var pt = ReadCsv(zip, "Pass-Through_A.csv");
+            Assert.Equal("\"1\",\"prod-cluster\",\"1\"", pt[1]);
+            Assert.Equal("\"8\",\"\",\"\"", pt[8]);
         }
 
         [Fact]
