@@ -73,6 +73,26 @@ namespace Extractor.Tests
         }
 
         [Fact]
+        public void RelativeOutputFolderGetsTheCsvIntoTheZip()
+        {
+            Run(new MySqlConnection($"Server=127.0.0.1;Database={Catalog};User ID={User};Password={Password}"),
+                "DROP TABLE IF EXISTS relative_out; CREATE TABLE relative_out (id INT); INSERT INTO relative_out VALUES (3);");
+            var folder = Folder();
+            var config = Config(folder, "Mysql", "relative_out", "SELECT id FROM relative_out");
+            var cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetDirectoryName(folder);
+            try
+            {
+                Assert.Equal(0, ExtractorConsole.RunCmd(new[] { "-X", config, "-O", Path.GetFileName(folder), "-H", "127.0.0.1", "-PT", "3306", "-C", Catalog, "-U", User, "-P", Password }));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+            Assert.Equal(new[] { "\"id\"", "\"3\"" }, ReadCsv(folder, "relative_out.csv"));
+        }
+
+        [Fact]
         public void PostgresTableIsExtractedIntoTheZip()
         {
             Run(new NpgsqlConnection($"Host=127.0.0.1;Database={Catalog};Username={User};Password={Password}"),

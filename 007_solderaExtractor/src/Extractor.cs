@@ -744,8 +744,8 @@ namespace soldera.Extractor
 
                 strArray = strArray.Distinct().ToArray();
                 // The limit of five counts distinct values after name mapping, so "1,Active"
-                // counts once.
-                if (strArray.Length > 5)
+                // counts once: NULL and at most four ids, one per slot below.
+                if (strArray.Count(i => i != "-1") > 4)
                 {
                     throw new Exception("-FNMSSTATUSID can not contains more than 5 values:" + statusOptionStr);
                 }
@@ -1227,7 +1227,7 @@ namespace soldera.Extractor
                 {
                     Stopwatch watch = new Stopwatch();
                     watch.Start();
-                    string filePath = OutputFilePath + "\\" + f.GetOutputFileName(0);
+                    string filePath = Path.Combine(OutputFilePath, f.GetOutputFileName(0));
                     // A missing part 0 skips the table and logs it, without failing the zip.
                     if (!File.Exists(filePath))
                     {
@@ -1241,7 +1241,7 @@ namespace soldera.Extractor
                     // after a gap are not picked up.
                     for (x = 1; x > 0; x++)
                     {
-                        filePath = OutputFilePath + "\\" + f.GetOutputFileName(x);
+                        filePath = Path.Combine(OutputFilePath, f.GetOutputFileName(x));
                         if (File.Exists(filePath))
                         {
                             zipUtil.ZipFiles(filePath);
