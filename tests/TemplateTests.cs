@@ -57,6 +57,19 @@ namespace Extractor.Tests
         }
 
         [Fact]
+        public void LeftJoinDeclaresEachAliasBeforeTheNextJoinNamesIt()
+        {
+            File.WriteAllText(Path.Combine(dir, "relation.json"),
+                "[{\"ID\":1,\"TABLE_NAME\":\"R\",\"PK_NAME\":\"R_ID\",\"PARENT_ID\":-1,\"ACTIVE\":\"Y\"},{\"ID\":2,\"TABLE_NAME\":\"C\",\"PK_NAME\":\"C_ID\",\"PARENT_ID\":1,\"ACTIVE\":\"Y\"},{\"ID\":3,\"TABLE_NAME\":\"O\",\"PK_NAME\":\"O_ID\",\"PARENT_ID\":2,\"ACTIVE\":\"Y\"}]");
+            File.WriteAllText(Path.Combine(dir, "template.vm"),
+                "#set($rels = $JsonUtil.GetFilterRelationList(\"@root_folder@\", \"relation.json\"))\n$CfgUtil.BuildFilterWithRel(\"t\", \"O\", \"\", \"\", $rels, true)");
+
+            Assert.Equal(0, Run("{}"));
+
+            Assert.Equal(" left join C a2 on a2.C_ID=t.C_ID  left join R a1 on a1.R_ID=a2.R_ID ", File.ReadAllText(Path.Combine(dir, "out.config")));
+        }
+
+        [Fact]
         public void MissingPlaceholderValueIsRefused()
         {
             var e = Assert.Throws<Exception>(() => Run("{\"customer\":\"A\"}"));

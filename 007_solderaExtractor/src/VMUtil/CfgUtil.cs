@@ -242,10 +242,10 @@ namespace soldera.Extractor.VMUtil
             return query;
         }
         /// <summary>
-        /// Both forms start with a space. With leftJoin the ancestors' joins come before this join;
-        /// with inner joins they come after it. E.g. alias "t", parent Id 3 on table P with key PID
+        /// Both forms start with a space, and the ancestors' joins come after this join, which
+        /// declares the alias they name. E.g. alias "t", parent Id 3 on table P with key PID
         /// and no grandparent gives " inner join P a3 on a3.PID=t.PID " or " left join P a3 on
-        /// a3.PID=t.PID".
+        /// a3.PID=t.PID ".
         /// </summary>
         private string BuildJoinByParent(string aliasName, List<soldera.Extractor.DTO.FilterRelation> jsonList, bool leftJoin, soldera.Extractor.DTO.FilterRelation parRelation, 
                                          string parentAliasName, string parColName, string childColName)
@@ -255,16 +255,10 @@ namespace soldera.Extractor.VMUtil
             if (leftJoin)
             {
                 joinType = "left";
-                query = BuildFilterWithRel(parentAliasName, parRelation.TableName, parRelation.ColumnName, parRelation.RelColumnName, jsonList, leftJoin) + " " + joinType + " join "
-                        + parRelation.TableName + " " + parentAliasName + " on "
-                        + parentAliasName + "." + parColName + "=" + aliasName + "." + childColName;
             }
-            else
-            {
-                query = " " + joinType + " join "
-                        + parRelation.TableName + " " + parentAliasName + " on "
-                        + parentAliasName + "." + parColName + "=" + aliasName + "." + childColName + " " + BuildFilterWithRel(parentAliasName, parRelation.TableName, parRelation.ColumnName, parRelation.RelColumnName, jsonList, leftJoin);
-            }
+            query = " " + joinType + " join "
+                    + parRelation.TableName + " " + parentAliasName + " on "
+                    + parentAliasName + "." + parColName + "=" + aliasName + "." + childColName + " " + BuildFilterWithRel(parentAliasName, parRelation.TableName, parRelation.ColumnName, parRelation.RelColumnName, jsonList, leftJoin);
             return query;
         }
         
