@@ -68,7 +68,9 @@ namespace Extractor.Tests
             File.WriteAllText(config, "<configuration><Connection Type=\"AWS\">"
                 + string.Concat(new Dictionary<string, string> { { "DEBUG_SkipOpenConn", "1" }, { "Database", "sales" }, { "Region", "us-east-1" }, { "EC2Connection", "us-east-1" }, { "OutputS3BucketName", "s3://results/" }, { "ApiInAuthType", "AccessKey" }, { "AccessKeyID", "testing" }, { "SecretAccessKey", "testing" } }
                     .Select(p => $"<Property Name=\"{p.Key}\" Value=\"{p.Value}\" />"))
-                + $"</Connection><Tables><Table TableType=\"orders\"><SQL>SELECT id, name FROM orders</SQL></Table><Table TableType=\"instances\"><SQL>{InstancesQuery}</SQL></Table></Tables></configuration>");
+                + $"</Connection><Tables><Table TableType=\"orders\"><SQL>SELECT id, name FROM orders</SQL></Table><Table TableType=\"instances\"><SQL>{InstancesQuery}</SQL></Table>"
+                // A non-nullable column read through "|" alternatives keeps the rows.
+                + "<Table TableType=\"kept\"><SQL>EC2:${Instances(Id:/InstanceId|/InstanceType/Value:Nullable=false, Type:/InstanceType/Value)}</SQL></Table></Tables></configuration>");
 
             Assert.Equal(0, ExtractorConsole.RunCmd(new[] { "-X", config, "-O", folder }));
 
@@ -79,6 +81,7 @@ namespace Extractor.Tests
                 var instances = csv("instances.csv");
                 Assert.Equal("\"Id\",\"Type\"", instances[0]);
                 Assert.Equal(ids.Select(i => $"\"{i}\",\"t2.micro\"").OrderBy(l => l), instances.Skip(1).OrderBy(l => l));
+                Assert.Equal(instances.OrderBy(l => l), csv("kept.csv").OrderBy(l => l));
             }
         }
 

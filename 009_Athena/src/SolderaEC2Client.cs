@@ -248,9 +248,12 @@ namespace Athena
                 SolderaColumn column = columns[key];
                 if (!column.Nullable)
                 {
-                    // Non-nullable columns are matched against the raw Source text, so a "P=" or
-                    // "a|b" source is never found in the map and always causes the skip.
-                    if (!map.ContainsKey(column.Source) || string.IsNullOrEmpty(map[column.Source]))
+                    // Non-nullable columns read their body as PopulateValue does: the first "|"
+                    // alternative among the metadata columns, or the body itself for "P=CONST=".
+                    CacheMethod(column.Source);
+                    string[] track = FUNC_CacheMethod[column.Source];
+                    string path = track[1].Split('|').FirstOrDefault(ii => metadata.ColumnInfo.Any(c => c.Name == ii)) ?? "";
+                    if (string.IsNullOrEmpty(track[0] == "P=CONST=" ? track[1] : map.ContainsKey(path) ? map[path] : ""))
                     {
                         skip = true;
                         SOLDERALog.SOLDERALogger.DEFAULT.Debug("row is skipped read as Nullable " + column.Name + " is detected with empty value.\r\n" + commandSource);
