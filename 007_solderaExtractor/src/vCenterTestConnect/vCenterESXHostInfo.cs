@@ -22,7 +22,7 @@ namespace vCenterTestConnect
         public static bool testButtonPress = false;
         /// <summary>
         /// These statics are shared across all instances and across runs in one process.
-        /// allCommonData and guidCount keep growing until the process exits.
+        /// bw_DoWork empties allCommonData and restarts guidCount at each collection.
         /// </summary>
         private static IList<BackgroundWorker> m_WorkersWithData = new List<BackgroundWorker>();
         private static int guidCount = 0;
@@ -107,6 +107,8 @@ namespace vCenterTestConnect
             try
             {
                 StringBuilder sb = new StringBuilder();                
+                foreach (var rows in allCommonData.Values) rows.Clear();
+                guidCount = 0;
                 Console.WriteLine("Host Info Collection Starts");
                 SOLDERALog.SOLDERALogger.DEFAULT.Info(string.Format("Host Info Collection Starts"));                
                 StringBuilder sbV = getvCenterHostAdvancedInfo();
@@ -487,14 +489,14 @@ namespace vCenterTestConnect
                                     {
                                         IPAddress address;
                                         // Only IPv4 addresses are kept. Several IPv4 addresses on
-                                        // one NIC are appended with no separator between them.
+                                        // one NIC are separated by commas.
                                         if (IPAddress.TryParse(ip[k], out address))
                                         {
                                             switch (address.AddressFamily)
                                             {
                                                 case System.Net.Sockets.AddressFamily.InterNetwork:
                                                     // we have IPv4
-                                                    sb.Append(ip[k]);
+                                                    sb.Append(sb[sb.Length - 1] == '>' ? "" : ",").Append(ip[k]);
                                                     break;
                                                 case System.Net.Sockets.AddressFamily.InterNetworkV6:
                                                     // we have IPv6
