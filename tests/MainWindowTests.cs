@@ -88,6 +88,23 @@ namespace Extractor.Tests
         }
 
         [Fact]
+        public void AthenaPanelFillsItsHostAndItsBoxEnablesItsFields()
+        {
+            OnWindow(form =>
+            {
+                Find<ComboBox>(form, "dbTypeBox").SelectedItem = "ATHENA";
+                Application.DoEvents();
+                var panel = Find<AWSDatabaseCtrl>(form, "AWSDatabaseCtrl");
+                var database = Find<TextBox>(form, "textAthenaDatabase");
+                Assert.InRange(panel.Width, 1, panel.Parent.ClientSize.Width);
+                Assert.True(panel.ClientRectangle.Contains(panel.PointToClient(database.PointToScreen(new System.Drawing.Point(0, database.Height)))));
+                Assert.True(Find<CheckBox>(form, "cbAWSAthenaConnection").Enabled);
+                Find<CheckBox>(form, "cbAWSAthenaConnection").Checked = true;
+                Assert.True(database.Enabled);
+            });
+        }
+
+        [Fact]
         public void DatabaseRunFromTheStartButtonWritesTheZip()
         {
             using (var connection = new MySqlConnection("Server=127.0.0.1;Database=extractor_test;User ID=extractor;Password=extractor_pw"))

@@ -67,7 +67,7 @@ namespace soldera.Extractor
             dbCtrls["MYSQL"] = new SqlserverDatabaseCtrl(3306);
             dbCtrls["DB2"] = new SqlserverDatabaseCtrl(50000);
             dbCtrls["POSTGRES"] = new SqlserverDatabaseCtrl(5432);
-            dbCtrls["ATHENA"] = new AWSDatabaseCtrl();
+            dbCtrls["ATHENA"] = new AWSDatabaseCtrl { Dock = DockStyle.Top };
             foreach (var type in new[] { "MYSQL", "DB2", "POSTGRES" })
             {
                 ((SqlserverDatabaseCtrl)dbCtrls[type]).wacheckBox.Visible = false;

@@ -80,7 +80,7 @@ namespace soldera.Extractor.DBType
             // designer sizes, 139 - 67 = 72 pixels.
             deltaHeightArea1 = plActiveDirectory.Height - plAccessKey.Height;
 
-            this.Height = plEC2Connection.Location.X + 20 + (plEC2Connection.Visible ? plEC2Connection.Height : 0);
+            this.Height = plEC2Connection.Location.Y + 20 + (plEC2Connection.Visible ? plEC2Connection.Height : 0);
 
             authenticates = new Dictionary<RadioButton, Control>
             {
@@ -153,7 +153,6 @@ namespace soldera.Extractor.DBType
             rbAccessKey.Checked = false;
             rbAccessKey.Checked = true;
 
-            this.Size = new Size(0, 0);
             this.plScrollBorder.Size = this.Size;
         }
         void UpdateRegionValue()
@@ -431,7 +430,12 @@ namespace soldera.Extractor.DBType
 
         private void cbAWSAthenaConnection_CheckedChanged(object sender, EventArgs e)
         {
-            plAWSAthenaConnection.Enabled = cbAWSAthenaConnection.Checked;
+            // The box sits in the panel it switches, so it stays enabled; the encryption fields
+            // also follow their own box.
+            foreach (Control c in plAWSAthenaConnection.Controls)
+            {
+                c.Enabled = c == cbAWSAthenaConnection || cbAWSAthenaConnection.Checked && (c != plAWSEncryption || cbAthenaEncryption.Checked);
+            }
             // The text is re-read here because TextChanged leaves the property empty while the box
             // is unchecked.
             Database = cbAWSAthenaConnection.Checked ? textAthenaDatabase.Text : "";
