@@ -63,6 +63,8 @@ namespace Extractor.Tests
             WithStandIn(url =>
             {
                 Assert.True((bool)Call("Connect", url, User, "Stand-in-1"));
+                // A second collection in the same window writes the same rows again.
+                Call("bw_DoWork", null, null);
                 Call("bw_DoWork", null, null);
 
                 var folder = (string)Call("GetOutputRootUri");
@@ -75,6 +77,7 @@ namespace Extractor.Tests
                     Assert.Equal(new[] { "esx01", "esx01", "esx02" }, vms.Skip(1).Select(line => line.Split(',')[2].Trim('"')).OrderBy(n => n));
                     Assert.Contains(File.ReadAllLines(Path.Combine(folder, "GS_PROCESSOR.csv")), line => line.Contains("Intel(R) Xeon(R) CPU E5-2650 v4"));
                     Assert.Contains(File.ReadAllLines(Path.Combine(folder, "GS_NETWORK_ADAPTER.csv")), line => line.Contains("\"vmnic0\""));
+                    Assert.Contains(File.ReadAllLines(Path.Combine(folder, "GS_NETWORK_ADAPTER_CONFIGUR.csv")), line => line.Contains("\"192.0.2.201,192.0.2.202\""));
                 }
                 finally
                 {
