@@ -397,9 +397,9 @@ namespace SOLDERA.API.TORLENO
                 }
                 lock (sourceStatus)
                 {
-                    // Case-sensitive suffix test, so "a.EXE" or a null name turns the flag off and
+                    // A null name or one not ending in ".exe" (in any case) turns the flag off and
                     // drops the following shapes.
-                    sourceStatus["@.exe"] = value != null && value.EndsWith(".exe");
+                    sourceStatus["@.exe"] = value != null && value.EndsWith(".exe", StringComparison.OrdinalIgnoreCase);
                 }
             }
             lock (sourceStatus)

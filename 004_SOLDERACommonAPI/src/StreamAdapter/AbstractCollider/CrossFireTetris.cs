@@ -358,9 +358,9 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                                                                         if (shape.IsNullOrEmpty())
                                                                         {
                                                                             // A field with no source shape writes its default
-                                                                            // value, but if it is required the whole line is
-                                                                            // still skipped, even when a default exists.
-                                                                            if (isRequiredMap[nameIndex])
+                                                                            // value; if it is required and has no default, the
+                                                                            // whole line is skipped.
+                                                                            if (isRequiredMap[nameIndex] && defaultValueMap[nameIndex].IsNullOrEmpty())
                                                                             {
                                                                                 isLineSkipped = true;
                                                                             }
@@ -607,6 +607,8 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                     {
                         SOLDERALogger.DEFAULT.Warn("source action failed", e);
                     }
+                    // A source read to its end lets go of its stream (and HTTP connection) now.
+                    ObjectAccessor.DropExtrusable();
                 });
 
             // The cluster is closed only after every reader has finished, so rows still held in it
