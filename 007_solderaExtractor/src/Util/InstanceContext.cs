@@ -28,10 +28,10 @@ namespace soldera.Extractor.Util
                 new Dictionary<string, string>
                 {
                     {
-                        "ColliderAssembly01", "Extractor.exe,SOLDERALogger.dll"
+                        "ColliderAssembly01", "Extractor.exe,SOLDERALogger.dll,SOLDERACommonAPI.dll"
                     },
                     {
-                        "ColliderNamespace01", "SOLDERA.API.TORLENO"
+                        "ColliderNamespace01", "SOLDERA.Common.API.StreamAdapter"
                     },
                     {
                         "LogWriteLine01", "soldera.Extractor.Util.InstanceContext.APIStaticContext.InstanceAPILogWriteLineMap[" + APIStaticContextKey + "](msg, ex, level)"

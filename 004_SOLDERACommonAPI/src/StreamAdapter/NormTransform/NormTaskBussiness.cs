@@ -344,7 +344,7 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
         private string ReplaceConfigMacro(string configText)
         {
             return MacroMapHelper.ReplaceConfigMacro(configText, new Dictionary<string, string> {
-					    { "ColliderAssembly01", $"{nameof(SOLDERALogger)}.dll" },
+					    { "ColliderAssembly01", $"{nameof(SOLDERALogger)}.dll,SOLDERACommonAPI.dll" },
                         { "ColliderNamespace01", "SOLDERA.Common.API.StreamAdapter" },
                         { "LogWriteLine01", $"SOLDERA.Common.API.StreamAdapter.{nameof(APITransform)}.{nameof(LogHelper)}.{nameof(LogHelper.APIWriteLog)}(msg, ex, level)" }
 					}
