@@ -31,14 +31,14 @@ namespace Extractor.Tests
             using (var writer = new StreamWriter(gzip))
             {
                 writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<xsf><hardwaredata><hwAssetTag>" + guid + "</hwAssetTag><hwIPHostName>" + host
-                    + "</hwIPHostName></hardwaredata><software>" + apps + "</software><filedata><file name=\"a.exe\" size=\"10\"/></filedata></xsf>");
+                    + "</hwIPHostName></hardwaredata><software>" + apps + "</software><filedata><file name=\"WINWORD.EXE\" size=\"10\"/></filedata></xsf>");
             }
             // The sources are taken oldest first, which fixes ResourceID.
             File.SetLastWriteTime(path, DateTime.Now.AddMinutes(minutes));
         }
 
-        /// <summary>Two XSF files, the puzzle config mapping their nodes to two tables, and the task's XSFAction.</summary>
-        static XSFAction Setup(string folder, string rules)
+        /// <summary>Two XSF files, the puzzle config mapping their nodes to three tables, and the task's XSFAction.</summary>
+        static XSFAction Setup(string folder, string rules, string systemScript = "")
         {
             Xsf(Path.Combine(folder, "in", "host1.xsf"), "host1", "GUID-1", "<application name=\"Editor\" publisher=\"Acme\" versionid=\"7\"/><application name=\"Viewer\" publisher=\"Acme\" versionid=\"8\"/>", -2);
             Xsf(Path.Combine(folder, "in", "host2.xsf"), "host2", "GUID-2", "<application name=\"Tool\" publisher=\"Beta\" versionid=\"9\"/>", -1);
@@ -46,14 +46,18 @@ namespace Extractor.Tests
             File.WriteAllText(Path.Combine(folder, "xsf.config"), @"<PuzzleTransformConfig OutGoingRowCountInBatch=""1000"" OutGoingRowTiggerByShapeSize=""10000"" OutGoingFileCountInBatch=""20"" InputParallelOptions=""1"" OutputParallelOptions=""1"">
   <Connection><![CDATA[{""Context"":null,""HUB01"":""" + Path.Combine(folder, "queries.config") + @""",""CheckConnection"":""XSF_STREAMCOMPACT_CheckConnection"",""GetWriteHandler"":""XSF_STREAMCOMPACT_GetWriteHandler"",""GetSourceAction"":""XSF_STREAMCOMPACT_GetSourceAction""}]]></Connection>
   <Mapping><Tables>
-    <TableMapConfig Name=""System""><Fields>
-      <FieldMapConfig Source=""@SrcUriIndex1Based"" Desire=""ResourceID"" /><FieldMapConfig Source=""hwAssetTag"" Desire=""GUID"" /><FieldMapConfig Source=""hwIPHostName"" Desire=""Name"" />
+    <TableMapConfig Name=""System"">" + systemScript + @"<Fields>
+      <FieldMapConfig Source=""@SrcUriIndex1Based"" Desire=""ResourceID"" /><FieldMapConfig Source=""hwAssetTag"" Desire=""GUID"" /><FieldMapConfig Source=""hwIPHostName"" Desire=""Name"" /><FieldMapConfig Source="""" Desire=""Origin"" DefaultValue=""XSF"" Required=""1"" />
+    </Fields></TableMapConfig>
+    <TableMapConfig Name=""EXE_MASTER""><ShapeDirectorScript Name=""EXE_SD"" /><RowDirectorScript Name=""EXE_RD"" /><Fields>
+      <FieldMapConfig Source=""@SrcUriIndex1Based"" Desire=""ResourceID"" /><FieldMapConfig Source=""@FileId"" Desire=""FileId"" /><FieldMapConfig Source=""file@name"" Desire=""FileName"" AdditionChildOf=""file"" />
     </Fields></TableMapConfig>
     <TableMapConfig Name=""Software""><Fields>
       <FieldMapConfig Source=""@SrcUriIndex1Based"" Desire=""ResourceID"" /><FieldMapConfig Source=""application@name"" Desire=""DisplayName"" AdditionChildOf=""application"" /><FieldMapConfig Source=""application@publisher"" Desire=""Publisher"" AdditionChildOf=""application"" />
     </Fields></TableMapConfig>
   </Tables></Mapping>
   <Schema CloseChild=""1"" CloseSingleElement=""1"" TrimNameAtPostRead=""1"" TrimValueAtPostRead=""1"" />
+  <Scripts><ScriptConfig Name=""EXE_SD""><Code>XSF_STREAMShapeDirector_EXE_MASTER</Code></ScriptConfig><ScriptConfig Name=""EXE_RD""><Code>XSF_STREAMRowDirector_EXE_MASTER</Code></ScriptConfig></Scripts>
 </PuzzleTransformConfig>");
             return new XSFAction { Rules = rules, BatchSize = "10", XSFIn = Path.Combine(folder, "in"), XSFOut = Path.Combine(folder, "out") };
         }
@@ -82,7 +86,9 @@ namespace Extractor.Tests
             Run(folder, Setup(folder, "Update"));
 
             var zip = Path.Combine(folder, "xsf.zip");
-            Assert.Equal(new[] { "\"ResourceID\",\"GUID\",\"Name\"", "\"1\",\"GUID-1\",\"host1\"", "\"2\",\"GUID-2\",\"host2\"" }, ReadCsv(zip, "System.csv"));
+            // Origin has no source but a default, though required; EXE_MASTER takes .EXE names in any case.
+            Assert.Equal(new[] { "\"ResourceID\",\"GUID\",\"Name\",\"Origin\"", "\"1\",\"GUID-1\",\"host1\",\"XSF\"", "\"2\",\"GUID-2\",\"host2\",\"XSF\"" }, ReadCsv(zip, "System.csv"));
+            Assert.Equal(new[] { "\"ResourceID\",\"FileId\",\"FileName\"", "\"1\",\"1\",\"WINWORD.EXE\"", "\"2\",\"1\",\"WINWORD.EXE\"" }, ReadCsv(zip, "EXE_MASTER.csv"));
             Assert.Equal(new[] { "\"ResourceID\",\"DisplayName\",\"Publisher\"", "\"1\",\"Editor\",\"Acme\"", "\"1\",\"Viewer\",\"Acme\"", "\"2\",\"Tool\",\"Beta\"" }, ReadCsv(zip, "Software.csv"));
             // Rewritten: the old application records and the file data are left out, the rest stays.
             string rewritten;
@@ -92,6 +98,17 @@ namespace Extractor.Tests
             Assert.DoesNotContain("application", rewritten);
             Assert.DoesNotContain("filedata", rewritten);
             Assert.Empty(Directory.GetFiles(Path.Combine(folder, "in")));
+        }
+
+        [Fact]
+        public void InlineScriptWithTheConfigMacrosCompilesAgainstTheEngine()
+        {
+            var folder = Folder();
+
+            Run(folder, Setup(folder, "None", @"<RowDirectorScript Assemblies=""System.dll,/***&lt;ColliderAssembly01*1*&gt;***/X/***&lt;/ColliderAssembly01*1*&gt;***/"" Usings=""using /***&lt;ColliderNamespace01*1*&gt;***/X/***&lt;/ColliderNamespace01*1*&gt;***/.AbstractCollider;"">
+<Code><![CDATA[return new PuzzleBox.RowDirector((row, box, clusterStatus, sourceStatus, falloutRow) => { row.ShapeValueMap[""hwIPHostName""] = row.ShapeValueMap[""hwIPHostName""].ToUpper(); return new[] { row }; })]]></Code></RowDirectorScript>"));
+
+            Assert.Equal("\"1\",\"GUID-1\",\"HOST1\",\"XSF\"", ReadCsv(Path.Combine(folder, "xsf.zip"), "System.csv")[1]);
         }
 
         [Theory]

@@ -16,6 +16,7 @@ from urllib.parse import urlsplit, unquote
 
 
 class Handler(BaseHTTPRequestHandler):
+    wbufsize = -1  # headers and body leave in one write, as a server sends a small reply
     def reply(self, code, data, headers=()):
         self.send_response(code)
         for name, value in headers:
