@@ -16,8 +16,8 @@ namespace Extractor.Tests
     /// </summary>
     public class ADSignInTests
     {
-        const string SignInUrl = "http://127.0.0.1:18910/adfs/ls/", User = "svc-athena", VaultPassword = "Stand-in-Pwd-1";
-        const string Role = "arn:aws:iam::123456789012:role/athena-reader", Principal = "arn:aws:iam::123456789012:saml-provider/stand-in-adfs";
+        internal const string SignInUrl = "http://127.0.0.1:18910/adfs/ls/", User = "svc-athena", VaultPassword = "Stand-in-Pwd-1";
+        internal const string Role = "arn:aws:iam::123456789012:role/athena-reader", Principal = "arn:aws:iam::123456789012:saml-provider/stand-in-adfs";
 
         [Fact]
         public void VaultPasswordSignsInAndTheAthenaQueryIsRead()

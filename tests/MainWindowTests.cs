@@ -105,6 +105,29 @@ namespace Extractor.Tests
         }
 
         [Fact]
+        public void AthenaTestSignsInWithThePanelsDirectoryPassword()
+        {
+            // The only result answers Open's check query.
+            AthenaTests.ResetMoto(new[] { new[] { "instanceid" } });
+            OnWindow(form =>
+            {
+                Find<ComboBox>(form, "dbTypeBox").SelectedItem = "ATHENA";
+                Find<RadioButton>(form, "rbActiveDirectory").Checked = true;
+                Find<CheckBox>(form, "cbAWSAthenaConnection").Checked = true;
+                Find<ComboBox>(form, "selAWSRegions").SelectedIndex = 1;
+                var fields = new Dictionary<string, string> { { "textADURL", ADSignInTests.SignInUrl }, { "textADUserName", ADSignInTests.User }, { "textADPassword", ADSignInTests.VaultPassword },
+                    { "textADRoleARN", ADSignInTests.Role }, { "textADPrincipalARN", ADSignInTests.Principal }, { "textAthenaDatabase", "sales" }, { "textQueryResultLocation", "s3://results/" } };
+                foreach (var field in fields)
+                    Find<TextBox>(form, field.Key).Text = field.Value;
+
+                Find<Button>(form, "dbTest").PerformClick();
+                Application.DoEvents();
+
+                Assert.Contains("Database connection test successfully", Find<TextBox>(form, "logBox").Text);
+            });
+        }
+
+        [Fact]
         public void DatabaseRunFromTheStartButtonWritesTheZip()
         {
             using (var connection = new MySqlConnection("Server=127.0.0.1;Database=extractor_test;User ID=extractor;Password=extractor_pw"))

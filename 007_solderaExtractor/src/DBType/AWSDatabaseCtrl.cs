@@ -95,6 +95,8 @@ namespace soldera.Extractor.DBType
                 authenticates[i].Location = new Point(0, authenticates[i].Location.Y);
             }
             authenticates.Keys.First().Checked = true;
+            // The window signs in with its own password: no SSO server and no vault.
+            SSO_SettingsOn = TellaRo_SettingsOn = "false";
 
             // The combo box holds display texts; UpdateRegionValue maps the chosen one back to its
             // code.
