@@ -205,9 +205,13 @@ namespace SOLDERA.API.TORLENO.AbstractCollider
                 // definedPathStepName stays null and shapes resolve by name alone.
                 if (0 < shapeRefactorSamples.Count)
                 {
+                    string pathBeforeStep = String.Join(pathSeparator, pathSteps);
+
                     AnalyzeCurrentPath(reader, isTrimNameAtPostRead, pathSteps);
 
-                    definedPathStepName = String.Join(pathSeparator, pathSteps);
+                    definedPathStepName = AtomHelper.ScopesValueMap[reader.AtomScope] == AtomScopes.EndElement
+                        ? pathBeforeStep
+                        : String.Join(pathSeparator, pathSteps);
                 }
 
                 // build xml node childmap
