@@ -572,22 +572,27 @@ namespace SOLDERA.API.TORLENO.AbstractCollider {
 
                 var resourceKey = builder.ToString();
 
-                lock (status)
-                if (!status.ContainsKey(statusKey)) {
-                    status.Add(statusKey, new Dictionary<string, int>());
+                IDictionary<string, int> resourceMap;
+                lock (status) {
+                    if (!status.ContainsKey(statusKey)) {
+                        status.Add(statusKey, new Dictionary<string, int>());
+                    }
+                    resourceMap = (IDictionary<string, int>)status[statusKey];
                 }
-                var resourceMap = (IDictionary<string, int>)status[statusKey];
-                lock (resourceMap)
-                if (!resourceMap.ContainsKey(resourceKey)) {
-                    // Numbers start at 1 and follow first-seen order within the chosen status map;
-                    // for example, keys X, Y, X receive 1, 2, 1. Under parallel sources, that
-                    // order depends on timing.
-                    resourceMap.Add(resourceKey, resourceMap.Count + 1);
+                string resourceNumber;
+                lock (resourceMap) {
+                    if (!resourceMap.ContainsKey(resourceKey)) {
+                        // Numbers start at 1 and follow first-seen order within the chosen status map;
+                        // for example, keys X, Y, X receive 1, 2, 1. Under parallel sources, that
+                        // order depends on timing.
+                        resourceMap.Add(resourceKey, resourceMap.Count + 1);
+                    }
+                    resourceNumber = resourceMap[resourceKey].ToString();
                 }
 
 
                 row.WriteValue(shapeOutput,
-                    resourceMap[resourceKey].ToString(), true);
+                    resourceNumber, true);
 
                 return new[] { row };
             };
