@@ -168,8 +168,8 @@ namespace SOLDERA.API.TORLENO.AbstractCollider
         }
 
         /// <summary>
-        /// Copies values and counters but not the committed flags, so the clone will accept a first
-        /// commit again for every shape.
+        /// Copies values, counters and the committed flags, so the clone continues from the same
+        /// commit state.
         /// </summary>
         public PuzzleBoxRow Clone()
         {
@@ -180,6 +180,10 @@ namespace SOLDERA.API.TORLENO.AbstractCollider
             }
             clone.ShapeCount = this.ShapeCount;
             clone.CommitCount = this.CommitCount;
+            foreach (var committed in valueCommitedMap)
+            {
+                clone.valueCommitedMap[committed.Key] = committed.Value;
+            }
             return clone;
         }
     }
