@@ -220,7 +220,7 @@ new Func<dynamic, bool>(
 var LogWriteLine=new Action<string, Exception>((msg,ex)=>{});
 LogWriteLine=new Action<string, Exception>((msg,ex)=>/***<LogWriteLine01>***/System.Diagnostics.Trace.WriteLine(msg)/***</LogWriteLine01>***/);
 
-LogWriteLine(\""begin Check Connection.\"");
+LogWriteLine(\""begin Check Connection.\"", null);
                         using(var wc=SOLDERA.API.TORLENO.CASPERxml2TableCSV.XmlTetris.FactorWebClient(connection))
                         {
                             using(var stream=wc.OpenRead(new Uri((string)connection.Uri.TrimEnd('/')+\""/JSSResource/computers\"")))
@@ -241,7 +241,7 @@ new Func<System.Xml.XmlReader, string, string[]>(
 var LogWriteLine=new Action<string, Exception>((msg,ex)=>{});
 LogWriteLine=new Action<string, Exception>((msg,ex)=>/***<LogWriteLine01>***/System.Diagnostics.Trace.WriteLine(msg)/***</LogWriteLine01>***/);
 
-LogWriteLine(\""begin read id(s).\"");
+LogWriteLine(\""begin read id(s).\"", null);
 
                         var nav = new System.Xml.XPath.XPathDocument(xmlReader).CreateNavigator();
                         return nav.Select(\""computers/computer/id\"").Cast<System.Xml.XPath.XPathNavigator>().
