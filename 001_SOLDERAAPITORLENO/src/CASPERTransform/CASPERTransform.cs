@@ -95,9 +95,9 @@ namespace SOLDERA.API.TORLENO.CASPERTransform
             puzzleConfigObject.InputFolder = inputFolder;
             puzzleConfigObject.InputFiles = inputFiles;
             puzzleConfigObject.OutputFolder = outputFolder;
-            puzzleConfigObject.OutGoingFileCountInBatch = outGoingRowCountInBatch ?? puzzleConfigObject.OutGoingFileCountInBatch;
+            puzzleConfigObject.OutGoingFileCountInBatch = outGoingFileCountInBatch ?? puzzleConfigObject.OutGoingFileCountInBatch;
             puzzleConfigObject.OutGoingRowTiggerByShapeSize = outGoingRowTiggerByShapeSize ?? puzzleConfigObject.OutGoingRowTiggerByShapeSize;
-            puzzleConfigObject.OutGoingRowCountInBatch = outGoingFileCountInBatch ?? puzzleConfigObject.OutGoingRowCountInBatch;
+            puzzleConfigObject.OutGoingRowCountInBatch = outGoingRowCountInBatch ?? puzzleConfigObject.OutGoingRowCountInBatch;
             // The fetch size is stored as text, so a value of 500 becomes "500". Without a value,
             // the configured string stays as it is.
             puzzleConfigObject.InputFetchSize = inputFetchSize.HasValue ? inputFetchSize.Value.ToString() : puzzleConfigObject.InputFetchSize;
