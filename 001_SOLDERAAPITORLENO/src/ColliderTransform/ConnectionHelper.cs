@@ -166,7 +166,7 @@ namespace SOLDERA.API.TORLENO.ColliderTransform
         public static IAtomFlowReader FactorFlowReader(object connection, System.Xml.XmlReader xmlReader, string root)
         {
             Func<object, Tuple<XmlReader, string>, IAtomFlowReader> call = (dynamic xmlReaderInner, Tuple<XmlReader, string> connectionInner) =>
-                new XmlFlowReader(xmlReaderInner);
+                new XmlFlowReader(connectionInner.Item1);
             var chk =
                     ObjectAccessor.GetDynamicProperty<string>(connection, "FactorFlowReader");
             var chk_ = chk == null ? null : ScriptConfig.GetRuntimeObj<Func<object, Tuple<XmlReader, string>, IAtomFlowReader>>(chk);
