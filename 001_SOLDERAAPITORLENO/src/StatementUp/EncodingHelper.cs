@@ -90,11 +90,15 @@ namespace SOLDERA.API.TORLENO.StatementUp
             byte[] results = null;
 
             byte[] current = src;
-            // Repeats single replacements until none is found; if repl contains search this never
-            // ends.
-            while ((results = ReplaceBytesOne(current, search, repl)) != null)
+            // Repeats single replacements until none is found; each search resumes after the
+            // previous replacement, so bytes inserted by repl are not searched again.
+            int offset = 0;
+            byte[] tail;
+            while ((results = ReplaceBytesOne(tail = current.Skip(offset).ToArray(), search, repl)) != null)
             {
-                current = results;
+                int index = FindBytes(tail, search);
+                current = current.Take(offset).Concat(results).ToArray();
+                offset += index + repl.Length;
             }
 
             return current;
@@ -157,9 +161,8 @@ namespace SOLDERA.API.TORLENO.StatementUp
         }
         public static void ConcatFiles(string[] inputFiles, string outputFile, int bufferSize)
         {
-            // OpenWrite does not truncate, so an existing longer output file keeps its trailing
-            // bytes.
-            using (var output = File.OpenWrite(outputFile))
+            // FileMode.Create truncates an existing output file before writing.
+            using (var output = new FileStream(outputFile, FileMode.Create, FileAccess.Write))
                 foreach (var srcFile in inputFiles.Select(ii => File.OpenRead(ii)))
                     using (srcFile)
                         EncodingHelper.CopyStream(output, srcFile, bufferSize);
@@ -168,14 +171,14 @@ namespace SOLDERA.API.TORLENO.StatementUp
         public static bool IsWildcardMatch(string pattern, string text, bool caseSensitive = false)
         {
             // http://stackoverflow.com/questions/725539/c-sharp-net-like-operator
-            pattern = pattern.Replace("\\", "\\\\");
-            // Dots are escaped before '?' is turned into '.', so the new dots stay wildcards.
-            pattern = pattern.Replace(".", "\\.");
-            pattern = pattern.Replace("?", ".");
-            // The regex is not anchored, so the pattern matches anywhere inside text.
-            pattern = pattern.Replace("*", ".*?");
-            pattern = pattern.Replace(" ", "\\s");
-            return new Regex(pattern, caseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase).IsMatch(text);
+            pattern = Regex.Escape(pattern);
+            // All metacharacters are escaped first, then the escaped '?' is turned into '.', so
+            // the new dots stay wildcards.
+            pattern = pattern.Replace("\\?", ".");
+            // The regex is anchored, so the pattern must match the whole text.
+            pattern = pattern.Replace("\\*", ".*?");
+            pattern = pattern.Replace("\\ ", "\\s");
+            return new Regex("^" + pattern + "$", caseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase).IsMatch(text);
         }
 
         public static string ReplaceInGroup(string stringToSearch, Regex matchCriteria, IDictionary<string, string> replaceMap)
