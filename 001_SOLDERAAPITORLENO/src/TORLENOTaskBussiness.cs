@@ -445,7 +445,7 @@ namespace SOLDERA.API.TORLENO
                                 string.Join(Environment.NewLine, a_APU.Fields.Where(funcForA_APU ?? (funcForA_APU = f => { isNormalize = false; try { isNormalize = Json.Decode(f.Extension).isNormalize; } catch { } return isNormalize; })).Select(f =>
                                 {
                                     var template = string.Format("<Field Name=\"{0}\" DataType=\"NVARCHAR(1024)\" Nullable=\"1\" DefaultValue=\"\" Comment=\"\" FileColumnName=\"{0}\"/>", f.Desire);
-                                    try { template = Json.Decode(f.Extension).T4Template; }
+                                    try { template = Json.Decode(f.Extension).T4Template ?? template; }
                                     catch { }
                                     return template;
                                 }).ToArray()));
@@ -522,14 +522,14 @@ namespace SOLDERA.API.TORLENO
                             if (isNormalize)
                             {
                                 var entry = @"    <Table Type=""Pass-through_A"" Postfix=""_" + n + @""" Name=""" + n + @""" LABEL=""" + n + @""" Postfix4GenID=""_P"">";
-                                try { entry = Json.Decode(table.Extension).T4Template; }
+                                try { entry = Json.Decode(table.Extension).T4Template ?? entry; }
                                 catch { }
                                 builder2.AppendLine(entry);
                                 builder2.AppendLine(@"      <Fields>");
                                 builder2.AppendLine(string.Join(Environment.NewLine, (table.Fields.Where(funcForVideo ?? (funcForVideo = f => { isNormalize = false; try { isNormalize = Json.Decode(f.Extension).isNormalize; } catch { } return isNormalize; }))).Select(f =>
                                 {
                                     var template = string.Format("<Field Name=\"{0}\" DataType=\"NVARCHAR(1024)\" Nullable=\"1\" DefaultValue=\"\" Comment=\"\" FileColumnName=\"{0}\"/>", f.Desire);
-                                    try { template = Json.Decode(f.Extension).T4Template; }
+                                    try { template = Json.Decode(f.Extension).T4Template ?? template; }
                                     catch { }
                                     return template;
                                 }).ToArray()));
