@@ -513,7 +513,17 @@ namespace SOLDERA.API.TORLENO
             string releaseIdCmdTemplate,
             Func<string, DataTable> getReleaseIdValue)
         {
-            var records = new List<RecordElement>();
+            // Each file has its own source status, so the buffered records are kept there and
+            // files read in parallel do not mix their records.
+            Func<AdapterOperand, List<RecordElement>> getRecords = (opr) =>
+            {
+                lock (opr.SourceStatus)
+                {
+                    if (!opr.SourceStatus.ContainsKey("@XSF_STREAMUsedAdapter_Records"))
+                        opr.SourceStatus.Add("@XSF_STREAMUsedAdapter_Records", new List<RecordElement>());
+                    return (List<RecordElement>)opr.SourceStatus["@XSF_STREAMUsedAdapter_Records"];
+                }
+            };
             var adapterMapByType = XmlAdapter.DefaultAdapterMapByType.ToDictionary(
                 item => item.Key,
                 item =>
@@ -539,12 +549,13 @@ namespace SOLDERA.API.TORLENO
                         {
                             // Every node inside the usage scope is buffered here. Nothing is
                             // written until the scope ends.
-                            XmlAdapter.RecordElementMacro(optRead.Reader.Accessor, records);
+                            XmlAdapter.RecordElementMacro(optRead.Reader.Accessor, getRecords(oprRead));
                         }),
                     new XmlAdapter.NodeAdapter(
                         (optEnd, oprEnd) =>
                         {
                             var operand = oprEnd;
+                            var records = getRecords(oprEnd);
                             var emitRecords = new List<RecordElement>();
 
                             lock (emitRecords)
@@ -576,6 +587,7 @@ namespace SOLDERA.API.TORLENO
                                 // element carries exactly one versionid. Otherwise the groups
                                 // shift out of step.
                                 var handleIterator = records.GetEnumerator();
+                                bool isIteratorPositioned = false;
                                 foreach (var currentRow in records
                                     .Where(
                                         r => r.NodeType == XmlNodeType.Attribute && r.Name == "versionid"))
@@ -608,7 +620,11 @@ namespace SOLDERA.API.TORLENO
                                     // This lands on the element record. The do/while then takes
                                     // every record up to the next element, so a whole element with
                                     // its attributes is kept or dropped together.
-                                    handleIterator.MoveNext();
+                                    if (isIteratorPositioned == false)
+                                    {
+                                        handleIterator.MoveNext();
+                                        isIteratorPositioned = true;
+                                    }
                                     do
                                     {
                                         if (evalReleaseIdExist)
