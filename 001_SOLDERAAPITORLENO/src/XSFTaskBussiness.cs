@@ -40,12 +40,17 @@ namespace SOLDERA.API.TORLENO
         protected override IFileTransTask FactorFileTransformTask(APITaskDTO apiTaskDTO)
         {
             Common.API.ConfigItem.ParameterTable parameters = null;
+            object parametersLock = new object();
             Func<string, string> escape = (cmd) =>
             {
-                if (parameters == null)
+                lock (parametersLock)
                 {
-                    parameters = new Common.API.ConfigItem.ParameterTable(() => SOLDERALog.SOLDERALogger.DEFAULT, Common.API.ConfigItem.ParameterTable.FormatKeyOldStyle);
-                    parameters.AttachQueryVariables(apiTaskDTO, this.bussinessService);
+                    if (parameters == null)
+                    {
+                        var table = new Common.API.ConfigItem.ParameterTable(() => SOLDERALog.SOLDERALogger.DEFAULT, Common.API.ConfigItem.ParameterTable.FormatKeyOldStyle);
+                        table.AttachQueryVariables(apiTaskDTO, this.bussinessService);
+                        parameters = table;
+                    }
                 }
                 return parameters.Escape(cmd);
             };
