@@ -472,9 +472,9 @@ namespace SOLDERA.API.TORLENO.XSFxml2TableCSV
                     lock (sourceStatus)
                     {
                         // The flag decides whether every following shape of this file is committed
-                        // or skipped. A null name counts as not .exe. The match is case-sensitive,
-                        // so ".EXE" is skipped.
-                        sourceStatus["@.exe"] = value != null && value.EndsWith(".exe");
+                        // or skipped. A null name counts as not .exe. The match ignores case,
+                        // so ".EXE" is committed too.
+                        sourceStatus["@.exe"] = value != null && value.EndsWith(".exe", StringComparison.OrdinalIgnoreCase);
                     }
                 }
 
