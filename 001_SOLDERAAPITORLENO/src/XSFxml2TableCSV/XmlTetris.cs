@@ -63,7 +63,8 @@ namespace SOLDERA.API.TORLENO.XSFxml2TableCSV
                 var fs = new FileStream(src, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 // The caller's reader gets the decompressed stream plus the source path; each file
                 // is assumed to be gzip-compressed.
-                var reader = factorFlowReader(new GZipStream(fs, CompressionMode.Decompress), src);
+                var gz = new GZipStream(fs, CompressionMode.Decompress);
+                var reader = factorFlowReader(gz, src);
                 var driverE = new DriverElves(reader);
                 // A driver is injected only when the reader accepts one and does not already have
                 // a drivee, so a driver set by the reader itself is kept.
@@ -79,11 +80,24 @@ namespace SOLDERA.API.TORLENO.XSFxml2TableCSV
                     ObjectAccessor.PickExtrusable(reader as IExtrusable);
                 lock (disposables)
                 {
+                    disposables.Add(Tuple.Create(reader, gz, fs));
                 }
                 return reader;
             };
             DisposableAction cluster = new DisposableAction(() =>
             {
+                lock (disposables)
+                {
+                    foreach (var d in disposables)
+                    {
+                        var disposableReader = d.Item1 as IDisposable;
+                        if (disposableReader != null)
+                            disposableReader.Dispose();
+                        d.Item2.Dispose();
+                        d.Item3.Dispose();
+                    }
+                    disposables.Clear();
+                }
             });
             try
             {
