@@ -253,12 +253,14 @@ namespace SOLDERA.API.TORLENO.XSFxml2TableCSV
                                 // The map is stored in cluster status so IDs are shared across all
                                 // sources and tables in the run. The lock stops two threads from
                                 // adding it at once.
+                                IDictionary<string, int> fileIdMap;
                                 lock (clusterStatus)
                                 {
                                     if (!clusterStatus.ContainsKey("@ProductFileInfo_FileIdMap"))
                                         clusterStatus.Add("@ProductFileInfo_FileIdMap", new Dictionary<string, int>());
+                                    fileIdMap = (IDictionary<string, int>)clusterStatus["@ProductFileInfo_FileIdMap"];
                                 }
-                                var fileIdMap = (IDictionary<string, int>)clusterStatus["@ProductFileInfo_FileIdMap"];
+                                int fileId;
                                 lock (fileIdMap)
                                 {
                                     // IDs start at 1 and go up by one for each new key. For
@@ -267,19 +269,20 @@ namespace SOLDERA.API.TORLENO.XSFxml2TableCSV
                                     // order in which files are first seen.
                                     if (!fileIdMap.ContainsKey(fileKey))
                                         fileIdMap.Add(fileKey, fileIdMap.Count + 1);
+                                    fileId = fileIdMap[fileKey];
                                 }
 
                                 // The ID is written before completeRow so it is in the row when
                                 // the row is emitted.
-                                row.WriteValue("@FileId", fileIdMap[fileKey].ToString(), true);
+                                row.WriteValue("@FileId", fileId.ToString(), true);
                                 completeRow(row);
                             }
                             box.Incompletes.Remove(row);
                         }
                         // The flag is set after the earlier rows are flushed, so it applies to the
-                        // file that this file@name starts. Matching is case sensitive, so ".EXE"
-                        // is not matched.
-                        sourceStatus["@.exe"] = value != null && value.EndsWith(".exe");
+                        // file that this file@name starts. Matching ignores case, so ".EXE" is
+                        // matched too.
+                        sourceStatus["@.exe"] = value != null && value.EndsWith(".exe", StringComparison.OrdinalIgnoreCase);
                     }
 
                     // Non-executable files keep being skipped until the next file@name.
