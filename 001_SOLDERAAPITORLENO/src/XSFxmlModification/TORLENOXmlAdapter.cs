@@ -445,6 +445,7 @@ namespace SOLDERA.API.TORLENO.XSFxmlModification
 
                                         //emit records by filtering out the records of unknown applications(versionId)
                                         var emitRecords_p = records.GetEnumerator();
+                                        var isEmitStarted = false;
                                         foreach (var record in versionIds)
                                         {
                                             var versionId = record.Value;
@@ -461,7 +462,11 @@ namespace SOLDERA.API.TORLENO.XSFxmlModification
                                                 isHonestVersionId = !String.IsNullOrEmpty(releaseId);
                                             }
 
-                                            emitRecords_p.MoveNext();
+                                            if (!isEmitStarted)
+                                            {
+                                                emitRecords_p.MoveNext();
+                                                isEmitStarted = true;
+                                            }
                                             do
                                             {
                                                 if (isHonestVersionId)
