@@ -143,7 +143,7 @@ obsolete=""#obsolete#""
                     {"ReplaceElementNameAdapter",XmlAdapter.ReplaceElementNameAdapter},
                     {"SkipElementAndInnerAdapter",XmlAdapter.SkipElementAndInnerAdapter},
                     
-                    {"TestReplaceApplicationdataAdapter",TORLENOXmlAdapter.FactorTORLENOAppdataAdapter(applicationCmdTemplate, applicationXmlTemplate,
+                    {"TestReplaceApplicationdataAdapter",TORLENOXmlAdapter.FactorTORLENOAppdataAdapter(hardwareDataCmdTemplate, applicationXmlTemplate,
                         (appCmdTemplate,hostId)=>{
                             using(var con = new SqlConnection(@"Data Source=(local);Initial Catalog=NORMALIZE;Integrated Security=SSPI;"))
                             {
