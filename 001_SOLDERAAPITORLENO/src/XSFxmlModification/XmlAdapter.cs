@@ -84,10 +84,10 @@ namespace SOLDERA.API.TORLENO.XSFxmlModification
                 var reader = @operator.Reader.Accessor;
                 var node = operand.RecordElement.Name;
                 var endOfScope = false;
-                // An empty element has no EndElement node, so depth starts at 1 and the
-                // self-closing start tag brings it straight to 0. A full element starts at 0 and
+                // An empty element has no EndElement node, so its self-closing start tag is
+                // counted up and straight back down. A full element starts at 0 and
                 // is counted up when its own start tag is met.
-                var branchDeep = reader.IsEmptyElement ? 1 : 0;
+                var branchDeep = 0;
 
                 // Returns true only when depth reaches 0, which closes the scope. Depth below 0
                 // means an end tag was seen with no matching start, and it throws.
@@ -119,19 +119,14 @@ namespace SOLDERA.API.TORLENO.XSFxmlModification
                     {
                         case XmlNodeType.Element:
                             // Only tags with the scope's own name are counted. For <a><a/></a>,
-                            // depth goes 1 at the outer start, stays 1 at the empty inner tag (0
-                            // is not reached on an empty nested tag only when depth was above 1: 2
-                            // to 1), and reaches 0 at </a>.
+                            // depth goes 1 at the outer start, 2 and back to 1 at the empty inner
+                            // tag, and reaches 0 at </a>.
                             if (reader.Name == node)
+                            {
+                                branchDeep++;
                                 if (reader.IsEmptyElement)
-                                {
-                                    if (!endHandler())
-                                        break;
-                                }
-                                else
-                                {
-                                    branchDeep++;
-                                }
+                                    endHandler();
+                            }
                             break;
                         case XmlNodeType.EndElement:
                             if (reader.Name == node)
@@ -225,7 +220,10 @@ namespace SOLDERA.API.TORLENO.XSFxmlModification
                 var writer = XmlWriter.Create(fileStream, factorXmlWriterSettings());
 
                 lock (disposables)
+                {
                     disposables.Add(new Tuple<IDisposable>(writer));
+                    disposables.Add(new Tuple<IDisposable>(fileStream));
+                }
 
                 return new SourceAccessor<XmlWriter, string>(writer, dst.Item1);
             };
@@ -575,7 +573,7 @@ namespace SOLDERA.API.TORLENO.XSFxmlModification
                         });
                     }
 
-                    if (!reader.IsEmptyElement)
+                    if (!isEmptyElement)
                     {
                         reader.MoveToContent();
                         reader.Read();
@@ -1113,12 +1111,20 @@ namespace SOLDERA.API.TORLENO.XSFxmlModification
                 });
             /// <summary>
             /// Buffers the whole element, rewrites every versionid attribute to the fixed value,
-            /// and then replays it. The records list belongs to this single static adapter, so
-            /// every file and thread that uses it shares that list.
+            /// and then replays it. The records list is kept in the per-file source status, so
+            /// each file has its own list.
             /// </summary>
             internal static readonly NodeAdapter TestReplaceVersionidAdapter = new Func<NodeAdapter>(() =>
             {
-                var records = new List<RecordElement>();
+                Func<AdapterOperand, List<RecordElement>> getRecords = (opr) =>
+                {
+                    lock (opr.SourceStatus)
+                    {
+                        if (!opr.SourceStatus.ContainsKey(@"@TestReplaceVersionidAdapter_Records"))
+                            opr.SourceStatus.Add(@"@TestReplaceVersionidAdapter_Records", new List<RecordElement>());
+                        return (List<RecordElement>)opr.SourceStatus[@"@TestReplaceVersionidAdapter_Records"];
+                    }
+                };
 
                 var adapterMapByType = XmlAdapter.DefaultAdapterMapByType.ToDictionary(item => item.Key, item =>
                 {
@@ -1134,10 +1140,11 @@ namespace SOLDERA.API.TORLENO.XSFxmlModification
                 return FactorElementScopeAdapter(
                         new NodeAdapter((optRead, oprRead) =>
                         {
-                            RecordElementMacro(optRead.Reader.Accessor, records);
+                            RecordElementMacro(optRead.Reader.Accessor, getRecords(oprRead));
                         }),
                         new NodeAdapter((optEnd, oprEnd) =>
                         {
+                            var records = getRecords(oprEnd);
                             lock (records)
                             {
                                 foreach (var item in records.Where(r => r.NodeType == XmlNodeType.Attribute && r.Name == @"versionid"))
