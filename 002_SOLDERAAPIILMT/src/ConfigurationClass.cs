@@ -35,8 +35,10 @@ namespace SOLDERA.API.ILMT
         [XmlElement(ElementName = "passThroughValues")]
         public StringBuilder passThrough { get; set; }
 
+        [XmlIgnore]
         [XmlElement(ElementName = "apiConfig")]
         public Dictionary<string, Dictionary<string, List<MappedValue>>> apiDict { get; set; }
+        [XmlIgnore]
         [XmlElement(ElementName = "TableSettings")]
         public Dictionary<string, TableSettings> TableSettings { get; set; }
         /// <summary>
