@@ -38,10 +38,10 @@ namespace SOLDERA.API.ILMT.flattenJSONModel
 	{
 		public int total;
 		/// <summary>
-		/// Each element is the wrapper class itself, with no Row properties of its own, not its
-		/// nested Row.
+		/// Each element is the nested Row of the wrapper class, which carries the row
+		/// properties.
 		/// </summary>
-		public List<GS_WORKSTATION_STATUS> rows { get; set; }
+		public List<GS_WORKSTATION_STATUS.Row> rows { get; set; }
 	}
 
 	class GS_PC_BIOS_Flattened
@@ -54,10 +54,9 @@ namespace SOLDERA.API.ILMT.flattenJSONModel
 	{
 		public int total;
 		/// <summary>
-		/// Each element is the outer class, not SystemSoftwareFile.Row, so no file fields are
-		/// carried.
+		/// Each element is SystemSoftwareFile.Row, which carries the file fields.
 		/// </summary>
-		public List<SystemSoftwareFile> rows { get; set; }
+		public List<SystemSoftwareFile.Row> rows { get; set; }
 	}
 
 	class ProductFileInfoFlattened
