@@ -339,9 +339,8 @@ namespace SOLDERA.API.ILMT
 
                     newflattenGS_OPERATING_SYSTEM.id = obj.id;
                     newflattenGS_OPERATING_SYSTEM.os = obj.os;
-                    // A row without this list throws here. The catch then makes the whole export
-                    // return null, not just drop that row.
-                    if (obj.detailed_hw_operating_systems.Count > 0)
+                    // A row without this list keeps major_version unset here.
+                    if (obj.detailed_hw_operating_systems != null && obj.detailed_hw_operating_systems.Count > 0)
                     {
                         // The last entry with a non-null major_version wins.
                         foreach (JSONmodel.GS_OPERATING_SYSTEM.DetailedHwOperatingSystem detailedHW in obj.detailed_hw_operating_systems)
@@ -396,9 +395,9 @@ namespace SOLDERA.API.ILMT
                         gs_PC_BIOS.processor_brand = obj.computer_hardware.processor_brand;
                     }
 
-                    // The last non-null serial number wins. A row without this list throws, and
-                    // the whole export returns null.
-                    if (obj.detailed_hw_smbios.Count > 0)
+                    // The last non-null serial number wins. A row without this list keeps
+                    // system_serial_number unset.
+                    if (obj.detailed_hw_smbios != null && obj.detailed_hw_smbios.Count > 0)
                     {
                         foreach (JSONmodel.GS_PC_BIOS.DetailedHwSmbio smBio in obj.detailed_hw_smbios)
                         {
@@ -550,8 +549,8 @@ namespace SOLDERA.API.ILMT
                     newflattenPASS_THROUGH_A.product_release = obj.product_release;
                     newflattenPASS_THROUGH_A.component_detailed_version = obj.component_detailed_version;
                     // The last non-null discovery_path wins. A row without discovery_details
-                    // throws and the whole export returns null.
-                    if (obj.discovery_details.Count > 0)
+                    // keeps discovery_path unset.
+                    if (obj.discovery_details != null && obj.discovery_details.Count > 0)
                     {
                         foreach (JSONmodel.PASS_THROUGH_A.DiscoveryDetail discoveryDetail in obj.discovery_details)
                         {
