@@ -241,6 +241,8 @@ namespace SOLDERA.Common.ADO.AthenaADO
                     var sw = new System.Diagnostics.Stopwatch();
                     sw.Start();
 
+                    try
+                    {
                     using (var conn = new AthenaConnection())
                     {
                         // The settings are copied into a new dictionary so that changing the
@@ -258,6 +260,12 @@ namespace SOLDERA.Common.ADO.AthenaADO
                         var rd = sharecmd.ExecuteReader();
                         while (rd.Read()) { }
                         rd.Close();
+                    }
+                    }
+                    catch
+                    {
+                        versionReset.Version = 0;
+                        throw;
                     }
 
                     var elapsed = sw.Elapsed;
