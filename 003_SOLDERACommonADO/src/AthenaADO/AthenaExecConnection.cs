@@ -365,6 +365,8 @@ namespace SOLDERA.Common.ADO.AthenaADO
                 {
                     athenaConnection.AWSAthenaClient.Dispose();
                     athenaConnection.Dispose();
+                    athenaConnection = null;
+                    amazonClient = null;
                 }
                 catch (Exception ex)
                 {
