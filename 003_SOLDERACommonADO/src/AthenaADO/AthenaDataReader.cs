@@ -293,13 +293,18 @@ namespace SOLDERA.Common.ADO.AthenaADO
         }
 
         /// <summary>
-        /// Read relies on NextResult to choose the reader, then reads from that reader.
+        /// Read relies on NextResult to choose the reader, then reads from that reader. A reader
+        /// whose last page comes back empty has no row, so NextResult moves on to the next one.
         /// </summary>
         public override bool Read()
         {
-            if (!this.NextResult()) return false;
-            this.assertCurrentDataReader();
-            return this.currentDataReader.Read();
+            while (this.NextResult())
+            {
+                this.assertCurrentDataReader();
+                if (this.currentDataReader.Read()) return true;
+                this.readCounter--;
+            }
+            return false;
         }
 
         public override IEnumerator GetEnumerator()

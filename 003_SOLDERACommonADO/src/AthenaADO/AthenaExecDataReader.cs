@@ -188,6 +188,8 @@ namespace SOLDERA.Common.ADO.AthenaADO
         {
             SOLDERALogger.DEFAULT.Debug("[Thread id="+Thread.CurrentThread.ManagedThreadId+"], AthenaExecDataReader close.");
             rowsCurrentBlock.Clear();
+            closed = true;
+            eventRowReadRequests.Set();
             var client = readerConfig.Connection.AmazonClient;
             client.Close();
             SOLDERALogger.DEFAULT.Info("[Thread id=" + Thread.CurrentThread.ManagedThreadId + "], " + client.GetType().Name + " Reader read count of rows: " + dataRowReadCount + "\r\n" + client.GetDescribeConnection().GetDisplayName());
@@ -349,7 +351,7 @@ namespace SOLDERA.Common.ADO.AthenaADO
                 return false;
             }
             ReadCore();
-            return true;
+            return !eventRowReadRequests.WaitOne(0);
         }
 
         /// <summary>
@@ -460,7 +462,10 @@ namespace SOLDERA.Common.ADO.AthenaADO
                 }
                 if (getQueryResultsResponse.ResultSet.Rows.Count == 0)
                 {
-                    nextResultCursored = false;
+                    if (string.IsNullOrEmpty(readerConfig.ROW_VALUE_Name))
+                    {
+                        nextResultCursored = false;
+                    }
                     eventRowNextReleases.Set();
                     break;
                 }
@@ -576,6 +581,11 @@ namespace SOLDERA.Common.ADO.AthenaADO
 
 
                 eventRowReadRequests.WaitOne();
+                if (closed)
+                {
+                    getQueryResultsResponse.NextToken = null;
+                    return false;
+                }
                 eventRowReadRequests.Reset();
                 rowCursored = result;
                 dataRowReadCount++;
@@ -634,12 +644,15 @@ namespace SOLDERA.Common.ADO.AthenaADO
         }
 
         /// <summary>
-        /// MaxResults is reset on every attempt. Query time is added to the reader, command and
-        /// connection totals.
+        /// MaxResults is reset on the first attempt when a page size is set. Query time is added to
+        /// the reader, command and connection totals.
         /// </summary>
         GetQueryResultsResponse MakePageRequest(GetQueryResultsRequest getQueryResultsRequest, int count)
         {
-            getQueryResultsRequest.MaxResults = readerConfig.MaxPageSize;
+            if (count == 0 && readerConfig.MaxPageSize > 0)
+            {
+                getQueryResultsRequest.MaxResults = readerConfig.MaxPageSize;
+            }
             try
             {
                 if (readerConfig.DEBUG_MakePageRequest_Begin != null)
@@ -688,13 +701,14 @@ namespace SOLDERA.Common.ADO.AthenaADO
             }
             else
             {
-                if (count < 3)
+                // A page size of 0 or less leaves MaxResults unset; halving never goes below 1.
+                if (count < 3 && readerConfig.MaxPageSize > 0)
                 {
                     getQueryResultsRequest.MaxResults = readerConfig.MaxPageSize;
                 }
-                else
+                else if (readerConfig.MaxPageSize > 0)
                 {
-                    getQueryResultsRequest.MaxResults = readerConfig.MaxPageSize / 2;
+                    getQueryResultsRequest.MaxResults = Math.Max(1, readerConfig.MaxPageSize / 2);
                 }
                 SOLDERALogger.DEFAULT.Warn("[Thread id=" + Thread.CurrentThread.ManagedThreadId + "], traffic exception detected, resume reading by re-communication. set getQueryResultsRequest MaxResults=" + getQueryResultsRequest.MaxResults + ". resume reading at retry of " + count + ". In next 0.5 minutes.", ex);
                 // Each throttled retry blocks the background task for 30 seconds, so five retries
