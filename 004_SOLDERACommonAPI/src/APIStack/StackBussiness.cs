@@ -113,9 +113,12 @@ namespace SOLDERA.Common.API.APIStack
                 Directory.Delete(extractOutputP, true);
             }
             // Must come after GenerateQueriesTxt, which reads this entry.
-            if (tasksExtractOutput.ContainsKey(apiSessionId))
+            lock (tasksExtractOutput)
             {
-                tasksExtractOutput.Remove(apiSessionId);
+                if (tasksExtractOutput.ContainsKey(apiSessionId))
+                {
+                    tasksExtractOutput.Remove(apiSessionId);
+                }
             }
 
             return result;
@@ -158,7 +161,7 @@ namespace SOLDERA.Common.API.APIStack
                     throw;
                 }
                 // Dictionary is not thread-safe, and the iterations finish concurrently.
-                lock (tasks)
+                lock (tasksExtractOutput)
                 {
                     extractOutput[task.Key] = outputP;
                     // The session entry points to the same dictionary being filled, so it is
@@ -181,13 +184,13 @@ namespace SOLDERA.Common.API.APIStack
             //queries name and queries path
             Dictionary<string/*queriesName*/, string[]/*queriesPath*/> queriesPathGroup = tasksExtractOutput[apiSessionId].SelectMany(i =>
             {
-                // The group key drops at most one trailing digit. "orders" and "orders1" share the
-                // key "orders", while "orders12" keys as "orders1".
+                // The group key drops all trailing digits, so "orders", "orders1" and "orders12"
+                // share the key "orders".
                 return (from ii in Directory.GetFiles(i.Value)
                         where ii.EndsWith(".csv", StringComparison.InvariantCultureIgnoreCase)
                         select ii.Substring(0, ii.Length - ".csv".Length));
-            }).GroupBy(i => i.Substring(0, i.Length - Regex.Match(i, @"\d?$").Value.Length))
-            .ToDictionary(i => Path.GetFileName(i.Key), i => i.Select(ii => ii + ".csv").ToArray());
+            }).GroupBy(i => Path.GetFileName(i.Substring(0, i.Length - Regex.Match(i, @"\d*$").Value.Length)))
+            .ToDictionary(i => i.Key, i => i.Select(ii => ii + ".csv").ToArray());
 
             //Move Source To new folder
             foreach (string queriesNameP in queriesPathGroup.Keys)
@@ -365,7 +368,7 @@ namespace SOLDERA.Common.API.APIStack
                 try
                 {
                     SOLDERA.Common.API.ConfigItem.ParameterTable parameterTable = new SOLDERA.Common.API.ConfigItem.ParameterTable(() => (SOLDERALog.SOLDERALogger.DEFAULT), SOLDERA.Common.API.ConfigItem.ParameterTable.FormatKeyDefault);
-                    stackConfig = StackConfig.LoadXml(parameterTable.EscapeObject(apiTaskDTO.Source, configFileXml), true);
+                    stackConfig = StackConfig.LoadXml(apiTaskDTO == null ? configFileXml : parameterTable.EscapeObject(apiTaskDTO.Source, configFileXml), true);
                 }
                 catch (ConfigParseException)
                 {
