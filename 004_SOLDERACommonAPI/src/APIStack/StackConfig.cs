@@ -108,7 +108,7 @@ namespace SOLDERA.Common.API.APIStack
                 throw new Exception("Following connections does not have Name value：\r\n" + string.Join("\r\n", emptyNameConns.Select(i => XElement.Parse(i.OuterXml))));
             }
 
-            var childComps = root.ChildNodes.Cast<XmlElement>().Except(connections.Values).Except(new XmlElement[] { (XmlElement)root.SelectSingleNode("Tables") });
+            var childComps = root.ChildNodes.OfType<XmlElement>().Except(connections.Values).Except(new XmlElement[] { (XmlElement)root.SelectSingleNode("Tables") });
 
             //所有的后代查询语句节点需标记Connection属性
             var compsByConn = from i in childComps group i by (BussinessHelper.Default.GetAttributeValue(i, "Connection") ?? "") into gp select gp;
