@@ -24,7 +24,7 @@ namespace SOLDERA.Common.API
         public void InitAPIServiceAccess()
         {
             ServicePointManager.ServerCertificateValidationCallback += delegate (object se, X509Certificate cert, X509Chain chain, SslPolicyErrors sslerror) { return sslerror == SslPolicyErrors.None; };
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;//解决The request was aborted: Could not create SSL/TLS secure channel.
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;//解决The request was aborted: Could not create SSL/TLS secure channel.
         }
         /// <summary>
         /// 将文件copy到一个指定文件夹，否则源文件夹没有办法循环使用，
