@@ -86,8 +86,7 @@ namespace SOLDERA.Common.API
                             return TestDropBundle(val) ? null : result;
                         case ReturnHandling.AssignValue:
                             //new assign for result
-                            if (result.ContainsKey(calculate.AssignField))
-                                AssignValue(calculate, val, result);
+                            AssignValue(calculate, val, result);
                             AssignValue(calculate, val, resultOnFalse);
                             break;
                         default:
