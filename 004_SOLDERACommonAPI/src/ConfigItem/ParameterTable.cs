@@ -89,7 +89,7 @@ namespace SOLDERA.Common.API.ConfigItem
             // Compares dot-separated parts from the left. When both run out together they are
             // equal, so the result is true. Extra parts on the server side count as greater, so
             // "4.2.1" against "4.2" gives true, while "4.2" against "4.2.1" gives false. A
-            // non-numeric part such as "*" makes int.Parse throw.
+            // "*" part counts as equal to any part at the same position.
             for (int i=0; ;i++)
             {
                 if (serveVersionArray.Length <= i && applyVersionArray.Length <= i)
@@ -103,6 +103,10 @@ namespace SOLDERA.Common.API.ConfigItem
                 else if (applyVersionArray.Length <= i && serveVersionArray.Length > i)
                 {
                     return true;
+                }
+                else if (serveVersionArray[i] == "*" || applyVersionArray[i] == "*")
+                {
+                    continue;
                 }
                 else if (int.Parse(serveVersionArray[i]) > int.Parse(applyVersionArray[i]))
                 {
