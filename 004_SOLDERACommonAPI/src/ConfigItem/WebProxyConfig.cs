@@ -8,8 +8,8 @@ namespace SOLDERA.Common.API.ConfigItem
 {
     /// <summary>
     /// Proxy settings read from appSettings. Nullable backing fields let the getters report false
-    /// until a key is actually set, and NetworkCredential is copied by reference into every session
-    /// made from this one.
+    /// until a key is actually set, and NetworkCredential is copied by reference into a session
+    /// made from this one without a config section, and by value otherwise.
     /// </summary>
     public class WebProxyConfig : SessionManager
     {
@@ -90,8 +90,9 @@ namespace SOLDERA.Common.API.ConfigItem
             if (value is AppSettingsSection)
             {
                 AppSettingsSection appSettingsSection = (AppSettingsSection)value;
+                wp.NetworkCredential.UserName = this.NetworkCredential?.UserName;
+                wp.NetworkCredential.Password = this.NetworkCredential?.Password;
                 wp.ReadConfig(appSettingsSection);
-                this.AttachUnmanagedItems(wp);
                 return wp;
             }
 
@@ -112,8 +113,9 @@ namespace SOLDERA.Common.API.ConfigItem
             if (value is AppSettingsSection)
             {
                 AppSettingsSection appSettingsSection = (AppSettingsSection)value;
+                wp.NetworkCredential.UserName = this.NetworkCredential?.UserName;
+                wp.NetworkCredential.Password = this.NetworkCredential?.Password;
                 wp.ReadConfig(appSettingsSection);
-                this.AttachUnmanagedItems(wp);
                 return wp;
             }
 
