@@ -393,6 +393,8 @@ namespace SOLDERA.Common.API
             Dictionary<string, List<string>> headersSplitCxtRefs, Dictionary<string, Tuple<string, string>> headerDetailsSplitCxtRefs, string queryKeyFromPages, FlatTableSplitPageCtx splitCtx, string ctxKey)
         {
             var rows = page.Rows.Select((rowValues, rowIndex) => {
+                try
+                {
                 //original column may not exists in rowValues.
                 return rowHeaders
                 .Select((i, headerIndex) => headerIndex)
@@ -446,7 +448,17 @@ namespace SOLDERA.Common.API
                         }
                 })
                 .ToDictionary(extField => extField.Item1, extField => extField.Item2);
-            });
+                }
+                catch(Exception ex)
+                {
+                    this.PrintErrorSource(config, ctxKey, "", new Exception("process [row] in errors", ex));
+                    if(retryHandling.DropDataOnErrorScopeLevel < DropDataOnErrorScopeLevels.Normalized.Row)
+                    {
+                        throw;
+                    }
+                    return null;
+                }
+            }).Where(row => row != null);
 
             return rows;
         }
@@ -476,7 +488,7 @@ namespace SOLDERA.Common.API
 
             //map each split page to its headers.
             headersSplitCxtRefs =
-            headerDetailsSplitCxtRefs.ToDictionary(i => i.Value.Item1, i => splitCtx.SplitPages[i.Value.Item1].Headers.ToList());
+            headerDetailsSplitCxtRefs.GroupBy(i => i.Value.Item1).ToDictionary(g => g.Key, g => splitCtx.SplitPages[g.Key].Headers.ToList());
 
             // The sub-page's own headers come first so that their indexes line up with the row
             // values. External headers are appended after them, so their indexes fall past the row
