@@ -319,7 +319,10 @@ namespace SOLDERA.Common.API
             var lastActiveTime = DateTime.Now;
             lock (_msgSessions)
             {
-                _queueInstances[apiSessionId] = this;
+                lock (_queueInstances)
+                {
+                    _queueInstances[apiSessionId] = this;
+                }
                 // Keys are copied first because removing from a dictionary while enumerating it
                 // throws.
                 int[] queueSessionIds = _msgSessions.Keys.ToArray();
