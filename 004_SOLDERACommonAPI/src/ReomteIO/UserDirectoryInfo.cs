@@ -24,12 +24,13 @@ namespace SOLDERA.Common.API.ReomteIO
 
         private void Connect()
         {
-            pathInfo.ConnectDirectory();
+            if (pathInfo != null)
+                pathInfo.ConnectDirectory();
         }
 
         /// <summary>
-        /// With this constructor alone pathInfo stays null, so PathAssignedName and every method
-        /// that calls Connect throw a NullReferenceException.
+        /// With this constructor alone pathInfo stays null, so PathAssignedName throws a
+        /// NullReferenceException and Connect does nothing.
         /// </summary>
         public UserDirectoryInfo(string directoryName)
         {
