@@ -20,12 +20,13 @@ namespace SOLDERA.Common.API.ReomteIO
 
         private void Connect()
         {
-            pathInfo.ConnectFile();
+            if (pathInfo != null)
+                pathInfo.ConnectFile();
         }
 
         /// <summary>
-        /// pathInfo stays null here, so MoveTo and CopyTo throw a NullReferenceException, which
-        /// they wrap as a FrontException.
+        /// pathInfo stays null here, so MoveTo and CopyTo skip connecting and act on the local
+        /// path directly.
         /// </summary>
         public UserFileInfo(string fileName)
         {
