@@ -427,9 +427,8 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
         }
 
         /// <summary>
-        /// The copy shares the default map and carries over values and counts, but not the
-        /// committed flags, so a shape of the copy can be committed again without adding to
-        /// CommitCount.
+        /// The copy shares the default map and carries over values, counts and the committed
+        /// flags, so a shape already committed in the original is not counted again in the copy.
         /// </summary>
         public PuzzleBoxRow Clone()
         {
@@ -438,6 +437,7 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                 puzzleBoxRow.ShapeValueMap[shape] = ShapeValueMap[shape];
             puzzleBoxRow.ShapeCount = ShapeCount;
             puzzleBoxRow.CommitCount = CommitCount;
+            puzzleBoxRow.valueCommitedMap = new Dictionary<string, bool>(valueCommitedMap);
             return puzzleBoxRow;
         }
 
