@@ -36,8 +36,8 @@ namespace SOLDERA.Common.API.StreamAdapter.ColliderTransform
                 var macroMap = allMacroOfToken
                                 .Where(m => {
                                     var macroParmGroup = m.Groups["macroParm"];
-                                    if (macroParmGroup == null || String.IsNullOrEmpty(macroParmGroup.Value)) return false;
-                                    var macroParmCombine = macroParmGroup.Value.Split(new[]{"*"}, StringSplitOptions.RemoveEmptyEntries);
+                                    if (macroParmGroup == null || macroParmGroup.Captures.Count == 0 || String.IsNullOrEmpty(macroParmGroup.Captures[0].Value)) return false;
+                                    var macroParmCombine = macroParmGroup.Captures[0].Value.Split(new[]{"*"}, StringSplitOptions.RemoveEmptyEntries);
                                     // Only blocks whose parameter text starts with the
                                     // star-separated flag "1" are selected, e.g. "*1*x" gives
                                     // ["1","x"].
