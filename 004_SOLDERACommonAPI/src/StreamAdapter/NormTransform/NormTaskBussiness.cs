@@ -106,9 +106,9 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
                                         var fieldTemplate = $"<Field Name=\"{f.Desire}\" DataType=\"NVARCHAR(1024)\" Nullable=\"1\" DefaultValue=\"\" Comment=\"\" FileColumnName=\"{f.Desire}\"/>";
                                         try
                                         {
-                                            // A decoded extension without T4Template yields null,
-                                            // which string.Join writes as an empty line.
-                                            fieldTemplate = Json.Decode(f.Extension).T4Template;
+                                            // A decoded extension without T4Template keeps the
+                                            // default line.
+                                            fieldTemplate = Json.Decode(f.Extension).T4Template ?? fieldTemplate;
                                         }
                                         catch (Exception ex)
                                         {
@@ -227,7 +227,7 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
                         try
                         {
                             // A T4Template in the extension replaces the whole start-tag line.
-                            table = Json.Decode(passThroughTableConfig.Extension).T4Template;
+                            table = Json.Decode(passThroughTableConfig.Extension).T4Template ?? table;
                         }
                         catch
                         { }
@@ -251,7 +251,7 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
                                     var fieldTemplate = $"<Field Name=\"{f.Desire}\" DataType=\"NVARCHAR(1024)\" Nullable=\"1\" DefaultValue=\"\" Comment=\"\" FileColumnName=\"{f.Desire}\"/>";
                                     try
                                     {
-                                        fieldTemplate = Json.Decode(f.Extension).T4Template;
+                                        fieldTemplate = Json.Decode(f.Extension).T4Template ?? fieldTemplate;
                                     }
                                     catch (Exception ex)
                                     {
