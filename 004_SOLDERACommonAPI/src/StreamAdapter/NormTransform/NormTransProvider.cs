@@ -28,7 +28,7 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
             var argsDTO = new PuzzleTransformArgs {
                 InputFolder = args.InFolder,
                 OutputFolder = args.OutFolder,
-                InputFetchSize = 0 > args.BatchSize ? default(int?) : args.BatchSize,
+                InputFetchSize = 0 >= args.BatchSize ? default(int?) : args.BatchSize,
                 TransformConfig = args.PuzzleTransConfigObject == null ? readPuzzleTransformConfig() : null,
                 TransformConfigObject = args.PuzzleTransConfigObject,
                 ApiExtensionsDTO = new APIExtensionsDTO {
@@ -138,7 +138,7 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
             var files = test.Item3;
             // Example: 10 files with a fetch size of 3 means only the 3 oldest are copied or
             // recorded.
-            if (argsDTO.InputFetchSize.HasValue && 0 <= argsDTO.InputFetchSize) files = files.Take(argsDTO.InputFetchSize.Value).ToArray();
+            if (argsDTO.InputFetchSize.HasValue && 0 < argsDTO.InputFetchSize) files = files.Take(argsDTO.InputFetchSize.Value).ToArray();
             var isInput2RemoteWorkFolderScenario = test.Item2;
             {
                 if (!isInput2RemoteWorkFolderScenario) {
@@ -269,9 +269,9 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
 
         private void ExtractFile2Csv(APISourceStreamBase args, string workPathSourceCopy, string workPathExtract) {
             var argsDTO = FactorPuzzleTransformArgs(args);
-            // Repeats the rule from FactorPuzzleTransformArgs, so a negative batch size gives
+            // Repeats the rule from FactorPuzzleTransformArgs, so a batch size of 0 or less gives
             // null.
-            argsDTO.InputFetchSize = 0 > args.BatchSize ? default(int?) : args.BatchSize;
+            argsDTO.InputFetchSize = 0 >= args.BatchSize ? default(int?) : args.BatchSize;
             argsDTO.OutputFolder = workPathExtract;
             // Must run before the transform: it sets InputFolder and InputFiles and fills the work
             // copy.
