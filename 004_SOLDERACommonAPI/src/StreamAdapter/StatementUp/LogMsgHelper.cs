@@ -34,10 +34,9 @@ namespace SOLDERA.Common.API.StreamAdapter.StatementUp {
                 }
                 logged = (int[])contextContainer[tokenKey];
             }
-            // A level of 0 always gives token 0, which matches the zero-filled initial array, so
-            // level-0 messages are always collapsed; hash collisions can collapse unrelated
-            // messages too.
-            var token = (msg.GetHashCode() + (ex == null ? 0 : ex.GetHashCode())) * level;
+            // Hash collisions, including a token of 0 matching the zero-filled initial array, can
+            // collapse unrelated messages.
+            var token = unchecked((msg.GetHashCode() + (ex == null ? 0 : ex.GetHashCode())) * 31 + level);
             if(logged.Any(t => t == token))
             {
                 @operator(".", null, level);
