@@ -45,10 +45,9 @@ namespace SOLDERA.Common.API.StreamAdapter.XmlModification
                  XmlReader reader = @operator.Reader.Accessor;
                  string queueName = operand.RecordElement.Name;
                  bool endOfScope = false;
-                 // An empty start element has no matching end tag, so depth starts at 1 and the
-                 // first decrement closes the scope; a non-empty one starts at 0 and is raised
-                 // when the loop sees it.
-                 int branchDeep = reader.IsEmptyElement ? 1 : 0;
+                 // Depth starts at 0 and is raised at each start tag of the scope's name. An empty
+                 // one has no matching end tag, so it is lowered again at once.
+                 int branchDeep = 0;
 
                  // Lowers depth by one and marks the scope closed when it reaches zero; a negative
                  // depth means an end tag without a matching start and throws.
@@ -80,16 +79,10 @@ namespace SOLDERA.Common.API.StreamAdapter.XmlModification
                          case XmlNodeType.Element:
                              if (reader.Name == queueName)
                              {
+                                 branchDeep++;
                                  if (reader.IsEmptyElement == true)
                                  {
-                                     if (branchCounter() == true)
-                                     {
-                                         break;
-                                     }
-                                 }
-                                 else
-                                 {
-                                     branchDeep++;
+                                     branchCounter();
                                  }
                              }
                              break;
@@ -198,6 +191,7 @@ namespace SOLDERA.Common.API.StreamAdapter.XmlModification
                 lock (disposables)
                 {
                     disposables.Add(new Tuple<IDisposable>(writer));
+                    disposables.Add(new Tuple<IDisposable>(fs));
                 }
                 return new SourceAccessor<XmlWriter, string>(writer, src.Item1);
             };
@@ -371,7 +365,7 @@ namespace SOLDERA.Common.API.StreamAdapter.XmlModification
             // Runs after the using block, so failed readers and writers are already disposed and
             // the files are no longer held. The list entries are snapshotted with ToArray because
             // the loop changes the collection.
-            foreach (var excptItem in apiExtensionsDTO.CollInputException.Where(ii => ii.StartsWith("@COPY2EX|")).ToArray())
+            foreach (var excptItem in (apiExtensionsDTO?.CollInputException ?? Enumerable.Empty<string>()).Where(ii => ii.StartsWith("@COPY2EX|")).ToArray())
             {
                 apiExtensionsDTO.CollInputException.Remove(excptItem);
                 var excptArg = excptItem.Substring("@COPY2EX|".Length);
@@ -384,7 +378,7 @@ namespace SOLDERA.Common.API.StreamAdapter.XmlModification
             }
 
             // Partial outputs of failed inputs are removed. The marker is replaced by "path>".
-            foreach (var excptItem in apiExtensionsDTO.CollInputException.Where(ii => ii.StartsWith("@DELETE|")).ToArray())
+            foreach (var excptItem in (apiExtensionsDTO?.CollInputException ?? Enumerable.Empty<string>()).Where(ii => ii.StartsWith("@DELETE|")).ToArray())
             {
                 apiExtensionsDTO.CollInputException.Remove(excptItem);
                 var excptArg = excptItem.Substring("@DELETE|".Length);
@@ -488,8 +482,8 @@ namespace SOLDERA.Common.API.StreamAdapter.XmlModification
                 {
                     // Markers are added only for the resources that were actually created. The
                     // collection is used from parallel tasks, so it must tolerate concurrent Add.
-                    if (reader != null) apiExtensionsDTO.CollInputException.Add("@COPY2EX|" + reader.Source);
-                    if (writer != null) apiExtensionsDTO.CollInputException.Add("@DELETE|" + writer.Source);
+                    if (reader != null && apiExtensionsDTO != null) apiExtensionsDTO.CollInputException.Add("@COPY2EX|" + reader.Source);
+                    if (writer != null && apiExtensionsDTO != null) apiExtensionsDTO.CollInputException.Add("@DELETE|" + writer.Source);
 
                     throw new Exception(String.Format("Stream issue catched, no further operation performed. this document maybe skipped. {0}", id), ex);
                 }
@@ -582,7 +576,7 @@ namespace SOLDERA.Common.API.StreamAdapter.XmlModification
                         records.Add(new RecordElement { NodeType = XmlNodeType.Attribute, Name = reader.Name, Value = reader.Value });
                     }
 
-                    if (!reader.IsEmptyElement)
+                    if (!isEmptyElement)
                     {
                         reader.MoveToContent();
                         reader.Read();
