@@ -174,8 +174,10 @@ namespace SOLDERA.Common.API
                 new StringReader(responseBody),
                 new XmlReaderSettings() { DtdProcessing = DtdProcessing.Ignore }
                 );
-            while (xr.Read())
+            bool skipped = false;
+            while ((skipped && !xr.EOF) || xr.Read())
             {
+                skipped = false;
                 switch (xr.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -187,6 +189,7 @@ namespace SOLDERA.Common.API
                         {
                             log().Debug(cur + " skipping path: " + string.Join("/",path[cur].Concat(new[] { xr.LocalName.ToUpper() })));
                             xr.Skip();
+                            skipped = true;
                         }
                         else
                         {
@@ -211,13 +214,17 @@ namespace SOLDERA.Common.API
                                 // next row
                                 row[cur] = new Dictionary<string, string>();
                             }
+                            if (xr.IsEmptyElement)
+                            {
+                                goto case XmlNodeType.EndElement;
+                            }
                         }
                         break;
                     case XmlNodeType.Text:
                     case XmlNodeType.CDATA:
                         // Text outside a row is not stored in the table, but it can still set the
                         // next-page marker.
-                        if (row[cur] != null)
+                        if (row[cur] != null && string.Join("/", path[cur]).Length > refers[cur].Length)
                         {
                             // cut off ROOT
                             var header = string.Join("/", path[cur]).Substring(refers[cur].Length+1);
