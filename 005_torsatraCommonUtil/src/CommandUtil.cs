@@ -37,15 +37,16 @@ namespace torsatra.Common.Util
                 northProcess.StandardInput.WriteLine(command);
                 northProcess.StandardInput.WriteLine("exit");
 
-                // Standard error is read in full before standard output. If the child fills the
-                // output pipe first, both sides wait on each other and the call never returns.
+                // Standard output is drained in the background while standard error is read,
+                // so neither pipe can fill up and block the child.
+                var outputTask = northProcess.StandardOutput.ReadToEndAsync();
                 errorMsg = northProcess.StandardError.ReadToEnd();
                 if (!string.IsNullOrEmpty(errorMsg))
                 {
                     SOLDERALogger.DEFAULT.ErrorFormat("Error occurred when executing command line [{0}]: [{1}]", command, errorMsg);
                 }
 
-                outputMsg = northProcess.StandardOutput.ReadToEnd();
+                outputMsg = outputTask.Result;
                 if (!string.IsNullOrEmpty(outputMsg)) {
                     SOLDERALogger.DEFAULT.DebugFormat("Command output message: [{0}]", outputMsg);
                 }
@@ -71,8 +72,8 @@ namespace torsatra.Common.Util
         }
 
         /// <summary>
-        /// Same as the overload above except that standard output is redirected and never read, so
-        /// a command that writes enough output to fill the pipe blocks.
+        /// Same as the overload above except that standard output is redirected and drained
+        /// without being returned.
         /// </summary>
         public static bool ExecuteCmdCommand(string commandLine, ref string errormsg)
         {
@@ -93,7 +94,9 @@ namespace torsatra.Common.Util
                 northProcess.StandardInput.WriteLine(command);
                 northProcess.StandardInput.WriteLine("exit");
 
+                var outputTask = northProcess.StandardOutput.ReadToEndAsync();
                 errormsg = northProcess.StandardError.ReadToEnd();
+                outputTask.Wait();
                 if (!string.IsNullOrEmpty(errormsg))
                 {
                     SOLDERALogger.DEFAULT.ErrorFormat("Error occurred when executing command line [{0}]: [{1}]", command, errormsg);
@@ -314,10 +317,10 @@ namespace torsatra.Common.Util
                 // inputStr is set to the command line that was run, not to any input sent to the
                 // process.
                 inputStr = fileName + " " + paras;
+                var errorTask = StandardError ? process.StandardError.ReadToEndAsync() : null;
                 if (standardOutput)
                 {
-                    // Output is read in full before standard error, so a child that fills the
-                    // error pipe first can deadlock this call.
+                    // Standard error is drained in the background while output is read.
                     outputStr = process.StandardOutput.ReadToEnd();
                     if (outputStr.Length > 0)
                     {
@@ -327,7 +330,7 @@ namespace torsatra.Common.Util
                 }
                 if (StandardError)
                 {
-                    errorStr = process.StandardError.ReadToEnd();
+                    errorStr = errorTask.Result;
                     if (errorStr.Length > 0)
                     {
                         SOLDERALogger.DEFAULT.Log(errorStr);
