@@ -958,6 +958,11 @@ namespace soldera.Extractor
                         fileIndex = readIndex / te.MaxLine;
                         outputFileName = OutputFilePath + "\\" + te.GetOutputFileName(fileIndex);
                         OutFilesNames.Add(outputFileName);
+                        if (ftRows.Count > 0)
+                        {
+                            ftWriter.WriteRow(ftRows);
+                            ftRows = new List<FTRow>();
+                        }
                         CloseTextWriter(csvTextWriter);
                         CloseFTWriter(ftWriter);
                         csvTextWriter = new StreamWriter(outputFileName, false, Encoding.UTF8);
@@ -1159,9 +1164,10 @@ namespace soldera.Extractor
                     if (te.IsHiddenFiled(row["ColumnName"].ToString()))
                         continue;
                     string filedName = row["ColumnName"].ToString().ToLower();
-                    if (readIndex == 0 && manager.CheckField(filedName, tableName))
+                    if (manager.CheckField(filedName, tableName))
                     {
-                        fieldList.Add(j);
+                        if (readIndex == 0)
+                            fieldList.Add(j);
                         // Whether a protected field is cached comes from the filter manager's
                         // cache list for this table.
                         fieldCacheMap[j] = cacheFileds.Contains(filedName);
