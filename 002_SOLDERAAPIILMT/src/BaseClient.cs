@@ -101,6 +101,7 @@ namespace SOLDERA.API.ILMT
         /// </summary>
         public override IRestResponse Execute(IRestRequest request)
         {
+            ServicePointManager.ServerCertificateValidationCallback -= new RemoteCertificateValidationCallback(TrustAllCertificateCallback);
             ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(TrustAllCertificateCallback);
             ServicePointManager.SecurityProtocol = SecurityProtocolTypeExtensions.Tls12 | SecurityProtocolTypeExtensions.Tls11;
 
