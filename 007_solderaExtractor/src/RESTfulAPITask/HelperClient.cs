@@ -383,11 +383,10 @@ namespace soldera.Extractor.RESTfulAPITask
                             Dictionary<String, Object> searchPattern = new Dictionary<string, object>();
                             searchPattern.Add("computer_id", machineID);
                             searchPattern.Add("discoverable_guid", discoverableGuid);
-                            // SearchList returns null when no record in the second list has either
-                            // key, and enumerating a null match throws, which aborts the whole run
-                            // through the outer catch.
+                            // SearchList returns null when no record in the second list matches
+                            // both keys; the record is then kept without merged fields.
                             Dictionary<String, Object> match = SearchList(getSecondList, searchPattern);
-                            foreach (var result in match)
+                            foreach (var result in match ?? new Dictionary<String, Object>())
                             {
                                 if (!first.ContainsKey(result.Key))
                                 {
@@ -437,9 +436,9 @@ namespace soldera.Extractor.RESTfulAPITask
                                     output.TryGetValue(mapping_.Value, out valueOutput);
                                     if (mapping_.Value.Equals("catalog_dimension"))
                                     {
-                                        // valueOutput is null when the record lacks
-                                        // catalog_dimension, and ToString then throws.
-                                        if (!string.IsNullOrEmpty(valueOutput.ToString()))
+                                        // A record without catalog_dimension adds none of
+                                        // these fields.
+                                        if (valueOutput != null && !string.IsNullOrEmpty(valueOutput.ToString()))
                                         {
 
                                             dynamic acutalSoftwareData = JObject.Parse(valueOutput.ToString());
@@ -580,9 +579,9 @@ namespace soldera.Extractor.RESTfulAPITask
                         }
                     }
 
-                    // Case-sensitive here too. outputCsv builds up across tables, so each pass
+                    // Case-insensitive, as above. outputCsv builds up across tables, so each pass
                     // rewrites the CSV files of every earlier table.
-                    if (!apiResource.Contains("Pass"))
+                    if (apiResource.IndexOf("Pass", StringComparison.OrdinalIgnoreCase) < 0)
                     {
                         outputCsv.Add(apiResource, writeFileObject);
                     }
@@ -606,10 +605,9 @@ namespace soldera.Extractor.RESTfulAPITask
 
         public Dictionary<String, Object> SearchList(List<Dictionary<String, Object>> testData, Dictionary<String, Object> searchPattern)
         {
-            // A record matches when it has any of the pattern's keys, not when the values agree;
-            // the value check happens in the caller, so the first record with a computer_id key is
-            // returned even if its id differs, and then nothing is merged.
-            var match = testData.FirstOrDefault(first => searchPattern.Any(result => first.ContainsKey(result.Key)));
+            // A record matches when it has all of the pattern's keys with equal values; the
+            // caller checks the values again before merging.
+            var match = testData.FirstOrDefault(first => searchPattern.All(result => first.ContainsKey(result.Key) && Object.Equals(first[result.Key], result.Value)));
             return match;
         }
 
@@ -639,9 +637,9 @@ namespace soldera.Extractor.RESTfulAPITask
                         bool Exist = finalDict.TryGetValue(key, out value);
                         if (!Exist)
                         {
-                            // The first mapped property missing from the record stops filling, so
-                            // later properties stay at their defaults.
-                            break;
+                            // A mapped property missing from the record is skipped and keeps its
+                            // default.
+                            continue;
                         }
                         try
                         {
