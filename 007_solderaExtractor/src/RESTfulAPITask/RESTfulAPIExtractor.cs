@@ -45,7 +45,7 @@ namespace soldera.Extractor.RESTfulAPITask
                 ((APISourceILMT)apiTaskDTO.Source).ConfigFileNameRestAuth_Path = xmlConfigPath;
                 string extractFolder = iLMTTask.Input(sessionId, apiTaskDTO);
                 // Every Invoke here needs at least one subscriber, because a null event throws; in
-                // this method that exception is caught below and only logged.
+                // this method that exception is caught below, logged and rethrown.
                 this.ExtractorEventHandle.Invoke(new ExtractorActionEventArgs(string.Format("RESTful task session end extract:{0}", sessionId), ExtractorState.ExportFinished));
                 this.ExtractorEventHandle.Invoke(new ExtractorActionEventArgs("\r\n", ExtractorState.ExportFinished));
 
@@ -81,6 +81,7 @@ namespace soldera.Extractor.RESTfulAPITask
             catch (Exception ee)
             {
                 SOLDERALogger.DEFAULT.Error(ee.Message, ee);
+                throw;
             }
         }
 
@@ -113,11 +114,13 @@ namespace soldera.Extractor.RESTfulAPITask
             DirectoryInfo dirnfo = new DirectoryInfo(extractFolder);
             string upDirPath = dirnfo.Parent.FullName;
             string dirName = dirnfo.Name;
-            // Removes every sibling folder whose name starts with the part of this folder's name
-            // before the first '_', so any other folder sharing that prefix is deleted too, not
-            // only this session's.
+            // Removes this folder and every sibling folder whose name is the part of this folder's
+            // name before the first '_' followed by '_'; folders that merely share leading
+            // characters are kept.
             foreach (string dirPath in Directory.GetDirectories(upDirPath, dirName.Split('_')[0] + "*"))
             {
+                string siblingName = Path.GetFileName(dirPath);
+                if (siblingName != dirName && !siblingName.StartsWith(dirName.Split('_')[0] + "_")) continue;
                 foreach (string filePath in Directory.GetFiles(dirPath))
                 {
                     File.Delete(filePath);
