@@ -23,10 +23,15 @@ namespace soldera.Extractor.Tanium
         public static void Read(StreamReader read, Func<StreamReader> alterRead, Action<JsonTextReader, string> action)
         {
             // A second reader from alterRead is used only to sniff the layout, so the position of
-            // read is left untouched for the real parse. The delegate is invoked unchecked, so it
-            // must return a non-null reader.
+            // read is left untouched for the real parse. When the delegate returns null, reading
+            // stops.
             using (var r = alterRead.Invoke())
             {
+                if (r == null)
+                {
+                    return;
+                }
+
                 // Only the first 500000 characters are examined; buffer slots that are not filled
                 // stay '\0' and end up inside the final string.
                 var cs = new char[500000];
