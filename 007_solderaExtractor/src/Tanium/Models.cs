@@ -416,8 +416,8 @@ namespace soldera.Extractor.Tanium
         public string GR_KEY { get; set; }
 
         /// <summary>
-        /// Equality looks only at GR_KEY, so two usage rows for different hosts with the same key
-        /// compare equal.
+        /// Equality looks at ResourceID and GR_KEY, so two usage rows for different hosts with the
+        /// same key compare unequal.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -427,16 +427,16 @@ namespace soldera.Extractor.Tanium
             }
 
             var other = obj as RecentlyUsedAppsHostModel;
-            return other.GR_KEY == this.GR_KEY;
+            return other.ResourceID == this.ResourceID && other.GR_KEY == this.GR_KEY;
         }
 
         /// <summary>
-        /// The hash adds ResourceID to GR_KEY, so two rows that Equals treats as the same can hash
-        /// differently when their ResourceID differs, and a hash set may then keep both.
+        /// The hash adds ResourceID to GR_KEY, the same fields that Equals compares, so rows that
+        /// Equals treats as the same always hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            // Throws when ResourceID is null, even though Equals never reads ResourceID.
+            // Throws when ResourceID is null.
             return (this.ResourceID.GetHashCode() * 17) + (this.GR_KEY == null ? 0 : this.GR_KEY.GetHashCode());
         }
     }
