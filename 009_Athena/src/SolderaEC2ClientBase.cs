@@ -55,7 +55,7 @@ namespace Athena
             {
                 throw new Exception("queryExecutionId " + queryExecutionId + " run failed.", t.Exception);
             }
-            // A task already started or finished is left alone; Start on it again would throw.
+            // A finished task is left alone; Start on it again would throw.
             if (t.IsCanceled || t.IsCompleted || t.IsFaulted)
             {
                 SOLDERALogger.DEFAULT.Debug("queryExecutionId " + queryExecutionId + " running.\r\n" + DisplayName + "\r\n"
@@ -68,7 +68,10 @@ namespace Athena
                     + this.GetType() + "," + t.Status);
                 // Tasks are created unstarted, so the first wait is what runs them, on the thread
                 // pool.
-                t.Start();
+                if (t.Status == TaskStatus.Created)
+                {
+                    t.Start();
+                }
                 // The timeout only stops waiting; the task keeps running in the background.
                 if (!t.Wait(sleepTimeInMs))
                 {
