@@ -53,8 +53,8 @@ namespace Athena
                 describeVolumesRequest.NextToken = queryExecutionId;
             }
 
-            // A negative MaxResults is left unset so the service applies its own page size.
-            if (0 <= request.MaxResults)
+            // A MaxResults of zero or less is left unset so the service applies its own page size.
+            if (0 < request.MaxResults)
             {
                 describeVolumesRequest.MaxResults = request.MaxResults;
             }
