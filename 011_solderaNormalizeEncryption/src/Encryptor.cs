@@ -26,9 +26,13 @@ namespace soldera.Normalize.Encryption
             {
                 if (manager.CheckField(properties[i].Name, t.Name))
                 {
-                    // A null property value throws here; the processed string is written back, so
+                    // A null property value is left as it is; the processed string is written back, so
                     // the property must accept a string.
-                    properties[i].SetValue(o, manager.Process(properties[i].GetValue(o, null).ToString()), null);
+                    object value = properties[i].GetValue(o, null);
+                    if (value != null)
+                    {
+                        properties[i].SetValue(o, manager.Process(value.ToString()), null);
+                    }
                 }
             }
             return o;
