@@ -166,6 +166,8 @@ namespace soldera.Normalize.Encryption.Common.Log
         {
             // The file is opened in append mode for each entry and closed afterwards, so no handle
             // is held between entries.
+            lock (s_mutex)
+            {
             m_fs = new FileStream(logFileName, FileMode.Append, FileAccess.Write);
             m_sw = new StreamWriter(m_fs, Encoding.UTF8);
 
@@ -198,6 +200,7 @@ namespace soldera.Normalize.Encryption.Common.Log
             m_sw.Flush();
 
             m_fs.Close();
+            }
         }
     }
 }
