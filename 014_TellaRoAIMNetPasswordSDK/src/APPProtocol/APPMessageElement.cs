@@ -187,7 +187,7 @@ namespace TellaRo.AIM.NetPasswordSDK.APPProtocol
 					{
 						if (String.Compare(keyToFind.ToLower(), curKey.ToLower(), true) == 0)
 						{
-							valueToFind = hashtable[curKey.ToLower()];
+							valueToFind = hashtable[curKey];
 							break;
 						}
 					}
