@@ -86,7 +86,7 @@ namespace TellaRo.AIM.NetPasswordSDK.APPProtocol
 			XmlNode tmpNode = null;
 			XmlNode baseNode = base.LoadFromXML(protocolVersion, document, docNode);
 
-			tmpArray = XMLUtiles.GetChildElementsByTagName(baseNode, "AppDescs");
+			tmpArray = XMLUtiles.GetChildElementsByTagName(baseNode, "RemoteAppDescs");
 
 
 			// Only a single child is read; if there are none or several, the current descriptors
@@ -97,7 +97,7 @@ namespace TellaRo.AIM.NetPasswordSDK.APPProtocol
 
 				// Matching ignores case here, while the GetPwdTrigger check below is
 				// case-sensitive.
-				if (String.Compare(tmpNode.Name, "AppDescs", true) == 0)
+				if (String.Compare(tmpNode.Name, "RemoteAppDescs", true) == 0)
 				{
 					// Replaces the table with whatever the helper returns, not with the
 					// case-insensitive table built in the constructor.
