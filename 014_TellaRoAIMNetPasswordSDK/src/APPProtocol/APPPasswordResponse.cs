@@ -44,7 +44,7 @@ namespace TellaRo.AIM.NetPasswordSDK.APPProtocol
 		}
 
 		/// <summary>
-		/// newProperties is not stored; the response always starts with an empty property table.
+		/// The entries of newProperties are copied into a case-insensitive property table.
 		/// </summary>
 		public APPPasswordResponse(int newResponseID,String newPasswordContent, String newAltPassContent,int newPasswordFlags,Hashtable newProperties,bool newPasswordChangeInProcess):base(newResponseID)
 		{
@@ -52,6 +52,9 @@ namespace TellaRo.AIM.NetPasswordSDK.APPProtocol
 			AlternatePasswordContent = newAltPassContent;
 			PasswordFlags = newPasswordFlags;
 			PasswordProperties = new System.Collections.Hashtable(new System.Collections.CaseInsensitiveHashCodeProvider(),new System.Collections.CaseInsensitiveComparer());
+			if(newProperties != null)
+				foreach(DictionaryEntry entry in newProperties)
+					PasswordProperties[entry.Key] = entry.Value;
 			m_PasswordChangeInProcess = newPasswordChangeInProcess; 
 		}
 		//-----------------------------------------------------------------
