@@ -74,7 +74,7 @@ namespace TellaRo.AIM.NetPasswordSDK.APPProtocol
 			ArrayList tmpArray = null;
 			XmlNode tmpNode = null;
 			XmlNode baseNode = base.LoadFromXML(protocolVersion, document, docNode);
-			tmpArray = XMLUtiles.GetChildElementsByTagName(baseNode, "AppDescs");
+			tmpArray = XMLUtiles.GetChildElementsByTagName(baseNode, "RemoteAppDescs");
 
 
 			// Only a single child is read; otherwise the current descriptors remain.
@@ -82,7 +82,7 @@ namespace TellaRo.AIM.NetPasswordSDK.APPProtocol
 			{
 				tmpNode = (XmlNode) tmpArray[0];
 
-				if (String.Compare(tmpNode.Name, "AppDescs", true) == 0)
+				if (String.Compare(tmpNode.Name, "RemoteAppDescs", true) == 0)
 				{
 					// Replaces the table with whatever the helper returns, which may not compare
 					// keys without case.
