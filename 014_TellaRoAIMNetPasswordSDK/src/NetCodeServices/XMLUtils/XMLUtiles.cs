@@ -125,15 +125,22 @@ namespace TellaRo.AIM.NetPasswordSDK.NetCodeServices.XMLUtils
 				XmlElement root = doc.DocumentElement;
 				// The declaration goes before the root; with no root element, InsertBefore with a
 				// null reference appends it at the end instead.
-				doc.InsertBefore(xmldecl, root);					
+				if (doc.FirstChild is XmlDeclaration)
+				{
+					doc.ReplaceChild(xmldecl, doc.FirstChild);
+				}
+				else
+				{
+					doc.InsertBefore(xmldecl, root);
+				}
 			}			
 			catch (Exception e)
 			{				
 				throw new XMLUtilsException(e, String.Format("CAUTL002E Failed to write xml document to string [{0}]", doc.OuterXml));
 			}
 
-			// Each call inserts another declaration, so writing the same document twice is not
-			// repeatable.
+			// An existing declaration is replaced, so writing the same document twice gives the
+			// same string.
 			return doc.OuterXml;
 		}
 
