@@ -119,10 +119,9 @@ namespace TellaRo.AIM.NetPasswordSDK
 			{
 				try
 				{
-					// The value found here is discarded, so the getter does not return the stored
-					// AppID.
+					// The stored AppID is returned when it has been set.
 					if(((APPPasswordProxyRequest)GetInternalRequest().ProtocolRequest).RemoteApplicationDescriptors.ContainsKey("AppID"))
-						((APPPasswordProxyRequest)GetInternalRequest().ProtocolRequest).RemoteApplicationDescriptors["AppID"].ToString();
+						return ((APPPasswordProxyRequest)GetInternalRequest().ProtocolRequest).RemoteApplicationDescriptors["AppID"].ToString();
 				}
 				catch(PSDKException e)
 				{
@@ -131,8 +130,8 @@ namespace TellaRo.AIM.NetPasswordSDK
 				//Asm.Name.ToString() can not be used in .NET 1.1 as it causes a stack overflow exception.
 				byte[] tokenKey = typeof(PSDKPasswordProxyRequest).Assembly.GetName().GetPublicKeyToken();
 				byte[] tokenCall = System.Reflection.Assembly.GetCallingAssembly().GetName().GetPublicKeyToken();
-				// Returns this assembly's public key token bytes read as ASCII and lowercased, not
-				// the descriptor set through the setter.
+				// When no AppID has been set, returns this assembly's public key token bytes read
+				// as ASCII and lowercased.
 				string asmName = Encoding.ASCII.GetString(tokenKey).ToLower();
 				
 				return asmName;
