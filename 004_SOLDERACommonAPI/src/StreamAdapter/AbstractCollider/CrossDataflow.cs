@@ -107,8 +107,12 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                 // AnalyzeChildMap moves the reader to attributes.
                 if (shapeRefactorSamples.Count > 0)
                 {
+                    string pathBeforeStep = String.Join(pathSeparator, pathSteps);
                     AnalyzeCurrentPath(reader, isTrimNameAtPostRead, pathSteps);
-                    currentPathName = String.Join(pathSeparator, pathSteps);
+                    // An end tag closes the shapes of the path it was opened with.
+                    currentPathName = AtomHelper.ScopesValueMap[reader.AtomScope] == AtomScopeType.EndElement
+                        ? pathBeforeStep
+                        : String.Join(pathSeparator, pathSteps);
                 }
                 AnalyzeChildMap(reader, isTrimNameAtPostRead, treeMap, ref persistName, ref parentName);
                 // Shapes are resolved only on Element atoms. The ScopeText branch reuses the
