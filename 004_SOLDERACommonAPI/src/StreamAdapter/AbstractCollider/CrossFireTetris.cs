@@ -722,20 +722,23 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                     return true;
                 });
                 var mutex = builder.ToString();
+                IDictionary<string, int> reflect;
                 lock (statusContainer)
                 {
                     if (!statusContainer.ContainsKey(statusKey))
                         statusContainer.Add(statusKey,new Dictionary<string, int>());
+                    reflect = (IDictionary<string, int>) statusContainer[statusKey];
                 }
-                var reflect = (IDictionary<string, int>) statusContainer[statusKey];
+                string number;
                 lock (reflect)
                 {
                     // Each new combined key gets the next number starting at 1, so the first
                     // distinct key is 1, the second 2, and a repeated key reuses its number.
                     if (!reflect.ContainsKey(mutex))
                         reflect.Add(mutex, reflect.Count + 1);
+                    number = reflect[mutex].ToString();
                 }
-                row.WriteValue(shapeOutput, reflect[mutex].ToString(), true);
+                row.WriteValue(shapeOutput, number, true);
                 return new[] {row};
             };
         }
