@@ -80,10 +80,15 @@ namespace SOLDERA.Common.API.StreamAdapter.StatementUp
         {
             byte[] dst = null;
             byte[] temp = src;
-            // Repeats until nothing is found. If repl contains search, this never ends.
-            while ((dst = ReplaceBytesOne(temp, search, repl)) != null)
+            // Repeats until nothing is found; each search resumes after the previous replacement,
+            // so bytes inserted by repl are not searched again.
+            int offset = 0;
+            byte[] tail;
+            while ((dst = ReplaceBytesOne(tail = temp.Skip(offset).ToArray(), search, repl)) != null)
             {
-                temp = dst;
+                int index = FindBytes(tail, search);
+                temp = temp.Take(offset).Concat(dst).ToArray();
+                offset += index + repl.Length;
             }
             return temp;
         }
@@ -154,16 +159,14 @@ namespace SOLDERA.Common.API.StreamAdapter.StatementUp
         }
         public static bool IsWildcardMatch(string pattern, string text, bool caseSensitive = false)
         {
-            // Backslash is escaped first so the escapes added later are not doubled. Other regex
-            // characters such as + or ( pass through unescaped.
-            pattern = pattern.Replace("\\", "\\\\");
-            pattern = pattern.Replace(".", "\\.");
-            pattern = pattern.Replace("?", ".");
-            // "*" becomes lazy ".*?". There are no anchors, so a pattern matches anywhere in the
-            // text; for example "a*b" matches "xxaQb".
-            pattern = pattern.Replace("*", ".*?");
-            pattern = pattern.Replace(" ", "\\s");
-            return new Regex(pattern, caseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase).IsMatch(text);
+            // All regex characters are escaped first, then the escaped '?' becomes '.'.
+            pattern = Regex.Escape(pattern);
+            pattern = pattern.Replace("\\?", ".");
+            // "*" becomes lazy ".*?". The regex is anchored, so the pattern must match the whole
+            // text; for example "a*b" does not match "xxaQb".
+            pattern = pattern.Replace("\\*", ".*?");
+            pattern = pattern.Replace("\\ ", "\\s");
+            return new Regex("^" + pattern + "$", caseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase).IsMatch(text);
         }
         public static string ReplaceInGroup(string stringToSearch, Regex matchCriteria, IDictionary<string, string> replaceMap) {
             return matchCriteria.Replace(
