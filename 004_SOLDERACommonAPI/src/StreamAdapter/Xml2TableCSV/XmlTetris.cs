@@ -74,6 +74,8 @@ namespace SOLDERA.Common.API.StreamAdapter.Xml2TableCSV
                     ObjectAccessor.PickExtrusable((IExtrusable)flowReader);
                 }
 
+                lock (disposables)
+                    disposables.Add(Tuple.Create(flowReader, gZipStream, readStream));
                 return flowReader;
             };
             // The dispose order is file stream, then gzip stream, then reader. A failure on one is
