@@ -786,11 +786,10 @@ namespace SOLDERA.API.ILMT
                         key_dict.Add("computer_id", computer_id);
                         key_dict.Add("discoverable_guid", discoverable_guid);
 
-                        // Returns the first row of workData that has both keys, not a row with
-                        // matching values. The value comparison below then accepts only that one
-                        // row.
+                        // Returns the first row of workData whose keys and values both match, or
+                        // null when there is none; the item then keeps only its own fields.
                         var match = SearchList(workData, key_dict);
-                        foreach (var s in match)
+                        foreach (var s in match ?? new Dictionary<string, object>())
                         {
                             if (!(item.ContainsKey(s.Key)) &&
                                 item.ContainsKey("computer_id") && item.ContainsKey("discoverable_guid"))
@@ -856,9 +855,9 @@ namespace SOLDERA.API.ILMT
                             if (ValMap.Value.Equals("catalog_dimension")) // create dislay name,version,publisher columns from catalog_dimension
                             {
 
-                                // A missing catalog_dimension key leaves value null, and ToString
-                                // then throws.
-                                if (!String.IsNullOrEmpty(value.ToString()))
+                                // A missing catalog_dimension key leaves value null and adds none
+                                // of these columns.
+                                if (value != null && !String.IsNullOrEmpty(value.ToString()))
                                 {
 
                                     dynamic jo_ = Newtonsoft.Json.Linq.JObject.Parse(value.ToString());
@@ -1045,7 +1044,7 @@ namespace SOLDERA.API.ILMT
 
         public Dictionary<string, object> SearchList(List<Dictionary<string, object>> testData, Dictionary<string, object> searchPattern)
         {
-            return testData.FirstOrDefault(td => searchPattern.All(p => td.ContainsKey(p.Key)));
+            return testData.FirstOrDefault(td => searchPattern.All(p => td.ContainsKey(p.Key) && Object.Equals(td[p.Key], p.Value)));
         }
 
         public Type[] GetTypesInNamespace(Assembly assembly, string nameSpace)
