@@ -64,6 +64,7 @@ namespace vCenterTestConnect
             try
             {
 
+                ServicePointManager.ServerCertificateValidationCallback -= TrustAllCertificateCallback;
                 ServicePointManager.ServerCertificateValidationCallback += TrustAllCertificateCallback;
                 vim_svc_ref = new ManagedObjectReference();
                 vim_svc_ref.type = "ServiceInstance";
