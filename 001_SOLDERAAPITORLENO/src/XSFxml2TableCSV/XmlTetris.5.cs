@@ -47,11 +47,11 @@ namespace SOLDERA.API.TORLENO.XSFxml2TableCSV
 
                 #region ShapeDirector
                 // Shape filter for executables. A value passes only when the shape is exactly
-                // "file@name" and the value is non-empty and ends with ".exe". EndsWith with no
-                // comparison argument is case-sensitive, so "SETUP.EXE" does not pass.
+                // "file@name" and the value is non-empty and ends with ".exe" in any case, so
+                // "SETUP.EXE" passes too.
                 Test_ShapeDirector_ProductFileInfo_EXE = CrossFireTetris.FactorShapeDirectorByShapeFilter(
                     shape => { return "file@name" == shape; },
-                    value => { return string.IsNullOrEmpty(value) == false && value.EndsWith(".exe"); }
+                    value => { return string.IsNullOrEmpty(value) == false && value.EndsWith(".exe", StringComparison.OrdinalIgnoreCase); }
                     );
                 // Pairs each verinfo@name with its verinfo@value and exposes the value under a
                 // synthetic shape built from the format string. For example, name "File Version"
