@@ -45,9 +45,9 @@ namespace SOLDERA.API.TORLENO.StatementUp
 				tokens = (int[])contextContainer[tokenKey];
 			}
 
-			// Token mixes message, exception and level hashes; a level of 0 makes every token 0,
-			// so after the first such message those are always reported as duplicates.
-			var token = (msg.GetHashCode() + (ex == null ? 0 : ex.GetHashCode())) * level;
+			// Token mixes message, exception and level hashes; only a hash collision, including a
+			// token of 0 matching the zero-filled initial array, reports a new message as a duplicate.
+			var token = unchecked((msg.GetHashCode() + (ex == null ? 0 : ex.GetHashCode())) * 31 + level);
 			if (tokens.Any(t => t == token))
 			{
 				// A repeat is written as a single dot so the log still shows that it happened.
