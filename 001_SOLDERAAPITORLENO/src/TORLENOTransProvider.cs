@@ -57,7 +57,7 @@ namespace SOLDERA.API.TORLENO
             var argsDTO = new XSF2CSVPuzzleTransformArgs() {
                 InputFolder = args.InFolder,
                 OutputFolder = args.OutFolder,
-                InputFetchSize = 0 <= args.BatchSize ? (Int32?)args.BatchSize : null,
+                InputFetchSize = 0 < args.BatchSize ? (Int32?)args.BatchSize : null,
                 TransformConfig = args.PuzzleTransConfigObject == null ? readPuzzleTransformConfig() : null,
                 TransformConfigObject = args.PuzzleTransConfigObject,
                 ApiExtensionsDTO = new APIExtensionsDTO()
@@ -150,7 +150,7 @@ namespace SOLDERA.API.TORLENO
             if( sources.Length == 0)
                 throw new System.ArgumentException("No .xsf files found at " + args.InFolder);
 
-            if (argsDTO.InputFetchSize.HasValue && 0 <= argsDTO.InputFetchSize.Value)
+            if (argsDTO.InputFetchSize.HasValue && 0 < argsDTO.InputFetchSize.Value)
                 sources = sources.Take(argsDTO.InputFetchSize.Value).ToArray();
 
             if (!is_redirect)
@@ -304,7 +304,7 @@ namespace SOLDERA.API.TORLENO
         public void ExtractXsf2Csv(XSFFileSource args, string workPathSourceCopy, string workPathExtract)
         {
             var argsDTO = FactorXSF2CSVPuzzleTransformArgs(args);
-            argsDTO.InputFetchSize = 0 <= args.BatchSize ? (Int32?)args.BatchSize : null;//extract has valid property
+            argsDTO.InputFetchSize = 0 < args.BatchSize ? (Int32?)args.BatchSize : null;//extract has valid property
             argsDTO.OutputFolder = workPathExtract;
 
             LocalSourceInputAnyRedirect_Begin(args, argsDTO, workPathSourceCopy);
