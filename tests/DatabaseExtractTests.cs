@@ -72,6 +72,25 @@ namespace Extractor.Tests
             Assert.DoesNotContain("secret1", lines[1]);
         }
 
+        // MaxLine="2" over three rows: each part keeps its own rows, and the listed column is
+        // encrypted in the second part too.
+        [Fact]
+        public void MaxLineSplitsTheTableIntoPartsThatKeepTheirOwnRows()
+        {
+            Run(new MySqlConnection($"Server=127.0.0.1;Database={Catalog};User ID={User};Password={Password}"),
+                "DROP TABLE IF EXISTS users; CREATE TABLE users (id INT, password VARCHAR(20)); INSERT INTO users VALUES (1, 'secret1'), (2, 'secret2'), (3, 'secret3');");
+            var folder = Folder();
+            var config = Config(folder, "Mysql", "users", "SELECT id, password FROM users ORDER BY id");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("TableType=\"users\"", "TableType=\"users\" MaxLine=\"2\""));
+
+            Assert.Equal(0, ExtractorConsole.RunCmd(new[] { "-X", config, "-O", folder, "-H", "127.0.0.1", "-PT", "3306", "-C", Catalog, "-U", User, "-P", Password }));
+            Assert.Equal(new[] { "\"1\"", "\"2\"" }, ReadCsv(folder, "users.csv").Skip(1).Select(l => l.Split(',')[0]));
+            var second = ReadCsv(folder, "users_1.csv");
+            Assert.Equal(2, second.Length);
+            Assert.StartsWith("\"3\",\"", second[1]);
+            Assert.DoesNotContain("secret3", second[1]);
+        }
+
         [Fact]
         public void RelativeOutputFolderGetsTheCsvIntoTheZip()
         {

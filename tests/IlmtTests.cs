@@ -68,6 +68,7 @@ namespace Extractor.Tests
 
             extractor.InvokeILMTTask(config, dto, HelperClient.TestILMTConnection(config, dto), zip, new System.Threading.CancellationTokenSource());
 
+            // Computer 4 has no detailed_hw_operating_systems list; the other rows still come out.
             var os = ReadCsv(zip, "GS_OPERATING_SYSTEM.csv");
             Assert.Equal(6, os.Length);
             Assert.StartsWith("\"ResourceID\",", os[0]);

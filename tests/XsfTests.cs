@@ -109,6 +109,20 @@ namespace Extractor.Tests
             Assert.Equal("\"1\",\"GUID-1\",\"HOST1\",\"XSF\"", ReadCsv(Path.Combine(folder, "xsf.zip"), "System.csv")[1]);
         }
 
+        // A batch size of 0 sets no limit: every source is extracted before the rule removes it.
+        [Fact]
+        public void BatchSizeZeroTakesEverySource()
+        {
+            var folder = Folder();
+            var action = Setup(folder, "Delete");
+            action.BatchSize = "0";
+
+            Run(folder, action);
+
+            Assert.Equal(3, ReadCsv(Path.Combine(folder, "xsf.zip"), "System.csv").Length);
+            Assert.Empty(Directory.GetFiles(Path.Combine(folder, "in")));
+        }
+
         [Theory]
         [InlineData("Move", new[] { "host1.xsf", "host2.xsf" }, new string[0])]
         [InlineData("Delete", new string[0], new string[0])]
