@@ -10,7 +10,7 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J8 against moto (STS, Athena), the password provider stand-in on 127.0.0.1:18900
+    /// Sign-in against moto (STS, Athena), the password provider stand-in on 127.0.0.1:18900
     /// (stubs/password-provider/vault.json) and the sign-in page stand-in on 127.0.0.1:18910
     /// (stubs/adfs-signin/users.json), which .ci/run starts.
     /// </summary>

@@ -17,8 +17,8 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J7 against moto on 127.0.0.1:5000 (.ci/moto.sh): Athena results are what the test queues at
-    /// moto first, EC2 instances are made through the EC2 API.
+    /// Athena and EC2 against moto on 127.0.0.1:5000 (.ci/moto.sh): Athena results are what the
+    /// test queues at moto first, EC2 instances are made through the EC2 API.
     /// </summary>
     public class AthenaTests
     {

@@ -11,8 +11,8 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J2, J2e and J6 against the MariaDB and PostgreSQL test databases that .ci/run starts
-    /// (database extractor_test, user extractor).
+    /// Console switches, relative output folders and task files against the MariaDB and
+    /// PostgreSQL test databases that .ci/run starts (database extractor_test, user extractor).
     /// </summary>
     public class DatabaseExtractTests
     {

@@ -9,8 +9,9 @@ using static Extractor.Tests.DatabaseExtractTests;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J3 and J4 against the FTP (vsftpd) and SFTP (openssh) servers that .ci/ftp-servers.sh starts on
-    /// 127.0.0.1, user extractor, with the folders SMS (upload) and Result (download).
+    /// Uploads and results downloads against the FTP (vsftpd) and SFTP (openssh) servers that
+    /// .ci/ftp-servers.sh starts on 127.0.0.1, user extractor, with the folders SMS (upload) and
+    /// Result (download).
     /// </summary>
     public class FtpTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J6d against the ILMT stand-in that .ci/api-servers.sh starts on 127.0.0.1:18081 with
+    /// The ILMT source against the stand-in that .ci/api-servers.sh starts on 127.0.0.1:18081 with
     /// stubs/ilmt/sample (computers: 5 rows, computer_systems: 8 rows).
     /// </summary>
     public class IlmtTests

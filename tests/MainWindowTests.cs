@@ -14,7 +14,7 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J1: the main window, shown on the display the tests run under (xvfb-run), driven through
+    /// The main window, shown on the display the tests run under (xvfb-run), driven through
     /// its own controls on a thread of its own.
     /// </summary>
     public class MainWindowTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J6c: the RESTful source through RESTfulAPIExtractor.InvokeStreamTask, against the REST XML
+    /// The RESTful source through RESTfulAPIExtractor.InvokeStreamTask, against the REST XML
     /// stand-in that .ci/api-servers.sh starts on 127.0.0.1:18082 (stubs/rest-xml/sample).
     /// </summary>
     public class RestfulTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J5: a config written from a template (-TC/-F/-TJ) with the VMUtil helpers.
+    /// A config written from a template (-TC/-F/-TJ) with the VMUtil helpers.
     /// </summary>
     public class TemplateTests : IDisposable
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J6b: XSF scan files (gzip XML) through HPUDXSF.TORLENOExtractor.InvokeTask.
+    /// XSF scan files (gzip XML) through HPUDXSF.TORLENOExtractor.InvokeTask.
     /// </summary>
     public class XsfTests
     {

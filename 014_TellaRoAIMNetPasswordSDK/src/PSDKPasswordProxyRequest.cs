@@ -26,7 +26,7 @@ namespace TellaRo.AIM.NetPasswordSDK
 		/// </summary>
 		private string RemoteApplicationDescriptorsGetter(string descriptor)
 		{
-			//ACP3 #6805: When calling a get on a tellaropasswordsdk.passwordproxyrequests object
+			//When calling a get on a tellaropasswordsdk.passwordproxyrequests object
 			//without defining the setters the value should be blank and not throw an
 			//exception.
 			string mDescriptor = "";
@@ -55,7 +55,7 @@ namespace TellaRo.AIM.NetPasswordSDK
 		{
 			try
 			{
-				//ACP3 #6805: There seems to be a unresolved issue with the way AddProperty
+				//There seems to be a unresolved issue with the way AddProperty
 				//works in SetAttribute (AddProperty does not get called). 
 				//Calling Add twice will cause an exception.  Getting around this issue
 				//by removing the property and then re-adding it.

@@ -118,7 +118,7 @@ namespace TellaRo.AIM.NetPasswordSDK.NetCodeServices.XMLUtils
 		{
 			try
 			{
-				//BUG 39387 Add declaration with encoding UTF-8.
+				//Add declaration with encoding UTF-8.
 				XmlDeclaration xmldecl;
 				xmldecl = doc.CreateXmlDeclaration("1.0", "UTF-8", "no");
   
