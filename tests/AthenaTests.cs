@@ -23,7 +23,7 @@ namespace Extractor.Tests
     public class AthenaTests
     {
         public const string Endpoint = "http://127.0.0.1:5000";
-        // 009 fixes the columns of an EC2 type at its first query in the process, so all tests use these.
+        // Athena fixes the columns of an EC2 type at its first query in the process, so all tests use these.
         const string InstancesQuery = "EC2:${Instances(Id:/InstanceId, Type:/InstanceType/Value)}";
 
         /// <summary>

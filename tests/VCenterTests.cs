@@ -10,7 +10,7 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// 007's vCenterESXHostInfo (internal, so reached by reflection) against the vCenter
+    /// soldera.Extractor's vCenterESXHostInfo (internal, so reached by reflection) against the vCenter
     /// stand-in stubs/vcenter, started here on a free port.
     /// </summary>
     public class VCenterTests

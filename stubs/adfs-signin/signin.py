@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for the directory (AD FS) sign-in page that 009 ADCredentials signs in at (AD_Url).
+"""Stand-in for the directory (AD FS) sign-in page that Athena ADCredentials signs in at (AD_Url).
 
 Usage: python3 signin.py PORT USERS.json     (listens on 127.0.0.1:PORT, page http://127.0.0.1:PORT/adfs/ls/)
 

@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for an ILMT (BigFix Inventory) server's REST API, as far as 002_SOLDERAAPIILMT
+"""Stand-in for an ILMT (BigFix Inventory) server's REST API, as far as SOLDERA.API.ILMT
 HelperClient uses it (TestILMTConnection, LogBigFixDetails, getClusterData, ReadAndExecute).
 
 Usage: python3 ilmt.py PORT DATA_DIR CREDENTIALS.json    (listens on 127.0.0.1:PORT)

@@ -1,7 +1,7 @@
 # Stands in for the flask-cors package (flask_cors), which moto's server imports but which is not
 # installed here: CORS(app) adds the cross-origin headers flask-cors sends by default to every response.
 # moto writes one fixed "request-id" into its EC2 (XML) responses where AWS gives each response its
-# own id; 009's EC2 clients key result pages by it, so each such response gets a fresh one here.
+# own id; Athena's EC2 clients key result pages by it, so each such response gets a fresh one here.
 import uuid
 
 

@@ -1,10 +1,10 @@
 #!/usr/bin/env python3
-"""Stand-in for the TellaRo password provider: the local agent that 014_TellaRoAIMNetPasswordSDK
-(PasswordSDK.GetPassword, used by 006 TellaRoPasswordReader) asks for a password.
+"""Stand-in for the TellaRo password provider: the local agent that TellaRo.AIM.NetPasswordSDK
+(PasswordSDK.GetPassword, used by TellaRoLib TellaRoPasswordReader) asks for a password.
 
 Usage: python3 provider.py PORT VAULT.json     (listens on 127.0.0.1:PORT; the SDK's default is 18900)
 
-Speaks 014's own message: one UTF-8 line of XML per message, <Message><Header>...</Header>
+Speaks TellaRo.AIM.NetPasswordSDK's own message: one UTF-8 line of XML per message, <Message><Header>...</Header>
 <Elements>base64 of the Elements XML</Elements></Message>. A PasswordRequest's Query
 ("Safe=S;Folder=F;Object=O;UserName=U;...") is looked up in VAULT.json,
   {"Safe": {"Folder": {"Object": {"Password": "...", "UserName": "...", ...}}}}

@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for the HTTP server behind the RESTful source (004 NormTaskBussiness ->
+"""Stand-in for the HTTP server behind the RESTful source (SOLDERA.Common.API NormTaskBussiness ->
 REST2CSVTransform -> Http2TableCsv.XmlTetris): it GETs Uri + ApiPathComputers, then each URI the
 connection's GetComputerIdList script makes of that list, with a WebClient holding the task's
 UserName/Password as a NetworkCredential, i.e. HTTP Basic sent after a 401 challenge.

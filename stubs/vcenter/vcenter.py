@@ -1,6 +1,6 @@
 #!/usr/bin/env python3
 """Stands in for a VMware vCenter Server's vSphere Web Services API (vim25 SOAP, the /sdk endpoint),
-as far as 007's vCenterESXHostInfo uses it through 010's VimService: RetrieveServiceContent, Login
+as far as soldera.Extractor's vCenterESXHostInfo uses it through Vim25Api's VimService: RetrieveServiceContent, Login
 (session cookie vmware_soap_session; a wrong user or password gets the InvalidLogin fault),
 RetrieveProperties and RetrievePropertiesEx (ObjectSpec + TraversalSpec/SelectionSpec walk,
 PropertySpec types and pathSets). The inventory (folders, datacenter, two hosts, datastores, three
