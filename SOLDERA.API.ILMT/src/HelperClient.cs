@@ -356,10 +356,10 @@ namespace SOLDERA.API.ILMT
 
             // get the file name of the process
             string filename = Process.GetCurrentProcess().MainModule.FileName;
-            var zzz = FileVersionInfo.GetVersionInfo(filename);
-            SOLDERALogger.DEFAULT.InfoFormat("Extractor Filename:         {0}", zzz.FileName);
-            SOLDERALogger.DEFAULT.InfoFormat("Extractor File Version:     {0}", zzz.FileVersion);
-            SOLDERALogger.DEFAULT.InfoFormat("Extractor Product Version:  {0}", zzz.ProductVersion);
+            var versionInfo = FileVersionInfo.GetVersionInfo(filename);
+            SOLDERALogger.DEFAULT.InfoFormat("Extractor Filename:         {0}", versionInfo.FileName);
+            SOLDERALogger.DEFAULT.InfoFormat("Extractor File Version:     {0}", versionInfo.FileVersion);
+            SOLDERALogger.DEFAULT.InfoFormat("Extractor Product Version:  {0}", versionInfo.ProductVersion);
             SOLDERALogger.DEFAULT.Info("--------------------");
         }
 
@@ -471,22 +471,22 @@ namespace SOLDERA.API.ILMT
                         {
                             queryCount++;
 
-                            String uription = null;
+                            String requestUri = null;
                             if (url != null && !String.IsNullOrEmpty(url))
                             {
-                                uription = url.Replace("{$}", token);
-                                uription += "&offset=" + fetchCount.ToString();
-                                uription += "&limit=" + fetchSize.ToString();
+                                requestUri = url.Replace("{$}", token);
+                                requestUri += "&offset=" + fetchCount.ToString();
+                                requestUri += "&limit=" + fetchSize.ToString();
                                 // countSwitch=2 is sent only on the first page of a resource, and
                                 // that page is the only one whose "total" entry sets
                                 // recordsExpected.
                                 if (loopCount == 0)
                                 {
-                                    uription += "&countSwitch=2";
+                                    requestUri += "&countSwitch=2";
                                 }
                                 else
                                 {
-                                    uription += "&countSwitch=1";
+                                    requestUri += "&countSwitch=1";
                                 }
                             }
                             List<MappedValue> mappedValueList = rList[url];
@@ -506,11 +506,11 @@ namespace SOLDERA.API.ILMT
                                 clstrIDNameMap = getClusterData(token, c);
                             }
 
-                            RestRequest cmd = new RestRequest(uription, RestSharp.Method.GET);
+                            RestRequest cmd = new RestRequest(requestUri, RestSharp.Method.GET);
                             // This per-page timeout replaces the configured client timeout after
                             // the first page.
                             c.Timeout = 12000000;
-                            string fullUri = baseURL + uription;
+                            string fullUri = baseURL + requestUri;
                             
                             SOLDERALogger.DEFAULT.InfoFormat("------> Calling web service: {0}", fullUri);
                             DateTime t11 = DateTime.Now;
@@ -740,10 +740,10 @@ namespace SOLDERA.API.ILMT
             if (values.Keys.Contains("valid_to"))
             {
                 string validToStr = values["valid_to"].ToString();
-                DateTime results;
-                if (DateTime.TryParse(validToStr, out results))
+                DateTime validTo;
+                if (DateTime.TryParse(validToStr, out validTo))
                 {
-                    valid = (results > DateTime.Now); // Indert only active records, discard if expired
+                    valid = (validTo > DateTime.Now); // Indert only active records, discard if expired
                 }
             }
             else
@@ -947,8 +947,7 @@ namespace SOLDERA.API.ILMT
                     {
                         if (ResourceIDValue != null && !String.IsNullOrEmpty(ResourceIDValue.ToString()))
                         {
-                            var passThroughDict = expando;
-                            passThroughDictList.Add(passThroughDict);
+                            passThroughDictList.Add(expando);
                         }
                     }
                     else
@@ -958,8 +957,8 @@ namespace SOLDERA.API.ILMT
                     }
 
                 }
-                bool notPassthrough = table.IndexOf("Pass", StringComparison.OrdinalIgnoreCase) >= 0;
-                if (!notPassthrough)
+                bool isPassThrough = table.IndexOf("Pass", StringComparison.OrdinalIgnoreCase) >= 0;
+                if (!isPassThrough)
                 {
                     // Row types are found by table name among the classes in the Model namespace.
                     // "AddRemove1" reuses the AddRemove type.
@@ -1113,8 +1112,8 @@ namespace SOLDERA.API.ILMT
                     // Compares the PropertyInfo with a string, so this block never runs.
                     if (prop.Equals("ResourceID"))
                     {
-                        var rodentName = GetPropValue(concrete, "ResourceID");
-                        if (rodentName == null)
+                        var resourceId = GetPropValue(concrete, "ResourceID");
+                        if (resourceId == null)
                         {
                             // Reset...
                             concrete = null;

@@ -307,13 +307,13 @@ namespace SOLDERA.API.TORLENO
             {
                 scriptMap = (System.Collections.Generic.IDictionary<string, ScriptConfig>)clusterStatus["@@@ScriptMap"];
             }
-            PuzzleBox.RowDirector xsfVersion;
+            PuzzleBox.RowDirector computerSystemRowDirector;
             lock(scriptMap)
             {
                 // Single() throws if zero or several registered keys match the suffix.
-                xsfVersion = scriptMap[scriptMap.Keys.Where(i => i.EndsWith("RowDirector_GS_COMPUTER_SYSTEM")).Single()].Value as PuzzleBox.RowDirector;
+                computerSystemRowDirector = scriptMap[scriptMap.Keys.Where(i => i.EndsWith("RowDirector_GS_COMPUTER_SYSTEM")).Single()].Value as PuzzleBox.RowDirector;
             }
-            return xsfVersion(row, box, clusterStatus, sourceStatus, falloutRow);
+            return computerSystemRowDirector(row, box, clusterStatus, sourceStatus, falloutRow);
         };
              
         /// <summary>

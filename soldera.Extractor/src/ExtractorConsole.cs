@@ -66,8 +66,7 @@ namespace soldera.Extractor
 
                     foreach (Func<string, string, bool> tDelegate in delegateArray)
                     {
-                        bool temp = tDelegate(tKey, tValue);
-                        isAlreadySetting |= temp;
+                        isAlreadySetting |= tDelegate(tKey, tValue);
                     }
 
                 }

@@ -122,17 +122,17 @@ namespace soldera.Normalize.Encryption
             {
                 return;
             }
-            int shouldRetrieve = 0;
+            int isCachedTable = 0;
             if (tables != null)
             {
                 for (int i = 0; i < tables.Length; i++)
                 {
                     if (table == tables[i])
                     {
-                        shouldRetrieve = 1;
+                        isCachedTable = 1;
                     }
                 }
-                if (shouldRetrieve == 0)
+                if (isCachedTable == 0)
                 {
                     // Clears the chain before adding filters so filters from a previous event are
                     // not stacked on.
@@ -208,8 +208,7 @@ namespace soldera.Normalize.Encryption
             {
                 return source;
             }
-            string temp = chain.Process(source);
-            return temp;
+            return chain.Process(source);
         }
 
         public string IdentifyTable(string table)

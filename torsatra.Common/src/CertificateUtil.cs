@@ -89,8 +89,8 @@ namespace torsatra.Common.Util
                 }
             }
 
-            var chanCount = chain.ChainElements.Count;
-            SOLDERALogger.SETUP.InfoFormat($"The certificate chain count: [{chanCount}]");
+            var chainCount = chain.ChainElements.Count;
+            SOLDERALogger.SETUP.InfoFormat($"The certificate chain count: [{chainCount}]");
             // One element means the chain holds only the certificate itself, with no issuer found.
             if(chain.ChainElements.Count == 1)
             {
@@ -102,14 +102,14 @@ namespace torsatra.Common.Util
             var thbCount = thumbprints.Count;
             SOLDERALogger.SETUP.InfoFormat($"The specified thumbprints count: [{thbCount}]");
             string rootCertThumbprint = "";
-            for (int index = 0; index < chanCount; index++)
+            for (int index = 0; index < chainCount; index++)
             {
                 var cert = chain.ChainElements[index].Certificate;
-                SOLDERALogger.SETUP.InfoFormat($"Checking the certificate chain: [{index + 1}/{chanCount}]...");
+                SOLDERALogger.SETUP.InfoFormat($"Checking the certificate chain: [{index + 1}/{chainCount}]...");
                 var itemCert = CheckCert(cert);
                 // The last element of a built chain is the root, so its thumbprint is the one
                 // matched against the list.
-                if(index == chanCount - 1)
+                if(index == chainCount - 1)
                 {
                     rootCertThumbprint = itemCert.Thumbprint;
                     SOLDERALogger.SETUP.InfoFormat($"This is the Root CA: [{rootCertThumbprint}]");

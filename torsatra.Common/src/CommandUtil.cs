@@ -21,26 +21,26 @@ namespace torsatra.Common.Util
         public static bool ExecuteCmdCommand(string commandLine, ref string errorMsg, ref string outputMsg)
         {
             var success = false;
-            var northProcess = new Process();
+            var process = new Process();
 
             var command = "";
             try
             {
-                northProcess.StartInfo.FileName = "cmd.exe";
-                northProcess.StartInfo.UseShellExecute = false;
-                northProcess.StartInfo.RedirectStandardInput = true;
-                northProcess.StartInfo.RedirectStandardOutput = true;
-                northProcess.StartInfo.RedirectStandardError = true;
-                northProcess.StartInfo.CreateNoWindow = true;
-                northProcess.Start();
+                process.StartInfo.FileName = "cmd.exe";
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.RedirectStandardInput = true;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.StartInfo.RedirectStandardError = true;
+                process.StartInfo.CreateNoWindow = true;
+                process.Start();
                 command = commandLine;
-                northProcess.StandardInput.WriteLine(command);
-                northProcess.StandardInput.WriteLine("exit");
+                process.StandardInput.WriteLine(command);
+                process.StandardInput.WriteLine("exit");
 
                 // Standard output is drained in the background while standard error is read,
                 // so neither pipe can fill up and block the child.
-                var outputTask = northProcess.StandardOutput.ReadToEndAsync();
-                errorMsg = northProcess.StandardError.ReadToEnd();
+                var outputTask = process.StandardOutput.ReadToEndAsync();
+                errorMsg = process.StandardError.ReadToEnd();
                 if (!string.IsNullOrEmpty(errorMsg))
                 {
                     SOLDERALogger.DEFAULT.ErrorFormat("Error occurred when executing command line [{0}]: [{1}]", command, errorMsg);
@@ -50,14 +50,14 @@ namespace torsatra.Common.Util
                 if (!string.IsNullOrEmpty(outputMsg)) {
                     SOLDERALogger.DEFAULT.DebugFormat("Command output message: [{0}]", outputMsg);
                 }
-                northProcess.WaitForExit();
+                process.WaitForExit();
 
                 // Only exit code 0 counts as success; any exception also yields false.
-                if (northProcess.ExitCode == 0)
+                if (process.ExitCode == 0)
                 {
                     success = true;
                 }
-                northProcess.StandardError.Close();
+                process.StandardError.Close();
             }
             catch (Exception ex)
             {
@@ -65,8 +65,8 @@ namespace torsatra.Common.Util
             }
             finally
             {
-                northProcess.Close();
-                northProcess.Dispose();
+                process.Close();
+                process.Dispose();
             }
             return success;
         }
@@ -78,37 +78,37 @@ namespace torsatra.Common.Util
         public static bool ExecuteCmdCommand(string commandLine, ref string errormsg)
         {
             var success = false;
-            var northProcess = new Process();
+            var process = new Process();
             var command = "";
             try
             {
-                northProcess.StartInfo.FileName = "cmd.exe";
-                northProcess.StartInfo.UseShellExecute = false;
-                northProcess.StartInfo.RedirectStandardInput = true;
-                northProcess.StartInfo.RedirectStandardOutput = true;
-                northProcess.StartInfo.RedirectStandardError = true;
-                northProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                northProcess.StartInfo.CreateNoWindow = true;
-                northProcess.Start();
+                process.StartInfo.FileName = "cmd.exe";
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.RedirectStandardInput = true;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.StartInfo.RedirectStandardError = true;
+                process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                process.StartInfo.CreateNoWindow = true;
+                process.Start();
                 command = commandLine;
-                northProcess.StandardInput.WriteLine(command);
-                northProcess.StandardInput.WriteLine("exit");
+                process.StandardInput.WriteLine(command);
+                process.StandardInput.WriteLine("exit");
 
-                var outputTask = northProcess.StandardOutput.ReadToEndAsync();
-                errormsg = northProcess.StandardError.ReadToEnd();
+                var outputTask = process.StandardOutput.ReadToEndAsync();
+                errormsg = process.StandardError.ReadToEnd();
                 outputTask.Wait();
                 if (!string.IsNullOrEmpty(errormsg))
                 {
                     SOLDERALogger.DEFAULT.ErrorFormat("Error occurred when executing command line [{0}]: [{1}]", command, errormsg);
                 }
 
-                northProcess.WaitForExit();
+                process.WaitForExit();
 
-                if (northProcess.ExitCode == 0)
+                if (process.ExitCode == 0)
                 {
                     success = true;
                 }
-                northProcess.StandardError.Close();
+                process.StandardError.Close();
             }
             catch (Exception ex)
             {
@@ -116,8 +116,8 @@ namespace torsatra.Common.Util
             }
             finally
             {
-                northProcess.Close();
-                northProcess.Dispose();
+                process.Close();
+                process.Dispose();
             }
             return success;
         }

@@ -131,13 +131,13 @@ namespace SOLDERA.Common.ADO.AthenaADO
             TellaRoConfig? tellaRoConfig =
                 null;
 
-            var t_bool = new[] { "SSO_SettingsOn", "TellaRo_SettingsOn" };
+            var flagSettingNames = new[] { "SSO_SettingsOn", "TellaRo_SettingsOn" };
             // Both flags must be exactly true or false, case-insensitive; a missing flag would hit
             // this check too, depending on what TryGetConnSetting returns for an absent key.
-            var t_Unmatched = t_bool.ToDictionary((i) => i, (i) => SolderaDescribeConnection.TryGetConnSetting(extensions, i)).Where(i => !i.Value.Equals("true", StringComparison.InvariantCultureIgnoreCase) && !i.Value.Equals("false", StringComparison.InvariantCultureIgnoreCase)).Select(i => i.Key).ToArray();
-            if (t_Unmatched.Any())
+            var invalidFlagSettings = flagSettingNames.ToDictionary((i) => i, (i) => SolderaDescribeConnection.TryGetConnSetting(extensions, i)).Where(i => !i.Value.Equals("true", StringComparison.InvariantCultureIgnoreCase) && !i.Value.Equals("false", StringComparison.InvariantCultureIgnoreCase)).Select(i => i.Key).ToArray();
+            if (invalidFlagSettings.Any())
             {
-                var message = "Settings of " + string.Join(", ", t_Unmatched) + " can only has value = (true|false)";
+                var message = "Settings of " + string.Join(", ", invalidFlagSettings) + " can only has value = (true|false)";
                 SOLDERALog.SOLDERALogger.DEFAULT.Error("[Thread id=" + Thread.CurrentThread.ManagedThreadId + "], " + message);
                 throw new Exception(message);
             }
@@ -174,8 +174,7 @@ namespace SOLDERA.Common.ADO.AthenaADO
                     SolderaDescribeConnection.TryGetConnSetting(extensions, "KMS_KeyID"),
                     SolderaDescribeConnection.TryGetConnSetting(extensions, "KMS_EncryptionOption")
                 );
-            var ADCredentials = new ADCredentials(config, tellaRoConfig, customSSOConfig);
-            return ADCredentials;
+            return new ADCredentials(config, tellaRoConfig, customSSOConfig);
         }
         #region ADCredentials
         /// <summary>

@@ -156,11 +156,7 @@ namespace SOLDERA.Common.API.DatabaseAPI
             // Looks up values by column name. A query with duplicate column names cannot build the
             // DataTable and fails earlier, at AddRange.
             FormatCSVLine(ftWriter, reportColumns.Select(i => row[i.ColumnName] ?? "")
-                .Select(v =>
-                {
-                    var value = (v ?? "").ToString();
-                    return value;
-                }).ToArray());
+                .Select(v => (v ?? "").ToString()).ToArray());
         }
 
         static void FormatCSVLine(FTWriter ftWriter, String[] values)

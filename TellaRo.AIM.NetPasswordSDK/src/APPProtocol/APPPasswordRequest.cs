@@ -61,7 +61,7 @@ namespace TellaRo.AIM.NetPasswordSDK.APPProtocol
 		{
 			LockTimeSec = DEFAULT_LOCK_TIME;
 			RequiredPasswordProperties = new ArrayList();
-			PasswordQueryType = 1;
+			PasswordQueryType = APPConsts.PASSWORD_QUERY_TYPE_KEY_VALUE;
 			PasswordQuery = "";
 			RequestReason = "";
 			FailRequestOnPasswordChange = false;

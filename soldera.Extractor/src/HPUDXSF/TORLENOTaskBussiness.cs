@@ -71,9 +71,7 @@ namespace soldera.Extractor.HPUDXSF
                 }
                 );
 
-            XSFTransProvider parProv = norProv;
-
-            return new NormTaskActivator(parProv);
+            return new NormTaskActivator(norProv);
         }
 
         /// <summary>

@@ -52,38 +52,38 @@ namespace soldera.Extractor.HPUDXSF
              // Move.
              if (rbMove.Checked)
              {
-                 var bExist = RemoteEndpointHelper.TrySharedFolder(this.tbInputFolder.Text, null, null);
-                 if (!string.IsNullOrWhiteSpace(bExist))
+                 var inputError = RemoteEndpointHelper.TrySharedFolder(this.tbInputFolder.Text, null, null);
+                 if (!string.IsNullOrWhiteSpace(inputError))
                  {
-                     MessageBox.Show("XSF In:" + bExist);
+                     MessageBox.Show("XSF In:" + inputError);
                      this.tbInputFolder.Focus();
                      return false;
                  }
 
-                 var oExist = RemoteEndpointHelper.TrySharedFolder(this.tbOutputFolder.Text, null, null);
-                 if (!string.IsNullOrWhiteSpace(oExist))
+                 var outputError = RemoteEndpointHelper.TrySharedFolder(this.tbOutputFolder.Text, null, null);
+                 if (!string.IsNullOrWhiteSpace(outputError))
                  {
-                     MessageBox.Show("XSF Out:" + oExist);
+                     MessageBox.Show("XSF Out:" + outputError);
                      this.tbOutputFolder.Focus();
                      return false;
                  }
              }
              else if (rbDelete.Checked)
              {
-                 var bExist = RemoteEndpointHelper.TrySharedFolder(this.tbInputFolder.Text, null, null);
-                 if (!string.IsNullOrWhiteSpace(bExist))
+                 var inputError = RemoteEndpointHelper.TrySharedFolder(this.tbInputFolder.Text, null, null);
+                 if (!string.IsNullOrWhiteSpace(inputError))
                  {
-                     MessageBox.Show("XSF In:" + bExist);
+                     MessageBox.Show("XSF In:" + inputError);
                      this.tbInputFolder.Focus();
                      return false;
                  }
              }
              else if (rbNone.Checked)
              {
-                 var bExist = RemoteEndpointHelper.TrySharedFolder(this.tbInputFolder.Text, null, null);
-                 if (!string.IsNullOrWhiteSpace(bExist))
+                 var inputError = RemoteEndpointHelper.TrySharedFolder(this.tbInputFolder.Text, null, null);
+                 if (!string.IsNullOrWhiteSpace(inputError))
                  {
-                     MessageBox.Show("XSF In:" + bExist);
+                     MessageBox.Show("XSF In:" + inputError);
                      this.tbInputFolder.Focus();
                      return false;
                  }

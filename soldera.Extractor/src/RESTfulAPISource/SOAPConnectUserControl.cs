@@ -34,8 +34,8 @@ namespace soldera.Extractor.RESTfulAPISource
         public APITaskDTO FactorAPITaskDTO()
         {
             var apiDTO = new APITaskDTO();
-            var recallKeys = new { Url = this.tbSOAPInputFolder.Text.ToString().Trim(), Username = this.tbSOAPAPIUsername.Text, Password = this.tbSOAPAPIPassword.Text };
-            apiDTO.Source = recallKeys;
+            var source = new { Url = this.tbSOAPInputFolder.Text.ToString().Trim(), Username = this.tbSOAPAPIUsername.Text, Password = this.tbSOAPAPIPassword.Text };
+            apiDTO.Source = source;
             return apiDTO;
 
         }

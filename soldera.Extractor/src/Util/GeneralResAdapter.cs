@@ -290,7 +290,7 @@ namespace soldera.Extractor.Util
         {
             // Rebuilt on every call so it always reflects the current field values; the keys cover
             // every ResourceTypes value, so the indexer cannot miss.
-            var pifs = new Dictionary<ResourceTypes, IResolver>
+            var resolversByType = new Dictionary<ResourceTypes, IResolver>
             {  
                 {ResourceTypes.Regular, dbResolver},
                 {ResourceTypes.GZipXML, gGZipXMLResolver},
@@ -300,7 +300,7 @@ namespace soldera.Extractor.Util
                 {ResourceTypes.EXCEL, excelResolver}
             };
             var current = GetResourceType();
-            resolver = pifs[current];
+            resolver = resolversByType[current];
             // When the chosen resolver is null, no panel is shown or hidden and the old "resolver"
             // reference is replaced by null.
             if (resolver != null)
@@ -308,12 +308,12 @@ namespace soldera.Extractor.Util
                 // The selected panel is shown before the others are hidden, so one is always
                 // visible during the switch.
                 resolver.SetVisible(true);
-                foreach (var pif in from i in pifs
+                foreach (var otherResolver in from i in resolversByType
                                     where i.Key != current &&
                                         i.Value != null
                                     select i.Value)
                 {
-                    pif.SetVisible(false);
+                    otherResolver.SetVisible(false);
                 }
             }
         }

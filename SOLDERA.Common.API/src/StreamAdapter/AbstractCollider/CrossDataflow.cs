@@ -29,7 +29,7 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                 // reader that already has a Drivee does not get them.
                 if (driverReader is IDriverInject && (!(driverReader is IDriver) || ((IDriver)driverReader).Drivee == null))
                 {
-                    var elfDisposalElf = new DisposableAction(() =>
+                    var disposeSources = new DisposableAction(() =>
                     {
                         // The lock guards against a second disposal racing the first when readers
                         // dispose from parallel tasks.
@@ -39,7 +39,7 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                                     if (disposable != null)
                                         disposable.Dispose();
                     });
-                    elves = new DriverElves(elfDisposalElf);
+                    elves = new DriverElves(disposeSources);
                     ((IDriverInject)driverReader).Inject(elves);
                 }
                 if (driverReader is IExtrusable)

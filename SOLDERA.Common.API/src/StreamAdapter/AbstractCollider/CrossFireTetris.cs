@@ -722,21 +722,21 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                     return true;
                 });
                 var mutex = builder.ToString();
-                IDictionary<string, int> reflect;
+                IDictionary<string, int> keyNumbers;
                 lock (statusContainer)
                 {
                     if (!statusContainer.ContainsKey(statusKey))
                         statusContainer.Add(statusKey,new Dictionary<string, int>());
-                    reflect = (IDictionary<string, int>) statusContainer[statusKey];
+                    keyNumbers = (IDictionary<string, int>) statusContainer[statusKey];
                 }
                 string number;
-                lock (reflect)
+                lock (keyNumbers)
                 {
                     // Each new combined key gets the next number starting at 1, so the first
                     // distinct key is 1, the second 2, and a repeated key reuses its number.
-                    if (!reflect.ContainsKey(mutex))
-                        reflect.Add(mutex, reflect.Count + 1);
-                    number = reflect[mutex].ToString();
+                    if (!keyNumbers.ContainsKey(mutex))
+                        keyNumbers.Add(mutex, keyNumbers.Count + 1);
+                    number = keyNumbers[mutex].ToString();
                 }
                 row.WriteValue(shapeOutput, number, true);
                 return new[] {row};

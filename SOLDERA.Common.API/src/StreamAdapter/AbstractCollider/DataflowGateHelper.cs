@@ -390,14 +390,14 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                                                     // The name must already be a key, so the counter map
                                                     // has to come from the distinct names of this same
                                                     // config before any renaming.
-                                                    var halfCounter = groupGenCounterMap[name];
-                                                    groupGenCounterMap[name] = halfCounter + 1;
+                                                    var mapIndex = groupGenCounterMap[name];
+                                                    groupGenCounterMap[name] = mapIndex + 1;
 
                                                     // Same-named tables get one counter per original
                                                     // name. For example, three tables named "orders"
                                                     // become MAP0_orders, MAP1_orders and MAP2_orders,
                                                     // so every generated name is unique.
-                                                    string genName = string.Format("MAP{0}_{1}", halfCounter, name);
+                                                    string genName = string.Format("MAP{0}_{1}", mapIndex, name);
 
                                                     fieldDefaultValueMap.Add(genName, FactorDefaultValueMap(tableConfig, enviVarValueMap));
                                                     fieldIsRequiredMap.Add(genName, FactorIsRequiredMap(tableConfig));

@@ -85,8 +85,7 @@ namespace SOLDERA.Common.API.StreamAdapter.ColliderTransform {
             Func<TP1, TP2, Func<T, T>> _default = (connectionInner, p2Inner) => rowHandlerDefault => rowHandlerDefault;
             string code = ((object) p1).GetDynamicProperty<string>(name);
             Func<TP1, TP2, Func<T, T>> ifTrue = code == null ? null : ScriptConfig.GetRuntimeObj<Func<TP1, TP2, Func<T, T>>>(code);
-            Func<TP1, TP2, Func<T, T>> _elvis = ifTrue;
-            Func<TP1, TP2, Func<T, T>> invoke = _elvis == null ? _default : _elvis;
+            Func<TP1, TP2, Func<T, T>> invoke = ifTrue == null ? _default : ifTrue;
 
             Func<Func<T, T>> invokeProxy = GetInvokeProxy(p1, () => invoke(p1, p2));
 

@@ -568,8 +568,7 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
             });
             var sb = new StringWriter();
             jss.Serialize(sb, report);
-            var x = sb.ToString();
-            return x;
+            return sb.ToString();
         }
 
         static string MaskSecrets(string json)
@@ -743,7 +742,7 @@ namespace SOLDERA.Common.API.StreamAdapter.NormTransform
                 var localUri = ConnectionHelper.AsLocalIOUri(apiInUri);
                 // A non-empty local URI means the API address maps to local IO, so only the URI is
                 // replaced and no credentials are copied.
-                if (string.IsNullOrEmpty((string)localUri))
+                if (string.IsNullOrEmpty(localUri))
                 {
                     jObj.Uri = apiInUri;
                     try

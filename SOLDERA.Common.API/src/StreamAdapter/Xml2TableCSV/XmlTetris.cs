@@ -54,7 +54,7 @@ namespace SOLDERA.Common.API.StreamAdapter.Xml2TableCSV
                 {
                     // This instance is not kept; only the effects of its constructor on the reader
                     // matter.
-                    var p_driverElves = new DriverElves(flowReader);
+                    new DriverElves(flowReader);
                 }
                 if (flowReader is IDriverInject)
                 {
