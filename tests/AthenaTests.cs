@@ -17,13 +17,13 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J7 against moto on 127.0.0.1:5000 (.ci/moto.sh): Athena results are what the test queues at
-    /// moto first, EC2 instances are made through the EC2 API.
+    /// Athena and EC2 against moto on 127.0.0.1:5000 (.ci/moto.sh): Athena results are what the
+    /// test queues at moto first, EC2 instances are made through the EC2 API.
     /// </summary>
     public class AthenaTests
     {
         public const string Endpoint = "http://127.0.0.1:5000";
-        // 009 fixes the columns of an EC2 type at its first query in the process, so all tests use these.
+        // Athena fixes the columns of an EC2 type at its first query in the process, so all tests use these.
         const string InstancesQuery = "EC2:${Instances(Id:/InstanceId, Type:/InstanceType/Value)}";
 
         /// <summary>

@@ -11,8 +11,8 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J2, J2e and J6 against the MariaDB and PostgreSQL test databases that .ci/run starts
-    /// (database extractor_test, user extractor).
+    /// Console switches, relative output folders and task files against the MariaDB and
+    /// PostgreSQL test databases that .ci/run starts (database extractor_test, user extractor).
     /// </summary>
     public class DatabaseExtractTests
     {
@@ -70,6 +70,25 @@ namespace Extractor.Tests
             Assert.StartsWith("\"1\",\"alice\",\"", lines[1]);
             // torsatra.encryption.config beside the program lists users.password.
             Assert.DoesNotContain("secret1", lines[1]);
+        }
+
+        // MaxLine="2" over three rows: each part keeps its own rows, and the listed column is
+        // encrypted in the second part too.
+        [Fact]
+        public void MaxLineSplitsTheTableIntoPartsThatKeepTheirOwnRows()
+        {
+            Run(new MySqlConnection($"Server=127.0.0.1;Database={Catalog};User ID={User};Password={Password}"),
+                "DROP TABLE IF EXISTS users; CREATE TABLE users (id INT, password VARCHAR(20)); INSERT INTO users VALUES (1, 'secret1'), (2, 'secret2'), (3, 'secret3');");
+            var folder = Folder();
+            var config = Config(folder, "Mysql", "users", "SELECT id, password FROM users ORDER BY id");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("TableType=\"users\"", "TableType=\"users\" MaxLine=\"2\""));
+
+            Assert.Equal(0, ExtractorConsole.RunCmd(new[] { "-X", config, "-O", folder, "-H", "127.0.0.1", "-PT", "3306", "-C", Catalog, "-U", User, "-P", Password }));
+            Assert.Equal(new[] { "\"1\"", "\"2\"" }, ReadCsv(folder, "users.csv").Skip(1).Select(l => l.Split(',')[0]));
+            var second = ReadCsv(folder, "users_1.csv");
+            Assert.Equal(2, second.Length);
+            Assert.StartsWith("\"3\",\"", second[1]);
+            Assert.DoesNotContain("secret3", second[1]);
         }
 
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J6d against the ILMT stand-in that .ci/api-servers.sh starts on 127.0.0.1:18081 with
+    /// The ILMT source against the stand-in that .ci/api-servers.sh starts on 127.0.0.1:18081 with
     /// stubs/ilmt/sample (computers: 5 rows, computer_systems: 8 rows).
     /// </summary>
     public class IlmtTests
@@ -68,6 +68,7 @@ namespace Extractor.Tests
 
             extractor.InvokeILMTTask(config, dto, HelperClient.TestILMTConnection(config, dto), zip, new System.Threading.CancellationTokenSource());
 
+            // Computer 4 has no detailed_hw_operating_systems list; the other rows still come out.
             var os = ReadCsv(zip, "GS_OPERATING_SYSTEM.csv");
             Assert.Equal(6, os.Length);
             Assert.StartsWith("\"ResourceID\",", os[0]);

@@ -11,7 +11,7 @@ using Xunit;
 namespace Extractor.Tests
 {
     /// <summary>
-    /// J6b: XSF scan files (gzip XML) through HPUDXSF.TORLENOExtractor.InvokeTask.
+    /// XSF scan files (gzip XML) through HPUDXSF.TORLENOExtractor.InvokeTask.
     /// </summary>
     public class XsfTests
     {
@@ -107,6 +107,20 @@ namespace Extractor.Tests
 <Code><![CDATA[return new PuzzleBox.RowDirector((row, box, clusterStatus, sourceStatus, falloutRow) => { row.ShapeValueMap[""hwIPHostName""] = row.ShapeValueMap[""hwIPHostName""].ToUpper(); return new[] { row }; })]]></Code></RowDirectorScript>"));
 
             Assert.Equal("\"1\",\"GUID-1\",\"HOST1\",\"XSF\"", ReadCsv(Path.Combine(folder, "xsf.zip"), "System.csv")[1]);
+        }
+
+        // A batch size of 0 sets no limit: every source is extracted before the rule removes it.
+        [Fact]
+        public void BatchSizeZeroTakesEverySource()
+        {
+            var folder = Folder();
+            var action = Setup(folder, "Delete");
+            action.BatchSize = "0";
+
+            Run(folder, action);
+
+            Assert.Equal(3, ReadCsv(Path.Combine(folder, "xsf.zip"), "System.csv").Length);
+            Assert.Empty(Directory.GetFiles(Path.Combine(folder, "in")));
         }
 
         [Theory]
