@@ -35,14 +35,14 @@ namespace Extractor.Tests
                 .Select(f => $"<Field Source=\"api/sam/v2/{resource}?token={{$}}\" Key=\"{f[1]}\" Destination=\"{f[0]}\" />"));
         }
 
-        static string Config(string folder)
+        static string Config(string folder, string tables = null)
         {
             var path = Path.Combine(folder, "ilmt.xml");
             File.WriteAllText(path, "<configuration version=\"1.0\" source=\"test\"><Authentication><Field Source=\"/api/get_token\" Key=\"token\" TimeOut=\"60000\" /></Authentication><Tables>"
-                + Table("GS_OPERATING_SYSTEM", "computers", "ResourceID=id,Caption0=os")
+                + (tables ?? Table("GS_OPERATING_SYSTEM", "computers", "ResourceID=id,Caption0=os")
                 + Table("GS_COMPUTER_SYSTEM", "computer_systems", "ResourceID=computer_id,Manufacturer0=computer_hardware.server_vendor,SystemType0=type")
                 + Table("AddRemove", "software_instances", "ResourceID=computer_id,DisplayName=product_name", Fields("computer_systems", "ResourceID=computer_id,Publisher=hardware_manufacturer"))
-                + Table("AddRemove_Pass-Through", "computer_systems", "ResourceID=computer_id,ClusterID=cluster_id")
+                + Table("AddRemove_Pass-Through", "computer_systems", "ResourceID=computer_id,ClusterID=cluster_id"))
                 + "</Tables></configuration>");
             return path;
         }
@@ -86,6 +86,22 @@ namespace Extractor.Tests
             var pt = ReadCsv(zip, "Pass-Through_A.csv");
             Assert.Equal("\"1\",\"prod-cluster\",\"1\"", pt[1]);
             Assert.Equal("\"8\",\"\",\"\"", pt[8]);
+        }
+
+        // Row 1, the first page, has no parent_id and is left out; the header still heads the rows of the later pages.
+        [Fact]
+        public void PassThroughHeaderComesWithTheFirstRowsWritten()
+        {
+            var folder = Folder();
+            var config = Config(folder, Table("AddRemove_Pass-Through", "computer_systems", "ResourceID=parent_id,Name=host_name").Replace("<FetchSize>2<", "<FetchSize>1<"));
+            var zip = Path.Combine(folder, "ilmt.zip");
+            var dto = new ILMTRESTfulAPIAction { Uri = Url, UserName = "ilmt_admin", Password = "Stand-in-1", AuthType = "UPP" }.FactorAPITaskDTO();
+            var extractor = new RESTfulAPIExtractor();
+            extractor.ExtractorEventHandle += e => { };
+
+            extractor.InvokeILMTTask(config, dto, HelperClient.TestILMTConnection(config, dto), zip, new System.Threading.CancellationTokenSource());
+
+            Assert.Equal(new[] { "\"ResourceID\",\"Name\"", "\"101\",\"web-01\"", "\"101\",\"web-02\"" }, ReadCsv(zip, "Pass-Through_A.csv"));
         }
 
         [Fact]

@@ -156,6 +156,13 @@ namespace Extractor.Tests
             });
         }
 
+        // The output box's check before a start: a rooted path in a missing folder is refused, not retried without end.
+        [Fact]
+        public void OutputInAMissingFolderIsRefused()
+        {
+            Assert.False(soldera.Extractor.DTO.ZipOutputRule.TryResolveOutput("Acme_{0}.zip", new soldera.Extractor.DTO.ZipOutputRule(), Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "out.zip")));
+        }
+
         [Fact]
         public void EmptyHostShowsItsErrorAndStartsNothing()
         {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Xml.Linq;
 using Xunit;
 
 namespace Extractor.Tests
@@ -24,16 +25,21 @@ namespace Extractor.Tests
             return HostInfo.GetMethod(method).Invoke(method == "Connect" ? Activator.CreateInstance(HostInfo) : null, args);
         }
 
-        static void WithStandIn(Action<string> body)
+        static string Root()
+        {
+            var root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "stubs", "vcenter", "vcenter.py")))
+                root = Path.GetDirectoryName(root.TrimEnd('/'));
+            return root;
+        }
+
+        static void WithStandIn(Action<string> body, string inventory = "")
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            var root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "stubs", "vcenter", "vcenter.py")))
-                root = Path.GetDirectoryName(root.TrimEnd('/'));
-            using (var server = Process.Start(new ProcessStartInfo("python3", $"stubs/vcenter/vcenter.py {port}") { WorkingDirectory = root, UseShellExecute = false }))
+            using (var server = Process.Start(new ProcessStartInfo("python3", $"stubs/vcenter/vcenter.py {port} {inventory}") { WorkingDirectory = Root(), UseShellExecute = false }))
             {
                 try
                 {
@@ -84,6 +90,45 @@ namespace Extractor.Tests
                     Directory.Delete(folder, true);
                 }
             });
+        }
+
+        // 103 hosts, more than a page of 100 holds; the first has no uuid, as a disconnected host sends it, and is the only one left out.
+        [Fact]
+        public void CollectionReadsEveryPageOfHostsPastOneWithoutUuid()
+        {
+            XNamespace vim = "urn:vim25";
+            var inventory = XDocument.Load(Path.Combine(Root(), "stubs", "vcenter", "inventory.xml"));
+            Func<string, XElement> obj = value => inventory.Root.Elements(vim + "obj").Single(o => (string)o.Attribute("value") == value);
+            Func<XElement, string, XElement> prop = (o, name) => o.Elements(vim + "propSet").Single(p => (string)p.Element(vim + "name") == name);
+            for (var i = 0; i <= 100; i++)
+            {
+                var copy = new XElement(obj("host-31"));
+                copy.SetAttributeValue("value", "host-copy" + i);
+                prop(copy, "vm").Remove();
+                prop(copy, "config.network.dnsConfig.hostName").Element(vim + "val").Value = "copy" + i;
+                if (i == 0)
+                    prop(copy, "hardware.systemInfo.uuid").Remove();
+                else
+                    prop(copy, "hardware.systemInfo.uuid").Element(vim + "val").Value = Guid.NewGuid().ToString();
+                inventory.Root.Add(copy);
+                var reference = new XElement(vim + "ManagedObjectReference", new XAttribute("type", "HostSystem"), "host-copy" + i);
+                if (i == 0)
+                    prop(obj("domain-c7"), "host").Element(vim + "val").AddFirst(reference);
+                else
+                    prop(obj("domain-s30"), "host").Element(vim + "val").Add(reference);
+            }
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+            inventory.Save(file);
+            WithStandIn(url =>
+            {
+                Assert.True((bool)Call("Connect", url, User, "Stand-in-1"));
+                Call("bw_DoWork", null, null);
+
+                var folder = (string)Call("GetOutputRootUri");
+                var names = File.ReadAllLines(Path.Combine(folder, "System.csv")).Skip(1).Select(line => line.Split(',')[4].Trim('"')).ToList();
+                Directory.Delete(folder, true);
+                Assert.Equal(new[] { "app01", "db01", "esx01", "esx02", "web01" }.Concat(Enumerable.Range(1, 100).Select(i => "copy" + i)).OrderBy(n => n), names.OrderBy(n => n));
+            }, file);
         }
 
         [Fact]

@@ -123,6 +123,36 @@ namespace Extractor.Tests
             Assert.Empty(Directory.GetFiles(Path.Combine(folder, "in")));
         }
 
+        // A second Update in the same process keeps its own batch size: the first one's limit of 1 does not stay.
+        [Fact]
+        public void UpdateAfterABatchOfOneRewritesEverySource()
+        {
+            var first = Folder();
+            var action = Setup(first, "Update");
+            action.BatchSize = "1";
+            Run(first, action);
+            var folder = Folder();
+            action = Setup(folder, "Update");
+            action.BatchSize = "0";
+
+            Run(folder, action);
+
+            Assert.Equal(new[] { "host1.xsf", "host2.xsf" }, Directory.GetFiles(action.XSFOut).Select(Path.GetFileName).OrderBy(f => f));
+        }
+
+        // The tree map behind CloseChild: a name met again under another parent does not send its later siblings there.
+        [Fact]
+        public void TreeMapKeepsTheActualParentAfterANameSeenUnderAnother()
+        {
+            var file = Path.Combine(Folder(), "sample.xml");
+            File.WriteAllText(file, "<root><a><x/></a><b><x></x><y/></b></root>");
+
+            var map = SOLDERA.Common.API.StreamAdapter.AbstractCollider.CrossDataflow.AnalyzeChildMap(file, true,
+                path => new SOLDERA.Common.API.StreamAdapter.AbstractCollider.AbstractAtom.ReadProviders.XmlFlowReader(System.Xml.XmlReader.Create(path)));
+
+            Assert.Equal("b", map["y"]);
+        }
+
         [Theory]
         [InlineData("Move", new[] { "host1.xsf", "host2.xsf" }, new string[0])]
         [InlineData("Delete", new string[0], new string[0])]

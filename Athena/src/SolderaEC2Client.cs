@@ -115,8 +115,8 @@ namespace Athena
                             {
                                 FUNC_CountValues.Add(key, (FUNC_CountValues.Count + 1).ToString());
                             }
+                            return FUNC_CountValues[key];
                         }
-                        return FUNC_CountValues[key];
                     }
                 },
                 {"P=Zone=GROUP_LAST_NUMBER=",(body) => {
@@ -156,14 +156,13 @@ namespace Athena
                                     FUNC_Zone_GROUP_LAST_NUMBER.Add(key, string.Join("-", tokens.Take(tokens.Length - 1).Concat(new string[] { number })));
                                 }
                             }
+                            return FUNC_Zone_GROUP_LAST_NUMBER[key];
                         }
-                        return FUNC_Zone_GROUP_LAST_NUMBER[key];
                     }
                 } 
             };
 
-            CacheMethod(column.Source);
-            string[] track = FUNC_CacheMethod[column.Source];
+            string[] track = CacheMethod(column.Source);
             string key = track[0];
             string body = track[1];
             // Headers that are not one of the three known functions, including "", fall back to a
@@ -175,7 +174,7 @@ namespace Athena
 
             return specialFuncs[key](body);
         }
-        private static void CacheMethod(string column)
+        private static string[] CacheMethod(string column)
         {
             lock (FUNC_CacheMethod)
             {
@@ -188,6 +187,7 @@ namespace Athena
                     string body = column.StartsWith("P=") ? column.Substring(keyHeader.Length) : column; // remove the keyheader
                     FUNC_CacheMethod.Add(column, new string[] { keyHeader, body });
                 }
+                return FUNC_CacheMethod[column];
             }
         }
 
@@ -222,8 +222,7 @@ namespace Athena
                         // CONST body such as "Linux" also becomes a column name.
                         keys = columns.Values.SelectMany(i =>
                         {
-                            CacheMethod(i.Source);
-                            string[] track = FUNC_CacheMethod[i.Source];
+                            string[] track = CacheMethod(i.Source);
                             string body = track[1];
                             return body.Split('|');
                         }).Distinct().ToArray();
@@ -237,8 +236,8 @@ namespace Athena
                         }).ToList()
                     });
                 }
+                metadata = metadataMap[obj.GetType()];
             }
-            metadata = metadataMap[obj.GetType()];
 
             bool skip = false;
             // Dereferences columns unconditionally, so a null columns argument throws here even
@@ -250,8 +249,7 @@ namespace Athena
                 {
                     // Non-nullable columns read their body as PopulateValue does: the first "|"
                     // alternative among the metadata columns, or the body itself for "P=CONST=".
-                    CacheMethod(column.Source);
-                    string[] track = FUNC_CacheMethod[column.Source];
+                    string[] track = CacheMethod(column.Source);
                     string path = track[1].Split('|').FirstOrDefault(ii => metadata.ColumnInfo.Any(c => c.Name == ii)) ?? "";
                     if (string.IsNullOrEmpty(track[0] == "P=CONST=" ? track[1] : map.ContainsKey(path) ? map[path] : ""))
                     {

@@ -440,6 +440,7 @@ namespace SOLDERA.API.ILMT
                     // Throws KeyNotFoundException when the table has no settings entry.
                     var fetchSize = tableSets[key].FetchSize;
                     long countForTable = 0;
+                    var headerWritten = false;
                     long fetchCount = 0;
                     var loopCount = 0;
                     var errCount = 0;
@@ -674,12 +675,12 @@ namespace SOLDERA.API.ILMT
                             if (!(key.Contains("Pass"))) csvToWrite.Add(key, objectList);
 
                             {
-                                // countForTable is still the previous page's fetch count here, so
-                                // the header goes out only while nothing had been fetched before
-                                // this page.
-                                var includeHeader = countForTable != 0 ? false : true;
+                                // The header goes out with the first page that brings rows to
+                                // write, even when earlier pages brought none.
+                                var includeHeader = !headerWritten;
                                 if (passThroughDictList.Count > 0) writePassThroughCSV(workPathExtract, writers, passThroughDictList, includeHeader);
                                 if (csvToWrite.Count > 0) writeCSV(workPathExtract, writers, csvToWrite, includeHeader);
+                                headerWritten |= passThroughDictList.Count > 0 || objectList.Count > 0;
                             }
 
                             passThroughDictList.Clear();

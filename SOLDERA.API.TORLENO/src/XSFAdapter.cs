@@ -291,10 +291,10 @@ namespace SOLDERA.API.TORLENO
                 {
                     #region FIXED-SIZE CONTINOUS NUMERIC ID GROUPING
                     int idDenominator = 100;
-                    // The host ID must be numeric text. It is floored into a block of 100
-                    // consecutive IDs. For example, "1234" gives quotient 12, base 1200, and the
-                    // batch covers IDs 1200 to 1299.
-                    int idQuotient = (int)Math.Floor(double.Parse(hostId) / (idDenominator + 0.0d));
+                    // The host ID must be numeric text, or empty when no ID was found, which
+                    // counts as 0. It is floored into a block of 100 consecutive IDs. For example,
+                    // "1234" gives quotient 12, base 1200, and the batch covers IDs 1200 to 1299.
+                    int idQuotient = (int)Math.Floor(double.Parse(hostId == "" ? "0" : hostId) / (idDenominator + 0.0d));
                     int baseIndex = idQuotient * idDenominator;
                     int[] hostBindingIdGroup = new int[idDenominator].Select((zero, i) => i + baseIndex).ToArray();
                     #endregion

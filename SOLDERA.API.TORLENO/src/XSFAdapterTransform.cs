@@ -86,9 +86,8 @@ namespace SOLDERA.API.TORLENO
             System.Threading.CancellationTokenSource cts = null,
             APIExtensionsDTO apiExtensionsDTO = null)
         {
-            // When no config text is given, this is the shared static default instance, so the
-            // folder, file and fetch-size assignments below write into that one object and persist
-            // into later calls.
+            // When no config text is given, this is a fresh copy of the default, so the folder,
+            // file and fetch-size assignments below do not persist into later calls.
             XSFAdapterTransformConfig nadc = NormAdapterTransformConfig.NormDocAdapterTransformConfig_General;
 
             // Null or empty text keeps the defaults; otherwise the whole config comes from the XML
@@ -104,9 +103,9 @@ namespace SOLDERA.API.TORLENO
             nadc.DocumentConfig.InputFolder = inputFolder;
             nadc.DocumentConfig.InputFiles = inputFiles;
             nadc.DocumentConfig.OutputFolder = outputFolder;
-            // The file-count-in-batch argument, not the parallel-options argument, overrides
-            // TransParallelOptions; null keeps the configured value, e.g. "Auto".
-            nadc.DocumentConfig.TransParallelOptions = outGoingFileCountInBatch ?? nadc.DocumentConfig.TransParallelOptions;
+            // The input parallel options argument overrides TransParallelOptions; null keeps the
+            // configured value, e.g. "Auto".
+            nadc.DocumentConfig.TransParallelOptions = inputParallelOptions ?? nadc.DocumentConfig.TransParallelOptions;
 
             // A supplied fetch size is stored as text, e.g. 500 becomes "500"; null keeps the
             // configured value.

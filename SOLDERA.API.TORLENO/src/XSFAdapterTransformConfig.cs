@@ -85,10 +85,11 @@ namespace SOLDERA.API.TORLENO
     public class NormAdapterTransformConfig
     {
         /// <summary>
-        /// Default config: templates stay null, and the filedata, storedfiles, partialapp and
-        /// recogconfig elements are skipped together with everything inside them.
+        /// Default config, built anew on each read: templates stay null, and the filedata,
+        /// storedfiles, partialapp and recogconfig elements are skipped together with everything
+        /// inside them.
         /// </summary>
-        public static readonly XSFAdapterTransformConfig NormDocAdapterTransformConfig_General = new XSFAdapterTransformConfig
+        public static XSFAdapterTransformConfig NormDocAdapterTransformConfig_General => new XSFAdapterTransformConfig
         {
             HostIdCmdTemplate = null,
             ApplicationCmdTemplate = null,

@@ -142,6 +142,9 @@ namespace Vim25Api {
     public partial class RetrieveResult {
         
         /// <remarks/>
+        public string token { get; set; }
+        
+        /// <remarks/>
         [XmlElement("objects")]
         public ObjectContent[] objects { get; set; }
     }

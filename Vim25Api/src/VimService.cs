@@ -53,5 +53,15 @@ namespace Vim25Api {
                         options});
             return ((RetrieveResult)(results[0]));
         }
+        
+        /// <remarks/>
+        [SoapDocumentMethod("urn:vim25/6.0", RequestNamespace="urn:vim25", ResponseNamespace="urn:vim25", Use=SoapBindingUse.Literal, ParameterStyle=SoapParameterStyle.Wrapped)]
+        [return: XmlElement("returnval")]
+        public RetrieveResult ContinueRetrievePropertiesEx(ManagedObjectReference _this, string token) {
+            object[] results = this.Invoke("ContinueRetrievePropertiesEx", new object[] {
+                        _this,
+                        token});
+            return ((RetrieveResult)(results[0]));
+        }
     }
 }

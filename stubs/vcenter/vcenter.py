@@ -3,7 +3,8 @@
 as far as soldera.Extractor's vCenterESXHostInfo uses it through Vim25Api's VimService: RetrieveServiceContent, Login
 (session cookie vmware_soap_session; a wrong user or password gets the InvalidLogin fault),
 RetrieveProperties and RetrievePropertiesEx (ObjectSpec + TraversalSpec/SelectionSpec walk,
-PropertySpec types and pathSets). The inventory (folders, datacenter, two hosts, datastores, three
+PropertySpec types and pathSets; pages of options/maxObjects, the rest by token through
+ContinueRetrievePropertiesEx). The inventory (folders, datacenter, two hosts, datastores, three
 VMs) is inventory.xml beside this file, each property written as vCenter sends it.
 Usage: python3 vcenter.py PORT [INVENTORY]  -> http://127.0.0.1:PORT/sdk
 """
@@ -18,6 +19,7 @@ SUBTYPES = {'ClusterComputeResource': 'ComputeResource'}
 inv = ET.parse(sys.argv[2] if len(sys.argv) > 2 else os.path.join(os.path.dirname(__file__), 'inventory.xml')).getroot()
 objs = {o.get('value'): o for o in inv.iter(V + 'obj')}
 sessions = set()
+pages = {}
 
 
 def txt(e, tag):
@@ -116,9 +118,19 @@ class Handler(BaseHTTPRequestHandler):
             return self.reply(500, fault('The session is not authenticated.', 'NotAuthenticated'))
         elif name == 'RetrieveProperties':
             body = ''.join('<returnval>%s</returnval>' % c for s in op.findall(V + 'specSet') for c in contents(s))
-        elif name == 'RetrievePropertiesEx':
-            found = [c for s in op.findall(V + 'specSet') for c in contents(s)]
-            body = '<returnval>%s</returnval>' % ''.join('<objects>%s</objects>' % c for c in found) if found else ''
+        elif name in ('RetrievePropertiesEx', 'ContinueRetrievePropertiesEx'):
+            if name == 'RetrievePropertiesEx':
+                found = [c for s in op.findall(V + 'specSet') for c in contents(s)]
+                size = int(txt(op.find(V + 'options'), 'maxObjects') or 0) or len(found) or 1
+            elif txt(op, 'token') in pages:
+                found, size = pages.pop(txt(op, 'token'))
+            else:
+                return self.reply(500, fault('The token is not valid.', 'InvalidArgument'))
+            token = str(uuid.uuid4()) if len(found) > size else None
+            if token:
+                pages[token] = (found[size:], size)
+            body = ('<returnval>%s%s</returnval>' % ('<token>%s</token>' % token if token else '',
+                    ''.join('<objects>%s</objects>' % c for c in found[:size]))) if found else ''
         else:
             return self.reply(500, fault('Unable to resolve WSDL method name %s' % name, 'MethodNotFound'))
         self.reply(200, '<%sResponse xmlns="urn:vim25">%s</%sResponse>' % (name, body, name), cookie)

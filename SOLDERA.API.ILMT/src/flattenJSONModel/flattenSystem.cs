@@ -9,10 +9,6 @@ namespace SOLDERA.API.ILMT.flattenJSONModel
 	class systemFlattened
 	{
 		public int total;
-		/// <summary>
-		/// Resolves to flattenJSONModel.System, whose members are private, so each element
-		/// serializes as an empty object by default.
-		/// </summary>
 		public List<System> rows { get; set; }
 	}
 
@@ -62,13 +58,13 @@ namespace SOLDERA.API.ILMT.flattenJSONModel
 	class ProductFileInfoFlattened
 	{
 		public int total;
-		public List<ProductFileInfo> rows { get; set; }
+		public List<ProductFileInfo.Row> rows { get; set; }
 	}
 
 	class GS_X86_PC_MEMORYFlattened
 	{
 		public int total;
-		public List<GS_X86_PC_MEMORY> rows { get; set; }
+		public List<GS_X86_PC_MEMORY.Row> rows { get; set; }
 	}
 
 	class PASS_THROUGH_AFlattened

@@ -193,6 +193,7 @@ namespace SOLDERA.API.TORLENO.AbstractCollider
 
             String[] shapePuzzlesAtCurrentScope = null;
             string previousScopeName = null, parentScopeName = null;
+            var parents = new Stack<string>();
             // The separator is kept as the first entry, so joined paths begin with it. For a
             // separator "/" and elements a, b the path becomes "//a/b".
             List<string> pathSteps = new List<string>() { pathSeparator };
@@ -216,7 +217,7 @@ namespace SOLDERA.API.TORLENO.AbstractCollider
 
                 // build xml node childmap
                 AnalyzeChildMap(reader, isTrimNameAtPostRead, treeMap,
-                    ref previousScopeName, ref parentScopeName);
+                    ref previousScopeName, ref parentScopeName, parents);
 
                 // Shapes are resolved on element start and kept in shapePuzzlesAtCurrentScope, so
                 // the following text node reuses the element's shapes.
@@ -337,7 +338,8 @@ namespace SOLDERA.API.TORLENO.AbstractCollider
             , bool isTrimNameAtPostRead
             , ConcurrentDictionary<string, string> map
             , ref string persistName
-            , ref string parentName )
+            , ref string parentName
+            , Stack<string> parents )
         {
             switch (AtomHelper.ScopesValueMap[reader.AtomScope])
             {
@@ -352,7 +354,8 @@ namespace SOLDERA.API.TORLENO.AbstractCollider
                         }
 
                         // The current element becomes the parent for its attributes and for any
-                        // child that follows.
+                        // child that follows; the actual parent is kept until it closes.
+                        parents.Push(parentName);
                         parentName = persistName;
                         if (String.IsNullOrEmpty(parentName))
                             throw new ArgumentException("parent name not exists");
@@ -383,22 +386,19 @@ namespace SOLDERA.API.TORLENO.AbstractCollider
                 case AtomScopes.Element:
                     {
                         // A self-closing element has no children, so the parent is restored at
-                        // once from the map.
+                        // once.
                         if (reader.IsEmptyScope)
                         {
-                            string elementName = CrossFireTetris.GetString(reader.ScopeName, isTrimNameAtPostRead);
-                            parentName = map[elementName];
+                            parentName = parents.Pop();
                         }
                         break;
                     }
 
                 case AtomScopes.EndElement:
                     {
-                        string elementName = CrossFireTetris.GetString(reader.ScopeName, isTrimNameAtPostRead);
-                        // The parent is restored from the first recorded parent of this name,
-                        // which can differ from the actual enclosing element when a name appears
-                        // under several parents.
-                        parentName = map[elementName];
+                        // The actual enclosing element is restored, even when the map holds
+                        // another parent for this name.
+                        parentName = parents.Pop();
 
                         break;
                     }
@@ -419,8 +419,9 @@ namespace SOLDERA.API.TORLENO.AbstractCollider
             {
                 string name = null;
                 string parent = null;
+                var parents = new Stack<string>();
                 while (sampleReader.Forward())
-                    AnalyzeChildMap(sampleReader, isTrimNameAtPostRead, map, ref name, ref parent);
+                    AnalyzeChildMap(sampleReader, isTrimNameAtPostRead, map, ref name, ref parent, parents);
             }
 
             return map;

@@ -142,7 +142,7 @@ namespace SOLDERA.API.TORLENO.XSFxmlModification
                 if (isOldAppProcessWithoutSkipReading && operand.RecordElement.NodeType == XmlNodeType.EndElement)
                     return;
 
-                // A null host id becomes "", which FetchAppDataTable cannot parse as a number.
+                // A null host id becomes "", which FetchAppDataTable reads as host block 0.
                 var hostId = (((Func<String>)operand.SourceStatus["@getHostID"]).Invoke() ?? "").ToString();
 
                 DataTable dtApp;
@@ -294,7 +294,7 @@ namespace SOLDERA.API.TORLENO.XSFxmlModification
                 if (!hostIdDtMap.ContainsKey(hostId))
                 {
                     var hostCount = 100;
-                    var hostCatNum = (int)Math.Floor(double.Parse(hostId) / hostCount); var baseIndex = hostCatNum * hostCount;
+                    var hostCatNum = (int)Math.Floor(double.Parse(hostId == "" ? "0" : hostId) / hostCount); var baseIndex = hostCatNum * hostCount;
                     var hostSubrange = (new int[hostCount]).Select((zero,i) => i+baseIndex).ToArray();
 
                     var enableFilterIn =  true;

@@ -128,16 +128,16 @@ namespace SOLDERA.Common.ADO.AthenaADO
                 // Threads are spread over groups by id. For example, thread 7 with a count of 3
                 // maps to group 1 and shares that group's cache.
                 var threadGroupId = Thread.CurrentThread.ManagedThreadId % int.Parse(configAppSettings.Settings["ADCredentials_ThreadGroupSharedCount"].Value);
-                // The pool is shared by all connections in the process, so lookup and insert are
-                // done under one lock to avoid adding the same key twice.
+                // The pool is shared by all connections in the process, so lookup, insert and read
+                // are done under one lock.
                 lock (_SessionAWSCredentialsPool)
                 {
                     if (!_SessionAWSCredentialsPool.ContainsKey(threadGroupId))
                     {
                         _SessionAWSCredentialsPool.Add(threadGroupId, new Dictionary<string, Tuple<ADCredentials, SessionAWSCredentials, DateTime>>());
                     }
+                    SessionAWSCredentialsShared = _SessionAWSCredentialsPool[threadGroupId];
                 }
-                SessionAWSCredentialsShared = _SessionAWSCredentialsPool[threadGroupId];
             }
             if (configAppSettings.Settings["ADCredentials_ThreadShared"] != null && bool.Parse(configAppSettings.Settings["ADCredentials_ThreadShared"].Value))
             {
@@ -150,8 +150,8 @@ namespace SOLDERA.Common.ADO.AthenaADO
                     {
                         _SessionAWSCredentialsPool.Add(threadId, new Dictionary<string, Tuple<ADCredentials, SessionAWSCredentials, DateTime>>());
                     }
+                    SessionAWSCredentialsShared = _SessionAWSCredentialsPool[threadId];
                 }
-                SessionAWSCredentialsShared = _SessionAWSCredentialsPool[threadId];
             }
             // Default when no sharing setting matched: one cache per managed thread, the same as
             // ThreadShared=true.
@@ -166,8 +166,8 @@ namespace SOLDERA.Common.ADO.AthenaADO
                     {
                         _SessionAWSCredentialsPool.Add(threadId, new Dictionary<string, Tuple<ADCredentials, SessionAWSCredentials, DateTime>>());
                     }
+                    SessionAWSCredentialsShared = _SessionAWSCredentialsPool[threadId];
                 }
-                SessionAWSCredentialsShared = _SessionAWSCredentialsPool[threadId];
             }
         }
     }

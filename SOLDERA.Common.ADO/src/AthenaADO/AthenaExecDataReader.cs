@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Data.Common;
 using Amazon.Athena.Model;
@@ -198,12 +199,12 @@ namespace SOLDERA.Common.ADO.AthenaADO
 
         public override bool GetBoolean(int i)
         {
-            return (bool)this[i];
+            return Convert.ToBoolean(this[i], CultureInfo.InvariantCulture);
         }
 
         public override byte GetByte(int i)
         {
-            return (byte)this[i];
+            return Convert.ToByte(this[i], CultureInfo.InvariantCulture);
         }
 
         public override long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferoffset, int length)
@@ -213,7 +214,7 @@ namespace SOLDERA.Common.ADO.AthenaADO
 
         public override char GetChar(int i)
         {
-            return (char)this[i];
+            return Convert.ToChar(this[i], CultureInfo.InvariantCulture);
         }
 
         public override long GetChars(int i, long fieldoffset, char[] buffer, int bufferoffset, int length)
@@ -228,17 +229,17 @@ namespace SOLDERA.Common.ADO.AthenaADO
 
         public override DateTime GetDateTime(int i)
         {
-            return (DateTime)this[i];
+            return Convert.ToDateTime(this[i], CultureInfo.InvariantCulture);
         }
 
         public override decimal GetDecimal(int i)
         {
-            return (decimal)this[i];
+            return Convert.ToDecimal(this[i], CultureInfo.InvariantCulture);
         }
 
         public override double GetDouble(int i)
         {
-            return (double)this[i];
+            return Convert.ToDouble(this[i], CultureInfo.InvariantCulture);
         }
 
         public override Type GetFieldType(int i)
@@ -248,27 +249,27 @@ namespace SOLDERA.Common.ADO.AthenaADO
 
         public override float GetFloat(int i)
         {
-            return (float)this[i];
+            return Convert.ToSingle(this[i], CultureInfo.InvariantCulture);
         }
 
         public override Guid GetGuid(int i)
         {
-            return (Guid)this[i];
+            return Guid.Parse((string)this[i]);
         }
 
         public override Int16 GetInt16(int i)
         {
-            return (Int16)this[i];
+            return Convert.ToInt16(this[i], CultureInfo.InvariantCulture);
         }
 
         public override int GetInt32(int i)
         {
-            return (int)this[i];
+            return Convert.ToInt32(this[i], CultureInfo.InvariantCulture);
         }
 
         public override Int64 GetInt64(int i)
         {
-            return (Int64)this[i];
+            return Convert.ToInt64(this[i], CultureInfo.InvariantCulture);
         }
 
         /// <summary>

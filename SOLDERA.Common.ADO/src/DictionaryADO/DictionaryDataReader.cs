@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Data.Common;
 using System.Linq;
 
@@ -123,12 +124,12 @@ namespace SOLDERA.Common.ADO.DictionaryADO
         {
             // Every value is a string, so each typed getter except GetString throws
             // InvalidCastException.
-            return (bool)this[i];
+            return Convert.ToBoolean(this[i], CultureInfo.InvariantCulture);
         }
 
         public override byte GetByte(int i)
         {
-            return (byte)this[i];
+            return Convert.ToByte(this[i], CultureInfo.InvariantCulture);
         }
 
         public override long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferoffset, int length)
@@ -138,7 +139,7 @@ namespace SOLDERA.Common.ADO.DictionaryADO
 
         public override char GetChar(int i)
         {
-            return (char)this[i];
+            return Convert.ToChar(this[i], CultureInfo.InvariantCulture);
         }
 
         public override long GetChars(int i, long fieldoffset, char[] buffer, int bufferoffset, int length)
@@ -153,17 +154,17 @@ namespace SOLDERA.Common.ADO.DictionaryADO
 
         public override DateTime GetDateTime(int i)
         {
-            return (DateTime)this[i];
+            return Convert.ToDateTime(this[i], CultureInfo.InvariantCulture);
         }
 
         public override decimal GetDecimal(int i)
         {
-            return (decimal)this[i];
+            return Convert.ToDecimal(this[i], CultureInfo.InvariantCulture);
         }
 
         public override double GetDouble(int i)
         {
-            return (double)this[i];
+            return Convert.ToDouble(this[i], CultureInfo.InvariantCulture);
         }
 
         public override Type GetFieldType(int i)
@@ -173,27 +174,27 @@ namespace SOLDERA.Common.ADO.DictionaryADO
 
         public override float GetFloat(int i)
         {
-            return (float)this[i];
+            return Convert.ToSingle(this[i], CultureInfo.InvariantCulture);
         }
 
         public override Guid GetGuid(int i)
         {
-            return (Guid)this[i];
+            return Guid.Parse((string)this[i]);
         }
 
         public override short GetInt16(int i)
         {
-            return (short)this[i];
+            return Convert.ToInt16(this[i], CultureInfo.InvariantCulture);
         }
 
         public override int GetInt32(int i)
         {
-            return (int)this[i];
+            return Convert.ToInt32(this[i], CultureInfo.InvariantCulture);
         }
 
         public override long GetInt64(int i)
         {
-            return (long)this[i];
+            return Convert.ToInt64(this[i], CultureInfo.InvariantCulture);
         }
 
         public override string GetName(int i)
@@ -216,7 +217,7 @@ namespace SOLDERA.Common.ADO.DictionaryADO
             string value = (string)this[i];
             // Only GetString applies the lower-case option. The indexers and GetValue return the
             // original case.
-            if (readerConfig.ValueInLowerCase)
+            if (readerConfig != null && readerConfig.ValueInLowerCase)
             {
                 value = value.ToLower();
             }

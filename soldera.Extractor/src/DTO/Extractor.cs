@@ -151,9 +151,9 @@ namespace soldera.Extractor.DTO
                 }
                 else if (!Directory.Exists(zipOutput.ZipOutputDirectory))
                 {
-                    // Stops the retry below from looping, since its path already lies under the
-                    // Personal folder.
-                    if (zipOutput.ZipOutputDirectory.StartsWith(userHome))
+                    // Stops the retry below from looping: its path already lies under the Personal
+                    // folder, or is rooted and so stays as it is.
+                    if (zipOutput.ZipOutputDirectory.StartsWith(userHome) || Path.IsPathRooted(output))
                         return false;
 
                     // A relative path whose folder does not exist is tried once more under the

@@ -157,8 +157,8 @@ namespace vCenterTestConnect
             SOLDERALog.SOLDERALogger.DEFAULT.Info(string.Format("Advanced Info Collection starts"));
 
             RetrieveOptions retOptions = new RetrieveOptions();
-            // The server returns at most 100 objects in this result. Only rslts.objects is read
-            // below.
+            // The server returns at most 100 objects per page; the pages after the first are
+            // fetched by their token below.
             retOptions.maxObjects = 100;
             TraversalSpec dcToHostFolder = new TraversalSpec();
             dcToHostFolder.type = "Datacenter";
@@ -233,6 +233,11 @@ namespace vCenterTestConnect
             propertyFilterSpecs[0].propSet = propArgs;
 
             RetrieveResult rslts = vim_svc.RetrievePropertiesEx(vim_svc_content.propertyCollector, propertyFilterSpecs, retOptions);
+            for (RetrieveResult page = rslts; page.token != null; )
+            {
+                page = vim_svc.ContinueRetrievePropertiesEx(vim_svc_content.propertyCollector, page.token);
+                rslts.objects = rslts.objects.Concat(page.objects).ToArray();
+            }
 
             // The results are copied one to one. objContents always has the same length as
             // rslts.objects.
@@ -431,10 +436,10 @@ namespace vCenterTestConnect
                             loadMainDictionary(allCommonData, newDictionary); //Integrate with the main data dictionary                            
                             newDictionary.Clear();                            
                         }
-                        /*Reinitialising the string builder object(to ensure that subsequent host specs dont get appended to top and gives wrong results after extraction*/
-                        sb1.Clear();
                         SOLDERALog.SOLDERALogger.DEFAULT.Info(string.Format("Virtual Machines Data collected for Host " + physcial_Name));
                     }                    
+                    /*Reinitialising the string builder object(to ensure that subsequent host specs dont get appended to top and gives wrong results after extraction*/
+                    sb1.Clear();
                 }
 
             }

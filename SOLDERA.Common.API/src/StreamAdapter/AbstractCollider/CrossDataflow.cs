@@ -98,6 +98,7 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
             string[] shapes = null;
             string persistName = null;
             string parentName = null;
+            var parents = new Stack<string>();
             var pathSteps = new List<string>(new[] { pathSeparator });
             while (reader.Forward())
             {
@@ -114,7 +115,7 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                         ? pathBeforeStep
                         : String.Join(pathSeparator, pathSteps);
                 }
-                AnalyzeChildMap(reader, isTrimNameAtPostRead, treeMap, ref persistName, ref parentName);
+                AnalyzeChildMap(reader, isTrimNameAtPostRead, treeMap, ref persistName, ref parentName, parents);
                 // Shapes are resolved only on Element atoms. The ScopeText branch reuses the
                 // shapes of the most recent element, so text before any element would find shapes
                 // null.
@@ -169,7 +170,7 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                         closeShape(name);
             }
         }
-        public static void AnalyzeChildMap(IAtomFlowReader reader, bool isTrimNameAtPostRead, ConcurrentDictionary<string, string> map, ref string persistName, ref string parentName)
+        public static void AnalyzeChildMap(IAtomFlowReader reader, bool isTrimNameAtPostRead, ConcurrentDictionary<string, string> map, ref string persistName, ref string parentName, Stack<string> parents)
         {
             if (AtomHelper.ScopesValueMap[reader.AtomScope] == AtomScopeType.Element)
             {
@@ -180,6 +181,9 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                 // treeMap never overwrite it.
                 if (!map.ContainsKey(shape))
                     map.TryAdd(shape, parentName);
+                // The actual parent is kept until the element closes, so it is restored even when
+                // the map holds another parent for this name.
+                parents.Push(parentName);
                 parentName = persistName;
                 if (string.IsNullOrEmpty(parentName))
                     throw new ArgumentException("parent name not exists");
@@ -201,16 +205,14 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
                 case AtomScopeType.Element:
                     if (reader.IsEmptyScope)
                     {
-                        var name = CrossFireTetris.GetString(reader.ScopeName, isTrimNameAtPostRead);
                         // Only an empty element is still on the Element scope here after the
                         // attribute walk. Since it gets no closing tag, the parent is restored at
                         // once.
-                        parentName = map[name];
+                        parentName = parents.Pop();
                     }
                     break;
                 case AtomScopeType.EndElement:
-                    var n2 = CrossFireTetris.GetString(reader.ScopeName, isTrimNameAtPostRead);
-                    parentName = map[n2];
+                    parentName = parents.Pop();
                     break;
             }
         }
@@ -226,8 +228,9 @@ namespace SOLDERA.Common.API.StreamAdapter.AbstractCollider
             {
                 string persistName = null;
                 string parentName = null;
+                var parents = new Stack<string>();
                 while (reader.Forward())
-                    AnalyzeChildMap(reader, isTrimNameAtPostRead, sampleTreeMap, ref persistName, ref parentName);
+                    AnalyzeChildMap(reader, isTrimNameAtPostRead, sampleTreeMap, ref persistName, ref parentName, parents);
             }
             return sampleTreeMap;
         }

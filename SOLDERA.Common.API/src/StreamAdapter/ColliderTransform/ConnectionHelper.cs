@@ -127,7 +127,8 @@ namespace SOLDERA.Common.API.StreamAdapter.ColliderTransform {
         }
 
         public static IAtomFlowReader FactorFlowReader(dynamic connection, JsonTextReader jsonReader, string root) {
-            Func<dynamic, Tuple<JsonTextReader, string>, IAtomFlowReader> _default = (xmlReaderInner, connectionInner) => new XmlFlowReader(xmlReaderInner);
+            // The default reads the JSON as XML under an element named root.
+            Func<dynamic, Tuple<JsonTextReader, string>, IAtomFlowReader> _default = (connectionInner, jsonReaderInner) => new XmlFlowReader(new XmlNodeReader(JsonConvert.DeserializeXmlNode(Newtonsoft.Json.Linq.JToken.ReadFrom(jsonReaderInner.Item1).ToString(), jsonReaderInner.Item2)));
             string code = ((object) connection).GetDynamicProperty<string>("FactorFlowReader");
             Func<dynamic, Tuple<JsonTextReader, string>, IAtomFlowReader> ifTrue = code == null ? null : ScriptConfig.GetRuntimeObj<Func<dynamic, Tuple<JsonTextReader, string>, IAtomFlowReader>>(code);
             Func<dynamic, Tuple<JsonTextReader, string>, IAtomFlowReader> invoke = string.IsNullOrEmpty(code) ? _default : ifTrue;

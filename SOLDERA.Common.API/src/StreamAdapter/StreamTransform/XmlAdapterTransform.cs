@@ -35,8 +35,8 @@ namespace SOLDERA.Common.API.StreamAdapter.StreamTransform
         public virtual void Transform(string inputFolder = null, string[] inputFiles = null, string outputFolder = null, string transformConfig = null, PuzzleTransformConfig transformConfigObject = null, string outGoingRowCountInBatch = null, string outGoingRowTiggerByShapeSize = null, string outGoingFileCountInBatch = null, string inputParallelOptions = null, string outputParallelOptions = null, int? inputFetchSize = null, CancellationTokenSource cts = null, APIExtensionsDTO apiExtensionsDTO = null)
         {
             var xmlAdapterTransformConfig = default(AdapterTransformConfig);
-            // With no config text, the shared general config is used. The assignments below then
-            // write into that shared object, so the changes carry over to later calls.
+            // With no config text, a fresh copy of the general config is used, so the assignments
+            // below do not carry over to later calls.
             if (!string.IsNullOrEmpty(transformConfig))
             {
                 using (StringReader stringReader = new StringReader(transformConfig))
@@ -53,9 +53,9 @@ namespace SOLDERA.Common.API.StreamAdapter.StreamTransform
             xmlAdapterTransformConfig.DocumentConfig.InputFolder = inputFolder;
             xmlAdapterTransformConfig.DocumentConfig.InputFiles = inputFiles;
             xmlAdapterTransformConfig.DocumentConfig.OutputFolder = outputFolder;
-            // The file batch count argument overrides the transform's parallel options when it is
-            // given.
-            xmlAdapterTransformConfig.DocumentConfig.TransParallelOptions = outGoingFileCountInBatch ?? xmlAdapterTransformConfig.DocumentConfig.TransParallelOptions;
+            // The input parallel options argument overrides the transform's parallel options when
+            // it is given.
+            xmlAdapterTransformConfig.DocumentConfig.TransParallelOptions = inputParallelOptions ?? xmlAdapterTransformConfig.DocumentConfig.TransParallelOptions;
             xmlAdapterTransformConfig.DocumentConfig.InputFetchSize = inputFetchSize != null ? inputFetchSize.Value.ToString() : xmlAdapterTransformConfig.DocumentConfig.InputFetchSize;
 
             var adapterPointerMap = FactorAdapterPointerMap().ToDictionary(item => item.Key, item => item.Value);

@@ -12,10 +12,10 @@ namespace SOLDERA.Common.API.StreamAdapter.StreamTransform.ConfigDTO {
     [Serializable]
     public class NormAdapterTransformConfig {
         /// <summary>
-        /// The shared default configuration: unlimited parallelism ("Auto"), but "1", meaning
-        /// serial processing, when the database is SQL Express.
+        /// The default configuration, built anew on each read: unlimited parallelism ("Auto"), but
+        /// "1", meaning serial processing, when the database is SQL Express.
         /// </summary>
-        public static readonly AdapterTransformConfig NormDocAdapterTransformConfig_General = new AdapterTransformConfig()
+        public static AdapterTransformConfig NormDocAdapterTransformConfig_General => new AdapterTransformConfig()
         {
             DocumentConfig = new DocAdapterTransformConfig
             {
